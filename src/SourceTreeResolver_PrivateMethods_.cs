@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using DevExpress.SolriNex.Common;
 using DevExpress.SolriNex.StructuralParser;
-using DevExpress.SolriNex.StructuralParser.MasterEditor;
-using DevExpress.SolriNex.StructuralParser.CPreprocessor;
 using EnvDTE;
 using VSLangProj;
 

@@ -1,0 +1,38 @@
+using System;
+
+namespace DevExpress.SolriNex.StructuralParser
+{
+	/// <summary>
+	/// Resolves a name through the C++ using declarations and using namespace directives in scope.
+	/// </summary>
+	public class UsingDeclarationResolver
+	{
+		bool _ResolveUsingNamespace;
+
+		public IElement Resolve(IElement start, IExpression expression, string name)
+		{
+			throw new NotImplementedException();
+		}
+		public IElement ResolveFileLevel(IElement start, IExpression expression, string name)
+		{
+			throw new NotImplementedException();
+		}
+
+		public bool ResolveUsingNamespace
+		{
+			get { return _ResolveUsingNamespace; }
+			set { _ResolveUsingNamespace = value; }
+		}
+	}
+
+	/// <summary>
+	/// The best common type of a set of expressions, as an implicitly typed array takes it.
+	/// </summary>
+	public class TypeInference
+	{
+		public ITypeReferenceExpression InferBestCommonType(IExpressionCollection expressions)
+		{
+			throw new NotImplementedException();
+		}
+	}
+}

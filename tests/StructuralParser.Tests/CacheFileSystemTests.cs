@@ -1,0 +1,127 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using Xunit;
+
+namespace DevExpress.SolriNex.StructuralParser.Tests
+{
+  public class CacheFileSystemTests : IDisposable
+  {
+    private const int INT_ClusterSize = 512;
+    private string _Folder = Path.Combine(Path.GetTempPath(), "cfs-" + Guid.NewGuid().ToString("N"));
+    private Dictionary<string, byte[]> _Expected = new Dictionary<string, byte[]>();
+
+    public CacheFileSystemTests()
+    {
+      Directory.CreateDirectory(_Folder);
+    }
+
+    public void Dispose()
+    {
+      Directory.Delete(_Folder, true);
+    }
+
+    private string DataPath { get { return Path.Combine(_Folder, "cache.dat"); } }
+    private string IndexPath { get { return Path.Combine(_Folder, "cache.idx"); } }
+
+    private CacheFileSystem Open()
+    {
+      return new CacheFileSystem(DataPath, IndexPath);
+    }
+
+    private long Write(CacheFileSystem cache, string name, int size)
+    {
+      byte[] data = new byte[size];
+      for (int i = 0; i < size; i++)
+        data[i] = (byte)(i * 7 + name[0]);
+      _Expected[name] = data;
+      cache.Write(CacheUtils.GetHashedFileName(name), new MemoryStream(data));
+      return new FileInfo(DataPath).Length;
+    }
+
+    private void AssertAllReadBack(CacheFileSystem cache)
+    {
+      foreach (KeyValuePair<string, byte[]> pair in _Expected)
+      {
+        Assert.True(cache.FileExists(CacheUtils.GetHashedFileName(pair.Key)));
+        Assert.Equal(pair.Value, ((MemoryStream)cache.Read(CacheUtils.GetHashedFileName(pair.Key))).ToArray());
+      }
+      Assert.False(cache.FileExists(CacheUtils.GetHashedFileName("unknown")));
+      Assert.Null(cache.Read(CacheUtils.GetHashedFileName("unknown")));
+    }
+
+    [Fact]
+    public void GetHashedFileName_IsStableAndEncodesToEightBytes()
+    {
+      Assert.Equal("E40C292C", CacheUtils.GetHashedFileName("a")); // FNV-1a, the same in every process
+      string hashed = CacheUtils.GetHashedFileName("C:\\Проект\\Файл.cs");
+      Assert.Equal(8, Encoding.UTF8.GetByteCount(hashed));
+      Assert.NotEqual(hashed, CacheUtils.GetHashedFileName("C:\\Проект\\Файл2.cs"));
+    }
+
+    [Fact]
+    public void Write_FilesOfSeveralSizes_ReadBackAlsoAfterReopen()
+    {
+      CacheFileSystem cache = Open();
+      Write(cache, "a", 10);
+      Write(cache, "b", 1000);
+      Write(cache, "c", 1500);
+      Write(cache, "e", 0);
+      AssertAllReadBack(cache);
+      cache.Close();
+
+      cache = Open();
+      AssertAllReadBack(cache);
+      cache.Close();
+    }
+
+    [Fact]
+    public void Overwrite_ReusesFreedClustersBeforeGrowingDataFile()
+    {
+      CacheFileSystem cache = Open();
+      Write(cache, "a", 10);
+      Write(cache, "b", 1000);
+      Assert.Equal(6 * INT_ClusterSize, Write(cache, "c", 1500));
+      Assert.Equal(6 * INT_ClusterSize, Write(cache, "c", 100)); // frees 2 into an empty free list
+      Assert.Equal(6 * INT_ClusterSize, Write(cache, "a", 1200)); // needs all 2 free clusters
+      Write(cache, "b", 0); // frees 2
+      Write(cache, "a", 10); // frees 2 more, prepended to the free list
+      Assert.Equal(6 * INT_ClusterSize, Write(cache, "d", 10)); // takes 1 of 4
+      Assert.Equal(6 * INT_ClusterSize, Write(cache, "e", 1500)); // takes the last 3
+      Assert.Equal(8 * INT_ClusterSize, Write(cache, "f", 600)); // none free: appends 2
+      AssertAllReadBack(cache);
+      cache.Close();
+
+      cache = Open();
+      AssertAllReadBack(cache);
+      Assert.Equal(10 * INT_ClusterSize, Write(cache, "g", 1000));
+      cache.Close();
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void Reopen_WithEmptyOrOtherVersionIndex_StartsEmpty(bool emptyIndex)
+    {
+      CacheFileSystem cache = Open();
+      Write(cache, "a", 1000);
+      cache.Close();
+      byte[] index = File.ReadAllBytes(IndexPath);
+      if (emptyIndex)
+        index = new byte[0];
+      else
+        BitConverter.GetBytes(12345).CopyTo(index, 0);
+      File.WriteAllBytes(IndexPath, index);
+
+      cache = Open();
+      Assert.False(cache.FileExists(CacheUtils.GetHashedFileName("a")));
+      Assert.Null(cache.Read(CacheUtils.GetHashedFileName("a")));
+      Assert.Equal(0, new FileInfo(DataPath).Length);
+      _Expected.Clear();
+      Write(cache, "b", 10);
+      AssertAllReadBack(cache);
+      cache.Close();
+    }
+  }
+}
