@@ -38,6 +38,8 @@ namespace DevExpress.SolriNex.StructuralParser
 		bool IsStatic { get; }
 		bool IsAbstract { get; }
 		bool IsNew { get; }
+		bool IsVirtual { get; }
+		bool IsOverride { get; }
 		IExpression NameQualifier { get; }
 	}
 	public interface IGenericElement : IElement
@@ -59,6 +61,12 @@ namespace DevExpress.SolriNex.StructuralParser
 	public interface IMethodElement : IMemberElement, IGenericElement, IWithParameters, IHasType
 	{
 		bool IsConstructor { get; }
+		bool IsExtensionMethod { get; }
+	}
+	public interface IParameterElement : IBaseVariable
+	{
+		ArgumentDirection Direction { get; }
+		bool IsOptional { get; }
 	}
 	public interface IMethodPrototypeElement : IMethodElement
 	{

@@ -45,6 +45,8 @@ namespace DevExpress.SolriNex.StructuralParser
 		bool _IsStatic;
 		bool _IsAbstract;
 		bool _IsNew;
+		bool _IsVirtual;
+		bool _IsOverride;
 		bool _IsConst;
 		bool _IsVolatile;
 		bool _IsConstVolatile;
@@ -78,6 +80,16 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			get { return _IsNew; }
 			set { _IsNew = value; }
+		}
+		public bool IsVirtual
+		{
+			get { return _IsVirtual; }
+			set { _IsVirtual = value; }
+		}
+		public bool IsOverride
+		{
+			get { return _IsOverride; }
+			set { _IsOverride = value; }
 		}
 		public IExpression NameQualifier { get { return null; } }
 		public bool IsConst

@@ -7,25 +7,48 @@ namespace DevExpress.SolriNex.StructuralParser
 {
 	public static class LiteModelUtils
 	{
+		const char GenericNameSeparator = '`';
+
+		/// <summary>
+		/// The name with the count of its type parameters or type arguments, as List`1, or the plain
+		/// name when there are none.
+		/// </summary>
 		public static string GetSignaturePart(IElement element)
 		{
-			throw new NotImplementedException();
+			if (element == null)
+				return null;
+			int count = 0;
+			IGenericElement genericElement = element as IGenericElement;
+			IGenericExpression genericExpression = element as IGenericExpression;
+			if (genericElement != null && genericElement.IsGeneric && genericElement.TypeParameters != null)
+				count = genericElement.TypeParameters.Count;
+			else if (genericExpression != null && genericExpression.IsGeneric && genericExpression.TypeArguments != null)
+				count = genericExpression.TypeArguments.Count;
+			if (count == 0 || HasGenericNameSeparator(element.Name))
+				return element.Name;
+			return element.Name + GenericNameSeparator + count;
 		}
 		public static bool HasGenericNameSeparator(string name)
 		{
-			throw new NotImplementedException();
+			return name != null && name.IndexOf(GenericNameSeparator) >= 0;
 		}
 		public static bool NamesMatch(string name1, string name2, bool caseSensitive)
 		{
-			throw new NotImplementedException();
+			return String.Compare(name1, name2, caseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase) == 0;
 		}
 		public static bool NamesMatch(IElement element, string name, bool caseSensitive)
 		{
-			throw new NotImplementedException();
+			return NamesMatch(element, name, caseSensitive, HasGenericNameSeparator(name));
 		}
+		/// <summary>
+		/// With useTypeArguments the name is compared with the element's signature part (List`1),
+		/// otherwise with its plain name.
+		/// </summary>
 		public static bool NamesMatch(IElement element, string name, bool caseSensitive, bool useTypeArguments)
 		{
-			throw new NotImplementedException();
+			if (element == null)
+				return false;
+			return NamesMatch(useTypeArguments ? GetSignaturePart(element) : element.Name, name, caseSensitive);
 		}
 		public static IElementCollection FindMembers(ITypeElement type, string name, bool caseSensitive, bool useTypeArguments)
 		{

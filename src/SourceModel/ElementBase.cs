@@ -63,15 +63,17 @@ namespace DevExpress.SolriNex.StructuralParser
 			set { _Name = value; }
 		}
 		/// <summary>
-		/// Names of namespaces and types are qualified by their enclosing namespaces and types.
+		/// Names are qualified by the enclosing namespaces and types, and generic ones carry their
+		/// type parameter count: System.Collections.Generic.List`1.
 		/// </summary>
 		public virtual string FullName
 		{
 			get
 			{
+				string name = LiteModelUtils.GetSignaturePart(this);
 				if ((_Parent is INamespaceElement || _Parent is ITypeElement) && !String.IsNullOrEmpty(_Parent.FullName))
-					return _Parent.FullName + "." + Name;
-				return Name;
+					return _Parent.FullName + "." + name;
+				return name;
 			}
 		}
 		IElement IElement.Parent { get { return _Parent; } }

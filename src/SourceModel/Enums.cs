@@ -89,4 +89,11 @@ namespace DevExpress.SolriNex.StructuralParser
 		Nullable,
 		Property
 	}
+	public enum ArgumentDirection
+	{
+		In,
+		Ref,
+		Out,
+		ParamArray
+	}
 }

@@ -71,16 +71,17 @@ namespace DevExpress.SolriNex.StructuralParser
 			set { _IsMulOperator = value; }
 		}
 		/// <summary>
-		/// The dotted text of the reference with its qualifiers, type arguments left out.
+		/// The dotted signature parts of the reference and its qualifiers: System.Collections.List`1.
 		/// </summary>
 		public virtual string FullSignature
 		{
 			get
 			{
+				string name = LiteModelUtils.GetSignaturePart(this);
 				IReferenceExpression source = _Source as IReferenceExpression;
 				if (source != null && !String.IsNullOrEmpty(source.FullSignature))
-					return source.FullSignature + "." + Name;
-				return Name;
+					return source.FullSignature + "." + name;
+				return name;
 			}
 		}
 		public bool IsGeneric { get { return _TypeArguments.Count > 0; } }

@@ -12,6 +12,8 @@ namespace DevExpress.SolriNex.StructuralParser
 		bool _IsStatic;
 		bool _IsAbstract;
 		bool _IsNew;
+		bool _IsVirtual;
+		bool _IsOverride;
 		IExpression _NameQualifier;
 
 		public Member(string name)
@@ -38,6 +40,16 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			get { return _IsNew; }
 			set { _IsNew = value; }
+		}
+		public bool IsVirtual
+		{
+			get { return _IsVirtual; }
+			set { _IsVirtual = value; }
+		}
+		public bool IsOverride
+		{
+			get { return _IsOverride; }
+			set { _IsOverride = value; }
 		}
 		/// <summary>
 		/// The qualifier of an explicitly qualified name, as in void IShape.Draw() or A::f.
