@@ -16,7 +16,13 @@ namespace DevExpress.SolriNex.StructuralParser
 	}
 	public enum UnaryOperatorType
 	{
-		PointerDereference
+		PointerDereference,
+		AddressOf,
+		UnaryPlus,
+		UnaryNegation,
+		Complement,
+		Increment,
+		Decrement
 	}
 	public enum PrimitiveType
 	{
