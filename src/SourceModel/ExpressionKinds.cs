@@ -521,15 +521,15 @@ namespace DevExpress.SolriNex.StructuralParser
 	}
 
 	/// <summary>
-	/// A lambda (x => ...) or anonymous method (delegate (int x) { ... }): parameters are details,
-	/// the body a child node.
+	/// The base of lambdas (x => ...) and anonymous methods (delegate (int x) { ... }): parameters
+	/// are details, the body a child node.
 	/// </summary>
-	public class LambdaExpression : Expression, ILambdaExpression, IWithParameters
+	public class FunctionExpression : Expression, IWithParameters
 	{
 		ParameterDeclarationCollection _Parameters = new ParameterDeclarationCollection();
 
-		public LambdaExpression(LanguageElement body, params Param[] parameters)
-			: base("=>")
+		public FunctionExpression(string name, LanguageElement body, Param[] parameters)
+			: base(name)
 		{
 			foreach (Param parameter in parameters)
 			{
@@ -538,17 +538,25 @@ namespace DevExpress.SolriNex.StructuralParser
 			}
 			AddNode(body);
 		}
+		public ParameterDeclarationCollection Parameters { get { return _Parameters; } }
+	}
+
+	public class LambdaExpression : FunctionExpression, ILambdaExpression
+	{
+		public LambdaExpression(LanguageElement body, params Param[] parameters)
+			: base("=>", body, parameters)
+		{
+		}
 		public override IElement Resolve(ISourceTreeResolver resolver)
 		{
 			return resolver.Resolve(this);
 		}
-		public ParameterDeclarationCollection Parameters { get { return _Parameters; } }
 	}
 
-	public class AnonymousMethodExpression : LambdaExpression, IAnonymousMethodExpression
+	public class AnonymousMethodExpression : FunctionExpression, IAnonymousMethodExpression
 	{
 		public AnonymousMethodExpression(LanguageElement body, params Param[] parameters)
-			: base(body, parameters)
+			: base("delegate", body, parameters)
 		{
 		}
 		public override IElement Resolve(ISourceTreeResolver resolver)
