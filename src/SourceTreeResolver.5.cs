@@ -14,6 +14,18 @@ namespace DevExpress.SolriNex.StructuralParser
 		SourceTreeResolverOptions _Options;
 		ILanguageService _LanguageService;
 
+		/// <summary>
+		/// A resolver over the services ParserServices holds, with its own declarations cache.
+		/// </summary>
+		public SourceTreeResolver()
+		{
+			_LanguageService = ParserServices.LanguageService;
+			_SourceModelService = ParserServices.SourceModelService;
+			_Options = new SourceTreeResolverOptions();
+			_DeclarationsCache = new ResolverDeclarationsCache();
+			_ImplicitElements = new Hashtable();
+		}
+
 		public IElementCollection FindDeclarationForExpression(IExpression expression)
 		{
 			throw new NotImplementedException();

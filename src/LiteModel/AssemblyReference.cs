@@ -17,6 +17,16 @@ namespace DevExpress.SolriNex.StructuralParser
 			_FilePath = filePath;
 		}
 
+		public static string CoreLibraryPath { get { return typeof(object).Assembly.Location; } }
+		public static AssemblyReference Get(string path)
+		{
+			throw new NotImplementedException();
+		}
+		public static AssemblyReferenceCollection GetFrameworkAssemblies()
+		{
+			throw new NotImplementedException();
+		}
+
 		public IElement FindElementByFullName(string fullName, bool includeNamespaces, bool isCaseSensitive)
 		{
 			throw new NotImplementedException();

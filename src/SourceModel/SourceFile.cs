@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 
 namespace DevExpress.SolriNex.StructuralParser
 {
@@ -12,6 +13,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	{
 		SortedList _UsingList = new SortedList();
 		SortedList _AssemblyList = new SortedList();
+		StringCollection _Includes = new StringCollection();
 
 		public SourceFile(string path)
 			: base(path)
@@ -24,6 +26,10 @@ namespace DevExpress.SolriNex.StructuralParser
 		public new ProjectElement Project { get { return Parent as ProjectElement; } }
 		public SortedList UsingList { get { return _UsingList; } }
 		public SortedList AssemblyList { get { return _AssemblyList; } }
+		/// <summary>
+		/// The files a C++ file includes, by path or file name.
+		/// </summary>
+		public StringCollection Includes { get { return _Includes; } }
 	}
 
 	/// <summary>
@@ -52,7 +58,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	}
 
 	/// <summary>
-	/// Maps each file of a project (by name) to a FileReferencesCache of its root elements.
+	/// Maps each file of a project to a FileReferencesCache of its root elements.
 	/// </summary>
 	public class ProjectSourceModelCache
 	{
@@ -60,8 +66,13 @@ namespace DevExpress.SolriNex.StructuralParser
 
 		public IElementCollection GetFileSnapshotList(string fileName)
 		{
-			FileReferencesCache cache = _FileTables[fileName] as FileReferencesCache;
-			return cache == null ? null : cache.LiteElements;
+			foreach (DictionaryEntry entry in _FileTables)
+			{
+				SourceFile file = (SourceFile)entry.Key;
+				if (file.Name == fileName || file.Project.GetFullPath(file.Name) == fileName)
+					return ((FileReferencesCache)entry.Value).LiteElements;
+			}
+			return null;
 		}
 
 		public Hashtable FileTables { get { return _FileTables; } }
