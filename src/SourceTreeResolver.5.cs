@@ -50,18 +50,6 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			throw new NotImplementedException();
 		}
-		IMemberElement GetBaseMember(ITypeElement type, IMemberElement target)
-		{
-			throw new NotImplementedException();
-		}
-		void ResolveAllBaseTypes(ArrayList result, Hashtable visited, ITypeElement type)
-		{
-			throw new NotImplementedException();
-		}
-		public IElementCollection FilterMembers(IElementCollection members, IExpressionCollection arguments, bool filterByArguments)
-		{
-			throw new NotImplementedException();
-		}
 		bool IsLanguageCaseSensitive(IElement element)
 		{
 			throw new NotImplementedException();
@@ -75,18 +63,6 @@ namespace DevExpress.SolriNex.StructuralParser
 			throw new NotImplementedException();
 		}
 		INamespaceElement GetParentNamespace(IElement element)
-		{
-			throw new NotImplementedException();
-		}
-		ITypeElement GetElementType(IElement element)
-		{
-			throw new NotImplementedException();
-		}
-		IElementCollection GetConstructorsFromType(IElement type)
-		{
-			throw new NotImplementedException();
-		}
-		IElementCollection GetModules(IElement parent)
 		{
 			throw new NotImplementedException();
 		}
@@ -106,42 +82,6 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			throw new NotImplementedException();
 		}
-		ITypeElement FindElementInCoreAssembly(string typeName, bool isCaseSensitive)
-		{
-			throw new NotImplementedException();
-		}
-		bool IsSystemObject(ITypeElement type)
-		{
-			throw new NotImplementedException();
-		}
-		ITypeElement[] GetBaseTypesFromCache(ITypeElement type)
-		{
-			throw new NotImplementedException();
-		}
-		void AddToBaseTypesCache(ITypeElement type, ITypeElement[] baseTypes)
-		{
-			throw new NotImplementedException();
-		}
-		ITypeElement[] ResolveBaseTypesInternal(ITypeElement type)
-		{
-			throw new NotImplementedException();
-		}
-		IElement FindAncestorClassOrStruct(ITypeElement type, LiteTypeReferenceExpressionCollection ancestors)
-		{
-			throw new NotImplementedException();
-		}
-		IElement FindAncestorInterface(ITypeElement type, LiteTypeReferenceExpressionCollection ancestors)
-		{
-			throw new NotImplementedException();
-		}
-		LiteTypeReferenceExpressionCollection GetReferenceFullSignatures(ITypeReferenceExpressionCollection references)
-		{
-			throw new NotImplementedException();
-		}
-		bool CheckBaseMemberVirtualModifier(IMemberElement member)
-		{
-			throw new NotImplementedException();
-		}
 		IElement FindFirstElementDeclaration(IElement element)
 		{
 			throw new NotImplementedException();
@@ -151,14 +91,6 @@ namespace DevExpress.SolriNex.StructuralParser
 			throw new NotImplementedException();
 		}
 		IElement FindLocalDeclaration(IElement element, string name)
-		{
-			throw new NotImplementedException();
-		}
-		IElement FindIfXamlFile(IElement start)
-		{
-			throw new NotImplementedException();
-		}
-		IElement FindAspxDeclaration(IElement start)
 		{
 			throw new NotImplementedException();
 		}
@@ -202,43 +134,11 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			throw new NotImplementedException();
 		}
-		IElementCollection FindInstanceMemberDeclarations(IExpression element, IExpressionCollection arguments, bool searchOnlyInCurrentClass, bool filterByArguments)
-		{
-			throw new NotImplementedException();
-		}
-		IElementCollection FindExtensionMethodDeclarations(IExpression element, IExpressionCollection arguments, bool filterByArguments)
-		{
-			throw new NotImplementedException();
-		}
-		IElement FindIndexerDeclaration(IIndexerExpression expression)
-		{
-			throw new NotImplementedException();
-		}
 		IElement FindChildByNameRange(IExpression scope, TextRange nameRange)
 		{
 			throw new NotImplementedException();
 		}
-		IExpressionCollection GetArguments(IMethodReferenceExpression reference)
-		{
-			throw new NotImplementedException();
-		}
-		IExpression GetMethodGroupReference(IExpression expression)
-		{
-			throw new NotImplementedException();
-		}
-		bool IsMethodGroup(IElementCollection members)
-		{
-			throw new NotImplementedException();
-		}
-		bool IsImplicitVariable(IElement element)
-		{
-			throw new NotImplementedException();
-		}
 		bool IsAttributeMemberAssignment(IExpression expression)
-		{
-			throw new NotImplementedException();
-		}
-		bool IsArrayIndexer(ITypeReferenceExpression typeRef, IExpressionCollection arguments)
 		{
 			throw new NotImplementedException();
 		}
@@ -254,79 +154,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			throw new NotImplementedException();
 		}
-		IElement GetParentAspxVariableOrHtmlAttribute(IExpression expression)
-		{
-			throw new NotImplementedException();
-		}
-		IElement GetResolvePoint(ITypeReferenceExpression expression)
-		{
-			throw new NotImplementedException();
-		}
 		ArrayList ResolveUsingFullName(IElement start, string fullName)
-		{
-			throw new NotImplementedException();
-		}
-		IElement ResolveElementTypeInternal(IElement element)
-		{
-			throw new NotImplementedException();
-		}
-		IElement ResolveTypeDefType(ITypeReferenceExpression typeReference)
-		{
-			throw new NotImplementedException();
-		}
-		IElement ResolveImplicitVariableType(IElement element)
-		{
-			throw new NotImplementedException();
-		}
-		IElement ResolveImplicitLambdaParameterType(IElement element)
-		{
-			throw new NotImplementedException();
-		}
-		IElement ResolveQueryIdent(IElement element)
-		{
-			throw new NotImplementedException();
-		}
-		IElement ResolveIterationElementType(IElement iterationType)
-		{
-			throw new NotImplementedException();
-		}
-		IElement ResolveLambdaType(IExpression expression)
-		{
-			throw new NotImplementedException();
-		}
-		IElement ResolveBinaryOperatorExpression(IExpression expression)
-		{
-			throw new NotImplementedException();
-		}
-		IElement ResolveUnaryOperatorExpression(IExpression expression)
-		{
-			throw new NotImplementedException();
-		}
-		IElement ResolveUnaryOperatorExpression(IExpression expression, IElement operandType)
-		{
-			throw new NotImplementedException();
-		}
-		IElement ChooseAppropriateType(IUnaryOperatorExpression expression, IElement type)
-		{
-			throw new NotImplementedException();
-		}
-		IElement ResolveLanguagePointerType(IExpression expression, IElement type)
-		{
-			throw new NotImplementedException();
-		}
-		public ITypeElement ResolveSystemXElement(IElement start)
-		{
-			throw new NotImplementedException();
-		}
-		public ITypeElement ResolveSystemXDocument(IElement start)
-		{
-			throw new NotImplementedException();
-		}
-		public ITypeElement ResolveSystemIEnumerableOfXElement(IElement start)
-		{
-			throw new NotImplementedException();
-		}
-		public ITypeElement ResolveXNamespace(IElement start)
 		{
 			throw new NotImplementedException();
 		}
