@@ -11,6 +11,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	{
 		IElementCollection _Members = new IElementCollection();
 		IAssemblyModel _AssemblyModel;
+		Action<LiteElement> _ChildrenLoader;
 
 		public LiteElement(string name)
 			: base(name)
@@ -25,7 +26,27 @@ namespace DevExpress.SolriNex.StructuralParser
 			_Members.Add(element);
 		}
 
-		public override IElementCollection Children { get { return _Members; } }
+		/// <summary>
+		/// Sets what fills the children when they are first read (members read from an assembly).
+		/// </summary>
+		public void SetChildrenLoader(Action<LiteElement> loader)
+		{
+			_ChildrenLoader = loader;
+		}
+
+		public override IElementCollection Children
+		{
+			get
+			{
+				if (_ChildrenLoader != null)
+				{
+					Action<LiteElement> loader = _ChildrenLoader;
+					_ChildrenLoader = null;
+					loader(this);
+				}
+				return _Members;
+			}
+		}
 		public override IAssemblyModel AssemblyModel
 		{
 			get { return _AssemblyModel != null ? _AssemblyModel : base.AssemblyModel; }
@@ -221,8 +242,10 @@ namespace DevExpress.SolriNex.StructuralParser
 	{
 		ITypeReferenceExpression _Type;
 		ParameterDeclarationCollection _Parameters = new ParameterDeclarationCollection();
+		IMethodElement _GetMethod;
+		IMethodElement _SetMethod;
 
-		public LitePropertyElement(string name, LiteTypeReferenceExpressionWrapper type)
+		public LitePropertyElement(string name, ITypeReferenceExpression type)
 			: base(name)
 		{
 			_Type = type;
@@ -230,8 +253,16 @@ namespace DevExpress.SolriNex.StructuralParser
 
 		public override LanguageElementType ElementType { get { return LanguageElementType.Property; } }
 		public bool IsIndexed { get { return _Parameters.Count > 0; } }
-		public IMethodElement GetMethod { get { return null; } }
-		public IMethodElement SetMethod { get { return null; } }
+		public IMethodElement GetMethod
+		{
+			get { return _GetMethod; }
+			set { _GetMethod = value; }
+		}
+		public IMethodElement SetMethod
+		{
+			get { return _SetMethod; }
+			set { _SetMethod = value; }
+		}
 		public ITypeReferenceExpression Type { get { return _Type; } }
 		public ParameterDeclarationCollection Parameters { get { return _Parameters; } }
 	}
@@ -243,6 +274,10 @@ namespace DevExpress.SolriNex.StructuralParser
 	{
 		public LiteTypeReferenceExpression(string name)
 			: base(name)
+		{
+		}
+		public LiteTypeReferenceExpression(string name, IExpression source)
+			: base(name, source)
 		{
 		}
 		public LiteTypeReferenceExpression(ITypeReferenceExpression baseType, TypeReferenceType typeReferenceType, int rank)

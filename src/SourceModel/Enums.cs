@@ -73,7 +73,9 @@ namespace DevExpress.SolriNex.StructuralParser
 		Internal,
 		Private,
 		Public,
-		Published
+		Published,
+		Protected,
+		ProtectedInternal
 	}
 	public enum InitializerTarget
 	{
