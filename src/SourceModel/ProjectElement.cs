@@ -90,9 +90,12 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// </summary>
 		public IElement FindElementByFullName(string fullName)
 		{
+			return FindElementByFullName(fullName, IsCaseSensitiveLanguage);
+		}
+		public IElement FindElementByFullName(string fullName, bool caseSensitive)
+		{
 			if (String.IsNullOrEmpty(fullName))
 				return null;
-			bool caseSensitive = IsCaseSensitiveLanguage;
 			foreach (IElement element in AllChildren)
 				if ((element is ITypeElement || element is INamespaceElement) && LiteModelUtils.NamesMatch(element.FullName, fullName, caseSensitive))
 					return element;
