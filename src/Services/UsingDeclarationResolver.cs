@@ -24,15 +24,4 @@ namespace DevExpress.SolriNex.StructuralParser
 			set { _ResolveUsingNamespace = value; }
 		}
 	}
-
-	/// <summary>
-	/// The best common type of a set of expressions, as an implicitly typed array takes it.
-	/// </summary>
-	public class TypeInference
-	{
-		public ITypeReferenceExpression InferBestCommonType(IExpressionCollection expressions)
-		{
-			throw new NotImplementedException();
-		}
-	}
 }

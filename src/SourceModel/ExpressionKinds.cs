@@ -521,6 +521,23 @@ namespace DevExpress.SolriNex.StructuralParser
 	}
 
 	/// <summary>
+	/// The range variable of a from clause (from x in list), a node of its query, with the source it
+	/// ranges over as a detail: without a type it takes the element type of the source.
+	/// </summary>
+	public class QueryIdent : Param
+	{
+		IExpression _InExpression;
+
+		public QueryIdent(string name, ITypeReferenceExpression type, IExpression inExpression)
+			: base(name, type)
+		{
+			_InExpression = inExpression;
+			AddDetailNode(inExpression as LanguageElement);
+		}
+		public IExpression InExpression { get { return _InExpression; } }
+	}
+
+	/// <summary>
 	/// The base of lambdas (x => ...) and anonymous methods (delegate (int x) { ... }): parameters
 	/// are details, the body a child node.
 	/// </summary>
