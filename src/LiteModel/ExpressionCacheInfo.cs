@@ -19,9 +19,20 @@ namespace DevExpress.SolriNex.StructuralParser
 			_FullSignature = fullSignature;
 		}
 
+		/// <summary>
+		/// Info for a qualified type reference that belongs to an assembly's elements (as the
+		/// ancestors and member types the assembly reader makes): its full signature names one type
+		/// wherever it is used, so the cache keeps it by the assembly's file and that signature, not by
+		/// the reference. Null for anything else (source-tree references, unqualified names such as a
+		/// type parameter T, which mean different types in different places).
+		/// </summary>
 		public static ExpressionCacheInfo GetMetaDataTypeRef(IExpression expression)
 		{
-			throw new NotImplementedException();
+			ITypeReferenceExpression typeRef = expression as ITypeReferenceExpression;
+			AssemblyReference assembly = typeRef == null || typeRef.Source == null ? null : typeRef.AssemblyModel as AssemblyReference;
+			if (assembly == null)
+				return null;
+			return new ExpressionCacheInfo(typeRef, assembly.FilePath, assembly.FilePath + typeRef.FullSignature);
 		}
 
 		public string FullSignature

@@ -175,6 +175,32 @@ namespace DevExpress.SolriNex.StructuralParser
 		public override LanguageElementType ElementType { get { return LanguageElementType.Class; } }
 	}
 
+	/// <summary>
+	/// The type elementType[] (of the given rank): a class descending from System.Array.
+	/// </summary>
+	public class LiteArrayTypeElement : LiteClassElement, IArrayTypeElement
+	{
+		ITypeElement _ArrayElementType;
+		int _Rank;
+
+		public LiteArrayTypeElement(ITypeElement elementType, int rank)
+			: base(elementType.Name + GetRankSuffix(rank))
+		{
+			_ArrayElementType = elementType;
+			_Rank = rank;
+			SetPrimaryAncestor(new LiteTypeReferenceExpression("Array", new LiteTypeReferenceExpression("System")));
+		}
+
+		static string GetRankSuffix(int rank)
+		{
+			return "[" + new string(',', rank - 1) + "]";
+		}
+
+		public override string FullName { get { return _ArrayElementType.FullName + GetRankSuffix(_Rank); } }
+		public ITypeElement ArrayElementType { get { return _ArrayElementType; } }
+		public int Rank { get { return _Rank; } }
+	}
+
 	public class LiteStructElement : LiteTypeElement
 	{
 		public LiteStructElement(string name)
@@ -243,6 +269,10 @@ namespace DevExpress.SolriNex.StructuralParser
 	{
 		public LiteTypeReferenceExpression(string name)
 			: base(name)
+		{
+		}
+		public LiteTypeReferenceExpression(string name, IExpression source)
+			: base(name, source)
 		{
 		}
 		public LiteTypeReferenceExpression(ITypeReferenceExpression baseType, TypeReferenceType typeReferenceType, int rank)

@@ -24,7 +24,21 @@ namespace DevExpress.SolriNex.StructuralParser
 		Boolean = Bool,
 		Integer,
 		Object,
-		String
+		String,
+		Char,
+		SByte,
+		Byte,
+		Short,
+		UShort,
+		UInteger,
+		Long,
+		ULong,
+		Single,
+		Float = Single,
+		Double,
+		Decimal,
+		DateTime,
+		Null
 	}
 	public enum AttributeSyffixAppendOptions
 	{

@@ -34,21 +34,40 @@ namespace DevExpress.SolriNex.StructuralParser
 					return 0;
 			}
 		}
+		/// <summary>
+		/// C++ access operators become dots: A::B and A-&gt;B give A.B.
+		/// </summary>
 		public static string ReplaceAccessOperators(string name)
 		{
-			throw new NotImplementedException();
+			return name.Replace("::", ".").Replace("->", ".");
 		}
+		/// <summary>
+		/// The name without the verbatim prefix: @Obsolete gives Obsolete.
+		/// </summary>
 		public static string CleanUpName(string name)
 		{
-			throw new NotImplementedException();
+			return name.TrimStart('@');
 		}
+		/// <summary>
+		/// The scope of a local's declaration: its parent, past a declaration statement that
+		/// declares several variables, so the block holding the statement.
+		/// </summary>
 		public static IElement GetParent(IElement element)
 		{
-			throw new NotImplementedException();
+			IElement parent = element.Parent;
+			while (parent is IVariableDeclarationStatement)
+				parent = parent.Parent;
+			return parent;
 		}
+		/// <summary>
+		/// True for the global alias qualifier: global:: in C#, Global. in Basic.
+		/// </summary>
 		public static bool IsGlobalReferenceExpression(IReferenceExpression expression)
 		{
-			throw new NotImplementedException();
+			IQualifiedAliasExpression alias = expression as IQualifiedAliasExpression;
+			if (alias != null)
+				return alias.IsGlobal;
+			return expression != null && expression.Source == null && LiteModelUtils.NamesMatch(expression.Name, "global", false);
 		}
 	}
 	public static class QualifiedExpressionHelper
@@ -70,13 +89,58 @@ namespace DevExpress.SolriNex.StructuralParser
 	}
 	public static class PrimitiveTypeUtils
 	{
+		/// <summary>
+		/// The full name of the type of a literal of the kind; null for the null literal.
+		/// </summary>
 		public static string GetFullTypeName(PrimitiveType type)
 		{
-			throw new NotImplementedException();
+			switch (type)
+			{
+				case PrimitiveType.Bool:
+					return "System.Boolean";
+				case PrimitiveType.Char:
+					return "System.Char";
+				case PrimitiveType.SByte:
+					return "System.SByte";
+				case PrimitiveType.Byte:
+					return "System.Byte";
+				case PrimitiveType.Short:
+					return "System.Int16";
+				case PrimitiveType.UShort:
+					return "System.UInt16";
+				case PrimitiveType.Integer:
+					return "System.Int32";
+				case PrimitiveType.UInteger:
+					return "System.UInt32";
+				case PrimitiveType.Long:
+					return "System.Int64";
+				case PrimitiveType.ULong:
+					return "System.UInt64";
+				case PrimitiveType.Single:
+					return "System.Single";
+				case PrimitiveType.Double:
+					return "System.Double";
+				case PrimitiveType.Decimal:
+					return "System.Decimal";
+				case PrimitiveType.DateTime:
+					return "System.DateTime";
+				case PrimitiveType.Object:
+					return "System.Object";
+				case PrimitiveType.String:
+					return "System.String";
+				default:
+					return null;
+			}
 		}
+		/// <summary>
+		/// True for the full name (any case) of a type that a literal can have, as System.Int32.
+		/// </summary>
 		public static bool IsPrimitiveType(string typeName)
 		{
-			throw new NotImplementedException();
+			foreach (PrimitiveType type in Enum.GetValues(typeof(PrimitiveType)))
+				if (LiteModelUtils.NamesMatch(GetFullTypeName(type), typeName, false))
+					return true;
+			return false;
 		}
 	}
 }
