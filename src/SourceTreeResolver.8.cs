@@ -25,10 +25,27 @@ namespace DevExpress.SolriNex.StructuralParser
 			if (variable == null)
 				return null;
 			if (variable.HasIterationExpression)
-				return ResolveImplicitVariableTypeInsideForEach(variable);
+				return InferImplicitType(variable, () => ResolveImplicitVariableTypeInsideForEach(variable));
 			if (!variable.IsImplicit || variable.InitialValue == null)
 				return null;
-			return ResolveExpression(variable.InitialValue);
+			return InferImplicitType(variable, () => ResolveExpression(variable.InitialValue));
+		}
+
+		/// <summary>
+		/// Meanwhile the element counts as untyped, so an inference that comes back to it (var x = x
+		/// + 1) ends with null, and ResolveImplicitElementType memoizes the element once.
+		/// </summary>
+		IElement InferImplicitType(IElement element, Func<IElement> infer)
+		{
+			_ImplicitElements[element] = null;
+			try
+			{
+				return infer();
+			}
+			finally
+			{
+				_ImplicitElements.Remove(element);
+			}
 		}
 
 		/// <summary>
@@ -53,7 +70,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			QueryIdent ident = element as QueryIdent;
 			if (ident == null || ident.InExpression == null)
 				return null;
-			return ResolveIterationElementType(ResolveExpression(ident.InExpression));
+			return InferImplicitType(ident, () => ResolveIterationElementType(ResolveExpression(ident.InExpression)));
 		}
 
 		/// <summary>

@@ -55,7 +55,10 @@ namespace DevExpress.SolriNex.StructuralParser
 				return _BaseType.FullSignature + "?";
 			}
 		}
-		public bool HasElementType { get { return _BaseType != null; } }
+		/// <summary>
+		/// True also for the array reference of new[] { ... }, whose element type is inferred.
+		/// </summary>
+		public bool HasElementType { get { return _TypeReferenceType != TypeReferenceType.Simple; } }
 		public bool IsNullable { get { return _BaseType != null && _TypeReferenceType == TypeReferenceType.Nullable; } }
 		public bool IsArrayType { get { return _BaseType != null && _TypeReferenceType == TypeReferenceType.Array; } }
 		public int Rank { get { return _Rank; } }
