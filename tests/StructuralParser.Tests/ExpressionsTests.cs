@@ -153,16 +153,16 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 		{
 			ElementReferenceExpression x = Ref("x");
 			LambdaExpression lambda = new LambdaExpression(x, new Param("x", null));
-			Resolve(new MethodCallExpression(new MethodReferenceExpression("Apply", null), lambda));
+			_Body.AddNode(new MethodCallExpression(new MethodReferenceExpression("Apply", null), lambda));
 			Assert.Equal("Shapes.Transform", _Resolver.ResolveExpression(lambda).FullName);
 			Assert.Equal("System.Int32", _Resolver.ResolveExpression(x).FullName);
 
 			AnonymousMethodExpression anonymousMethod = new AnonymousMethodExpression(new Block(), new Param("y", Type("int")));
-			Resolve(new MethodCallExpression(new MethodReferenceExpression("Apply", null), anonymousMethod));
+			_Body.AddNode(new MethodCallExpression(new MethodReferenceExpression("Apply", null), anonymousMethod));
 			Assert.Equal("Shapes.Transform", _Resolver.ResolveExpression(anonymousMethod).FullName);
 
 			ElementReferenceExpression z = Ref("z");
-			Resolve(new MethodCallExpression(new MethodReferenceExpression("Filter", null), new LambdaExpression(z, new Param("z", null))));
+			_Body.AddNode(new MethodCallExpression(new MethodReferenceExpression("Filter", null), new LambdaExpression(z, new Param("z", null))));
 			Assert.Equal("System.Int32", _Resolver.ResolveExpression(z).FullName);
 		}
 
