@@ -205,6 +205,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	}
 	public interface IHasResolvePoint
 	{
+		IElement ResolvePoint { get; }
 	}
 	public interface IWithParameters
 	{

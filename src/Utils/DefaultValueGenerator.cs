@@ -7,9 +7,12 @@ namespace DevExpress.SolriNex.StructuralParser.CodeAnalysis
 {
 	public static class DefaultValueGenerator
 	{
+		/// <summary>
+		/// Structs (the primitive types among them) and enumerations.
+		/// </summary>
 		public static bool IsValueType(ITypeElement type)
 		{
-			throw new NotImplementedException();
+			return type != null && (type.ElementType == LanguageElementType.Struct || type.ElementType == LanguageElementType.Enum);
 		}
 	}
 }

@@ -2,44 +2,278 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using DevExpress.SolriNex.Common;
 
 namespace DevExpress.SolriNex.StructuralParser
 {
+	/// <summary>
+	/// Activates a generic type or method with the type arguments of the reference that names it.
+	/// An activated type is a lite type of the template's kind (GenericTemplate is the template)
+	/// whose ancestors and members are copies in which each type parameter name is replaced by its
+	/// type argument: List&lt;int&gt; gives a List`1 whose Add takes an int. Source and lite
+	/// templates are activated alike.
+	/// </summary>
 	public static class GenericElementActivator
 	{
 		public static IElement ActivateGenericElementIfNeeded(ISourceTreeResolver resolver, IElement element, IExpression expression)
 		{
-			throw new NotImplementedException();
+			return ActivateGenericElementIfNeeded(element, expression);
 		}
 		public static IElement ActivateGenericElementIfNeeded(IElement element, IExpression expression)
 		{
-			throw new NotImplementedException();
+			IGenericExpression genericExpression = expression as IGenericExpression;
+			return genericExpression == null ? element : Activate(element, genericExpression.TypeArguments);
 		}
 		public static IElement ActivateGenericElementIfNeeded(IElement element, ITypeReferenceExpressionCollectionImpl typeArguments)
 		{
-			throw new NotImplementedException();
+			return Activate(element, typeArguments);
 		}
 		public static IElementCollection ActivateGenericElements(ISourceTreeResolver resolver, IElementCollection elements, IExpression expression)
 		{
-			throw new NotImplementedException();
+			if (elements == null)
+				return null;
+			IElementCollection result = new IElementCollection();
+			foreach (IElement element in elements)
+				result.Add(ActivateGenericElementIfNeeded(element, expression));
+			return result;
 		}
+		/// <summary>
+		/// A delegate's members are its children, and an activated delegate's children are
+		/// activated already, so the members are returned as they are.
+		/// </summary>
 		public static IElementCollection ActivateDelegateMembersIfNeeded(IDelegateElement delegateElement, IElementCollection members)
 		{
-			throw new NotImplementedException();
+			return members;
+		}
+
+		/// <summary>
+		/// The element activated when it is a generic type or method not yet activated and the
+		/// type arguments match its type parameters in count; otherwise the element itself.
+		/// </summary>
+		static IElement Activate(IElement element, ITypeReferenceExpressionCollection typeArguments)
+		{
+			IGenericElement generic = element as IGenericElement;
+			if (generic == null || !generic.IsGeneric || generic.GenericTemplate != null || typeArguments == null || typeArguments.Count != generic.TypeParameters.Count)
+				return element;
+			Hashtable map = HashtableUtils.CreateHashtable(LiteModelUtils.IsCaseSensitive(element));
+			for (int i = 0; i < typeArguments.Count; i++)
+				map[generic.TypeParameters[i].Name] = typeArguments[i];
+			ITypeElement type = element as ITypeElement;
+			return type == null ? ActivateMember(element, element.Name, map, element.Parent) : ActivateType(type, map);
+		}
+		static LiteTypeElement ActivateType(ITypeElement template, Hashtable map)
+		{
+			LiteTypeElement result;
+			if (template is IInterfaceElement)
+				result = new LiteInterfaceElement(template.Name);
+			else if (template is IDelegateElement)
+				result = new LiteDelegateElement(template.Name);
+			else if (template.ElementType == LanguageElementType.Struct)
+				result = new LiteStructElement(template.Name);
+			else
+				result = new LiteClassElement(template.Name);
+			result.GenericTemplate = template;
+			result.SetParent(template.Parent);
+			result.SetAssemblyModel(template.AssemblyModel);
+			CopyModifiers(result, template);
+			for (int i = 0; i < template.TypeParameters.Count; i++)
+				((TypeParameterCollection)result.TypeParameters).Add(template.TypeParameters[i]);
+			if (template.PrimaryAncestor != null)
+				result.SetPrimaryAncestor(Copy(template.PrimaryAncestor, map, result));
+			for (int i = 0; i < template.SecondaryAncestors.Count; i++)
+				result.AddSecondaryAncestor(Copy(template.SecondaryAncestors[i], map, result));
+			result.SetChildrenLoader(delegate(LiteElement owner)
+			{
+				foreach (IElement member in template.Members)
+					owner.Children.Add(member is ITypeElement ? member : ActivateMember(member, member.Name, map, owner));
+				// A source delegate has no members: its signature becomes the Invoke method.
+				if (template is IDelegateElement && template.Members.Count == 0)
+					owner.Children.Add(ActivateMember(template, "Invoke", map, owner));
+			});
+			return result;
+		}
+		/// <summary>
+		/// A lite copy of a typed member (method, property, field, event, parameter) under parent,
+		/// its type references activated; a member without a type is shared as it is.
+		/// </summary>
+		static IElement ActivateMember(IElement member, string name, Hashtable map, IElement parent)
+		{
+			IHasType typed = member as IHasType;
+			if (typed == null || typed.Type == null)
+				return member;
+			LiteTypeReferenceCopy type = Copy(typed.Type, map, null);
+			IWithParameters withParameters = member as IWithParameters;
+			IMethodElement method = member as IMethodElement;
+			IPropertyElement property = member as IPropertyElement;
+			IParameterElement parameter = member as IParameterElement;
+			IFieldElement field = member as IFieldElement;
+			LiteMemberElement result;
+			if (property != null)
+			{
+				LitePropertyElement activatedProperty = new LitePropertyElement(name, type);
+				type.SetParent(activatedProperty);
+				activatedProperty.GetMethod = ActivateMember(property.GetMethod, "get_" + name, map, activatedProperty) as IMethodElement;
+				activatedProperty.SetMethod = ActivateMember(property.SetMethod, "set_" + name, map, activatedProperty) as IMethodElement;
+				result = activatedProperty;
+			}
+			else if (withParameters != null)
+			{
+				LiteMethodElement activatedMethod = new LiteMethodElement(name, type, method != null && method.IsConstructor);
+				if (method != null)
+				{
+					activatedMethod.IsExtensionMethod = method.IsExtensionMethod;
+					for (int i = 0; i < method.TypeParameters.Count; i++)
+						if (!map.ContainsKey(method.TypeParameters[i].Name))
+							((TypeParameterCollection)activatedMethod.TypeParameters).Add(method.TypeParameters[i]);
+				}
+				result = activatedMethod;
+			}
+			else if (parameter != null)
+				result = new LiteParameterElement(name, type, parameter.Direction, parameter.IsOptional);
+			else if (member is IEventElement)
+				result = new LiteEventElement(name, type);
+			else
+				result = new LiteFieldElement(name, type);
+			if (withParameters != null)
+				foreach (IElement memberParameter in withParameters.Parameters)
+					((IWithParameters)result).Parameters.Add(ActivateMember(memberParameter, memberParameter.Name, map, result));
+			CopyModifiers(result, (IMemberElement)member);
+			result.IsConst = field != null && field.IsConst;
+			result.SetParent(parent);
+			return result;
+		}
+		static void CopyModifiers(LiteMemberElement target, IMemberElement source)
+		{
+			target.Visibility = source.Visibility;
+			target.IsStatic = source.IsStatic;
+			target.IsAbstract = source.IsAbstract;
+			target.IsNew = source.IsNew;
+			target.IsVirtual = source.IsVirtual;
+			target.IsOverride = source.IsOverride;
+		}
+		/// <summary>
+		/// A copy of a type reference (its qualifiers, type arguments and element type too) under
+		/// parent; a plain name of a type parameter becomes a copy of its type argument. Each copy
+		/// resolves from the place of what it copies.
+		/// </summary>
+		static LiteTypeReferenceCopy Copy(IExpression expression, Hashtable map, IElement parent)
+		{
+			if (expression == null)
+				return null;
+			ITypeReferenceExpression reference = expression as ITypeReferenceExpression;
+			IGenericExpression generic = expression as IGenericExpression;
+			IReferenceExpression named = expression as IReferenceExpression;
+			IExpression source = named == null ? null : named.Source;
+			bool isGeneric = generic != null && generic.IsGeneric;
+			LiteTypeReferenceCopy result;
+			ITypeReferenceExpression argument = map == null || source != null || isGeneric || reference == null || reference.HasElementType ? null : map[expression.Name] as ITypeReferenceExpression;
+			if (argument != null)
+				result = Copy(argument, null, null);
+			else if (reference != null && reference.HasElementType)
+				result = new LiteTypeReferenceCopy(Copy(reference.BaseType, map, null), reference.TypeReferenceType, reference.Rank, expression);
+			else
+			{
+				result = new LiteTypeReferenceCopy(expression.Name, Copy(source, map, null), expression);
+				for (int i = 0; isGeneric && i < generic.TypeArguments.Count; i++)
+					result.AddTypeArgument(Copy(generic.TypeArguments[i], map, null));
+			}
+			result.SetParent(parent);
+			return result;
 		}
 	}
+
+	/// <summary>
+	/// A type reference made from another one (by activation, or named by another's full
+	/// signature): its name is looked up from the place of the reference it was made from.
+	/// </summary>
+	public class LiteTypeReferenceCopy : LiteTypeReferenceExpression, IHasResolvePoint
+	{
+		IElement _ResolvePoint;
+
+		public LiteTypeReferenceCopy(string name, IExpression source, IElement resolvePoint)
+			: base(name, source)
+		{
+			SetResolvePoint(resolvePoint);
+		}
+		public LiteTypeReferenceCopy(ITypeReferenceExpression baseType, TypeReferenceType typeReferenceType, int rank, IElement resolvePoint)
+			: base(baseType, typeReferenceType, rank)
+		{
+			SetResolvePoint(resolvePoint);
+		}
+
+		void SetResolvePoint(IElement resolvePoint)
+		{
+			IHasResolvePoint copy = resolvePoint as IHasResolvePoint;
+			_ResolvePoint = copy == null ? resolvePoint : copy.ResolvePoint;
+		}
+
+		public IElement ResolvePoint { get { return _ResolvePoint; } }
+	}
+
 	public static class SignatureHelper
 	{
+		/// <summary>
+		/// Whether two members have the same name (with the interface that qualifies it, unless
+		/// ignoreInterfaceName) and the same parameters: count, directions and types.
+		/// </summary>
 		public static bool SignaturesMatch(ISourceTreeResolver resolver, IWithParameters first, IWithParameters second, bool ignoreInterfaceName)
 		{
-			throw new NotImplementedException();
+			if (first == null || second == null || first.Parameters.Count != second.Parameters.Count)
+				return false;
+			if (!LiteModelUtils.NamesMatch(GetName(first, ignoreInterfaceName), GetName(second, ignoreInterfaceName), LiteModelUtils.IsCaseSensitive((IElement)first)))
+				return false;
+			for (int i = 0; i < first.Parameters.Count; i++)
+			{
+				IParameterElement firstParameter = (IParameterElement)first.Parameters[i];
+				IParameterElement secondParameter = (IParameterElement)second.Parameters[i];
+				if (firstParameter.Direction != secondParameter.Direction || !TypesMatch(resolver, firstParameter.Type, secondParameter.Type))
+					return false;
+			}
+			return true;
+		}
+		static string GetName(IWithParameters member, bool ignoreInterfaceName)
+		{
+			IMemberElement element = (IMemberElement)member;
+			string name = LiteModelUtils.GetSignaturePart(element);
+			if (ignoreInterfaceName)
+				return name.Substring(name.LastIndexOf('.') + 1);
+			IReferenceExpression qualifier = element.NameQualifier as IReferenceExpression;
+			return qualifier == null ? name : qualifier.FullSignature + "." + name;
+		}
+		/// <summary>
+		/// Same kind (array, pointer, ...) and rank, same type arguments, and the same resolved
+		/// type, or the same signature when either does not resolve.
+		/// </summary>
+		static bool TypesMatch(ISourceTreeResolver resolver, ITypeReferenceExpression first, ITypeReferenceExpression second)
+		{
+			if (first == null || second == null)
+				return first == second;
+			if (first.HasElementType || second.HasElementType)
+				return first.TypeReferenceType == second.TypeReferenceType && first.Rank == second.Rank && TypesMatch(resolver, first.BaseType, second.BaseType);
+			if (first.TypeArguments.Count != second.TypeArguments.Count)
+				return false;
+			for (int i = 0; i < first.TypeArguments.Count; i++)
+				if (!TypesMatch(resolver, first.TypeArguments[i], second.TypeArguments[i]))
+					return false;
+			IElement firstType = resolver.ResolveExpression(first);
+			IElement secondType = resolver.ResolveExpression(second);
+			if (firstType == null || secondType == null)
+				return first.FullSignature == second.FullSignature;
+			return firstType == secondType || firstType.FullName == secondType.FullName;
 		}
 	}
+
 	public static class ParametersHelper
 	{
 		public static IElementCollection GetOptionalParameters(IWithParameters member)
 		{
-			throw new NotImplementedException();
+			if (member == null)
+				return null;
+			IElementCollection result = new IElementCollection();
+			foreach (IParameterElement parameter in member.Parameters)
+				if (parameter.IsOptional)
+					result.Add(parameter);
+			return result;
 		}
 	}
 }
