@@ -47,13 +47,12 @@ namespace DevExpress.SolriNex.StructuralParser
 			return ResolveElementType(element) as ITypeElement;
 		}
 		/// <summary>
-		/// The type from the core library: the project's own when it references one, else the
-		/// running runtime's.
+		/// The type from the core library (the first assembly that declares System.Object): the
+		/// active project's own when it references one, else the running runtime's.
 		/// </summary>
 		ITypeElement FindElementInCoreAssembly(string typeName, bool isCaseSensitive)
 		{
-			ProjectElement project = (_ActiveProject == null ? null : _ActiveProject.Target) as ProjectElement;
-			foreach (AssemblyReference assembly in project == null ? AssemblyReference.GetFrameworkAssemblies() : project.GetAllReferences())
+			foreach (AssemblyReference assembly in GetAllAssemblies())
 				if (assembly.FindElementByFullName("System.Object", true) != null)
 					return assembly.FindElementByFullName(typeName, isCaseSensitive) as ITypeElement;
 			return null;
