@@ -1,0 +1,157 @@
+using System.Collections;
+using System.Collections.Specialized;
+using Xunit;
+
+namespace DevExpress.SolriNex.StructuralParser.Tests
+{
+	/// <summary>
+	/// file 1: using Util; using H = Util.Helper;
+	///         namespace Shapes { class Shape { string Name; } class Circle : Shape { double Radius;
+	///           void Grow() { use1; double step = 1; use2; { double inner; } use3; Circle c; } } }
+	/// file 2: namespace Util { public class Helper { } }
+	/// </summary>
+	public class LookupTests
+	{
+		readonly ProjectElement _Project = new ProjectElement("Shapes", "/tmp");
+		readonly Class _Shape = new Class("Shape");
+		readonly Class _Circle = new Class("Circle");
+		readonly Variable _Name = new Variable("Name", new TypeReferenceExpression("string"));
+		readonly Variable _Radius = new Variable("Radius", new TypeReferenceExpression("double"));
+		readonly Class _Helper = new Class("Helper") { Visibility = MemberVisibility.Public };
+		readonly Method _Grow = new Method("Grow", new TypeReferenceExpression("void"));
+		readonly Variable _Step;
+		readonly Block _Inner = new Block();
+
+		public LookupTests()
+		{
+			SourceFile file = _Project.AddFile(new SourceFile("Shapes.cs"));
+			file.UsingList.Add("Util", "Util");
+			file.AddNode(new NamespaceReference(new ElementReferenceExpression("Util")) { NameRange = new TextRange(1, 1, 1, 6) });
+			ElementReferenceExpression aliasTarget = new ElementReferenceExpression("Helper", new ElementReferenceExpression("Util"));
+			aliasTarget.NameRange = new TextRange(2, 15, 2, 21);
+			file.AddNode(new NamespaceReference(new ElementReferenceExpression("H"), aliasTarget));
+			Namespace shapes = (Namespace)file.AddNode(new Namespace("Shapes"));
+			shapes.AddNode(_Shape).AddNode(_Name);
+			shapes.AddNode(_Circle);
+			_Circle.AddAncestor(new TypeReferenceExpression("Shape"));
+			_Circle.AddNode(_Radius);
+			_Circle.AddNode(_Grow);
+			_Grow.AddNode(Statement("use1", 10));
+			_Step = (Variable)_Grow.AddNode(new Variable("step", new TypeReferenceExpression("double")) { NameRange = new TextRange(11, 10, 11, 14) });
+			_Grow.AddNode(Statement("use2", 12));
+			_Grow.AddNode(_Inner);
+			_Inner.AddNode(new Variable("inner", new TypeReferenceExpression("double")) { NameRange = new TextRange(13, 10, 13, 15) });
+			_Grow.AddNode(Statement("use3", 14));
+			_Grow.AddNode(new Variable("c", new TypeReferenceExpression("Circle")) { NameRange = new TextRange(15, 10, 15, 11) });
+
+			SourceFile util = _Project.AddFile(new SourceFile("Util.cs"));
+			util.AddNode(new Namespace("Util")).AddNode(_Helper);
+		}
+
+		static LanguageElement Statement(string name, int line)
+		{
+			return new Block { Name = name, NameRange = new TextRange(line, 1, line, 5) };
+		}
+
+		/// <summary>
+		/// A reference placed as a statement at the given line of Grow.
+		/// </summary>
+		ElementReferenceExpression Use(IExpression reference, int line)
+		{
+			ElementReferenceExpression expression = (ElementReferenceExpression)reference;
+			expression.NameRange = new TextRange(line, 5, line, 9);
+			LanguageElement statement = line == 13 ? _Inner : _Grow;
+			statement.AddNode(expression);
+			return expression;
+		}
+
+		static ElementReferenceExpression Ref(string name, IExpression source = null)
+		{
+			return new ElementReferenceExpression(name, source);
+		}
+
+		[Fact]
+		public void Locals_AreFoundOnlyAfterTheirDeclarationAndInsideTheirBlock()
+		{
+			SourceTreeResolver resolver = new SourceTreeResolver();
+			Assert.Same(_Step, resolver.FindFirstDeclaration(Use(Ref("step"), 12)));
+			Assert.Empty(resolver.FindDeclarationForExpression(Use(Ref("step"), 10)));
+			Assert.Empty(resolver.FindDeclarationForExpression(Use(Ref("inner"), 14)));
+			Assert.NotNull(resolver.FindFirstDeclaration(Use(Ref("inner"), 13)));
+		}
+
+		[Fact]
+		public void Members_AreFoundInTheTypeItsBasesAndThroughQualifiers()
+		{
+			SourceTreeResolver resolver = new SourceTreeResolver();
+			Assert.Same(_Radius, resolver.FindFirstDeclaration(Use(Ref("Radius"), 12)));
+			Assert.Same(_Name, resolver.GetDeclaration(Use(Ref("Name"), 12)));
+			Assert.Same(_Radius, resolver.FindFirstDeclaration(Use(Ref("Radius", new ThisReferenceExpression()), 12)));
+			IElement sourceType;
+			IElementCollection found = resolver.FindDeclarationForExpression(Use(Ref("Radius", Ref("c")), 16), out sourceType);
+			Assert.Same(_Radius, found[0]);
+			Assert.Same(_Circle, sourceType);
+			Assert.Empty(resolver.FindDeclarationForExpression(Use(Ref("Unknown"), 12)));
+		}
+
+		[Fact]
+		public void Types_AreFoundThroughUsingsFullNamesAliasesAndGlobal()
+		{
+			SourceTreeResolver resolver = new SourceTreeResolver();
+			Assert.Same(_Helper, resolver.FindFirstDeclaration(Use(Ref("Helper"), 12)));
+			Assert.Same(_Helper, resolver.FindFirstDeclaration(Use(Ref("Helper", Ref("Util")), 12)));
+			Assert.Same(_Helper, resolver.FindFirstDeclaration(Use(Ref("H"), 12)));
+			Assert.Same(_Helper, resolver.FindFirstDeclaration(Use(Ref("Helper", Ref("Util", new QualifiedAliasExpression("global"))), 12)));
+			resolver.Options.ResolveAliases = true;
+			Assert.IsType<AliasDeclaration>(resolver.FindFirstDeclaration(Use(Ref("H"), 12)));
+
+			Assert.Same(_Helper, resolver.ResolveType(_Grow, "Helper"));
+			Assert.Same(_Helper, resolver.ResolveFirst(_Grow, "Util.Helper"));
+			Assert.Same(_Circle, resolver.Resolve(_Grow, "Shapes.Circle")[0]);
+			ArrayList list = resolver.ResolveList(_Grow, new StringCollection { "Shape", "Nothing", "Helper" });
+			Assert.Equal(new object[] { _Shape, _Helper }, list.ToArray());
+			Assert.True(resolver.IsTypeReference(_Helper, Use(Ref("Helper"), 12)));
+		}
+
+		[Fact]
+		public void Visibility_FollowsProjectsAndFriendAssemblies()
+		{
+			ProjectElement other = new ProjectElement("Other", "/tmp");
+			Class internalType = new Class("Hidden") { Visibility = MemberVisibility.Internal };
+			other.AddFile(new SourceFile("Other.cs")).AddNode(internalType);
+			Namespace ns = (Namespace)other.AddFile(new SourceFile("Other2.cs")).AddNode(new Namespace("OtherNs"));
+			Assert.True(SourceTreeResolver.IsVisibleFromImports(_Project, ns));
+			Assert.True(SourceTreeResolver.IsVisibleFromImports(_Project, _Shape));
+			Assert.True(SourceTreeResolver.IsVisibleFromImports(other, _Helper));
+			Assert.False(SourceTreeResolver.IsVisibleFromImports(_Project, internalType));
+			other.FriendAssemblies.Add("Shapes");
+			Assert.True(SourceTreeResolver.IsVisibleFromImports(_Project, internalType));
+		}
+
+		[Fact]
+		public void Caches_GiveTheSameAnswers()
+		{
+			SourceTreeResolver resolver = new SourceTreeResolver();
+			resolver.SetResolvingCache(new ResolvingCache());
+			resolver.SetActiveProject(_Project);
+			for (int i = 0; i < 2; i++)
+			{
+				Assert.Same(_Radius, resolver.FindFirstDeclaration(Use(Ref("Radius"), 12)));
+				Assert.Same(_Helper, resolver.ResolveType(_Grow, "Helper"));
+			}
+		}
+
+		[Fact]
+		public void Basic_IgnoresCase()
+		{
+			Assert.Empty(new SourceTreeResolver().FindDeclarationForExpression(Use(Ref("RADIUS"), 12)));
+			_Project.Language = "Basic";
+			SourceFile vb = _Project.AddFile(new SourceFile("Circle.vb"));
+			Class circle = (Class)vb.AddNode(new Class("Circle2"));
+			Variable radius = (Variable)circle.AddNode(new Variable("Radius", new TypeReferenceExpression("Double")));
+			Method grow = (Method)circle.AddNode(new Method("Grow", null));
+			ElementReferenceExpression use = (ElementReferenceExpression)grow.AddNode(Ref("RADIUS"));
+			Assert.Same(radius, new SourceTreeResolver().FindFirstDeclaration(use));
+		}
+	}
+}
