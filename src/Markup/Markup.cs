@@ -9,7 +9,7 @@ namespace DevExpress.Xml
 	/// </summary>
 	public class HtmlElement : LanguageElement
 	{
-		Dictionary<string, HtmlAttribute> _Attributes = new Dictionary<string, HtmlAttribute>(StringComparer.OrdinalIgnoreCase);
+		AttributeDictionary _Attributes = new AttributeDictionary();
 
 		public HtmlElement(string name)
 			: base(name)
@@ -26,6 +26,28 @@ namespace DevExpress.Xml
 
 		public override LanguageElementType ElementType { get { return LanguageElementType.HtmlElement; } }
 		public IDictionary<string, HtmlAttribute> Attributes { get { return _Attributes; } }
+	}
+
+	/// <summary>
+	/// Attributes by name, ignoring case; the indexer gives null for a name the tag lacks.
+	/// </summary>
+	class AttributeDictionary : Dictionary<string, HtmlAttribute>, IDictionary<string, HtmlAttribute>
+	{
+		public AttributeDictionary()
+			: base(StringComparer.OrdinalIgnoreCase)
+		{
+		}
+
+		HtmlAttribute IDictionary<string, HtmlAttribute>.this[string key]
+		{
+			get
+			{
+				HtmlAttribute attribute;
+				TryGetValue(key, out attribute);
+				return attribute;
+			}
+			set { this[key] = value; }
+		}
 	}
 
 	public class HtmlAttribute : LanguageElement

@@ -269,6 +269,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		IExpression _InitialValue;
 		IExpression _IterationExpression;
 		bool _IsImplicit;
+		object _NodeLink;
 
 		public Variable(string name, ITypeReferenceExpression type)
 			: base(name, type)
@@ -297,7 +298,14 @@ namespace DevExpress.SolriNex.StructuralParser
 			}
 		}
 		public bool HasIterationExpression { get { return _IterationExpression != null; } }
-		public object NodeLink { get { return null; } }
+		/// <summary>
+		/// For a server tag of a web page, the markup node it stands for.
+		/// </summary>
+		public object NodeLink
+		{
+			get { return _NodeLink; }
+			set { _NodeLink = value; }
+		}
 	}
 
 	public class Param : BaseVariable, IParameterElement
