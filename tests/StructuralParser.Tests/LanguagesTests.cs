@@ -1,0 +1,197 @@
+using DevExpress.SolriNex.Core;
+using DevExpress.Xml;
+using Xunit;
+
+namespace DevExpress.SolriNex.StructuralParser.Tests
+{
+	/// <summary>
+	/// The tests that set the static language service run alone.
+	/// </summary>
+	[CollectionDefinition("ParserServices", DisableParallelization = true)]
+	public class ParserServicesCollection
+	{
+	}
+
+	[Collection("ParserServices")]
+	public class LanguagesTests
+	{
+		static ElementReferenceExpression Ref(string name, IExpression source = null)
+		{
+			return new ElementReferenceExpression(name, source);
+		}
+		static TypeReferenceExpression TypeRef(string name, IExpression source = null)
+		{
+			return new TypeReferenceExpression(name, source);
+		}
+		static T Use<T>(LanguageElement body, T expression, int line) where T : LanguageElement
+		{
+			expression.NameRange = new TextRange(line, 5, line, 9);
+			body.AddNode(expression);
+			return expression;
+		}
+		static SourceTreeResolver ResolverFor(string languageID)
+		{
+			ParserServices.SetLanguageService(new LanguageService(languageID));
+			return new SourceTreeResolver();
+		}
+
+		/// <summary>
+		/// Lib.vb: Namespace Lib / Module Helpers / Function Answer() As Integer.
+		/// My.vb: Namespace My / Module MyProject / Property Forms As MyForms / Class MyForms.
+		/// Forms.vb: Namespace System.Windows.Forms / Class Form.
+		/// Main.vb: Namespace App / Class Form1 Inherits System.Windows.Forms.Form / Class Base (Sub New()) /
+		/// Class ItemList (Default Property Item(i As Integer) As String) / Class Widget Inherits Base
+		/// (Sub New(x As Integer), Event Click, Property Items As ItemList, Sub Run()).
+		/// </summary>
+		[Fact]
+		public void Basic_ModulesMyFormsEventsNewMeMyBaseAndDefaultIndexers()
+		{
+			ProjectElement project = new ProjectElement("WinApp", "/tmp/winapp") { Language = LanguageService.Basic };
+			Method answer = new Method("Answer", TypeRef("Integer")) { Visibility = MemberVisibility.Public, IsStatic = true };
+			project.AddFile(new SourceFile("Lib.vb")).AddNode(new Namespace("Lib")).AddNode(new Module("Helpers") { Visibility = MemberVisibility.Public }).AddNode(answer);
+			Module myProject = new Module("MyProject");
+			project.AddFile(new SourceFile("My.vb")).AddNode(new Namespace("My")).AddNode(myProject);
+			myProject.AddNode(new Class("MyForms") { Visibility = MemberVisibility.Public });
+			myProject.AddNode(new Property("Forms", TypeRef("MyForms")) { Visibility = MemberVisibility.Public, IsStatic = true });
+			project.AddFile(new SourceFile("Forms.vb")).AddNode(new Namespace("System")).AddNode(new Namespace("Windows")).AddNode(new Namespace("Forms"))
+				.AddNode(new Class("Form") { Visibility = MemberVisibility.Public });
+
+			LanguageElement app = project.AddFile(new SourceFile("Main.vb")).AddNode(new Namespace("App"));
+			Class form1 = (Class)app.AddNode(new Class("Form1") { Visibility = MemberVisibility.Public });
+			form1.PrimaryAncestor = TypeRef("Form", TypeRef("Forms", TypeRef("Windows", TypeRef("System"))));
+			Class baseClass = (Class)app.AddNode(new Class("Base"));
+			Method baseNew = (Method)baseClass.AddNode(new Method("New", null) { IsConstructor = true, Visibility = MemberVisibility.Public });
+			Class itemList = (Class)app.AddNode(new Class("ItemList"));
+			itemList.AddNode(new Property("Item", TypeRef("String"), new Param("i", TypeRef("Integer"))) { Visibility = MemberVisibility.Public });
+			Class widget = (Class)app.AddNode(new Class("Widget"));
+			widget.PrimaryAncestor = TypeRef("Base");
+			Method widgetNew = (Method)widget.AddNode(new Method("New", null, new Param("x", TypeRef("Integer"))) { IsConstructor = true, Visibility = MemberVisibility.Public });
+			Event click = (Event)widget.AddNode(new Event("Click", TypeRef("EventHandler")));
+			Property items = (Property)widget.AddNode(new Property("Items", TypeRef("ItemList")));
+			Method run = (Method)widget.AddNode(new Method("Run", null));
+
+			try
+			{
+				SourceTreeResolver resolver = ResolverFor(LanguageService.Basic);
+				Assert.Same(answer, resolver.FindFirstDeclaration(Use(run, Ref("answer"), 10)));
+				Assert.Same(answer, resolver.FindFirstDeclaration(Use(run, Ref("Answer", Ref("Lib")), 11)));
+				Assert.Same(form1, resolver.FindFirstDeclaration(Use(run, Ref("Form1", Ref("Forms", Ref("My"))), 12)));
+				Assert.Same(click, resolver.FindFirstDeclaration(Use(run, Ref("ClickEvent"), 13)));
+				Assert.Same(baseNew, resolver.FindFirstDeclaration(Use(run, new MethodCallExpression(new MethodReferenceExpression("New", new BaseReferenceExpression { Name = "MyBase" })), 14)));
+				Assert.Same(widgetNew, resolver.FindFirstDeclaration(Use(run, new MethodCallExpression(new MethodReferenceExpression("New", new ThisReferenceExpression { Name = "Me" }), new PrimitiveExpression(1, PrimitiveType.Integer)), 15)));
+				Assert.Same(widget, resolver.ResolveExpression(Use(run, new ThisReferenceExpression { Name = "Me" }, 16)));
+				Assert.Same(baseClass, resolver.ResolveExpression(Use(run, new BaseReferenceExpression { Name = "MyBase" }, 17)));
+				Assert.Contains(items, resolver.FindDeclarationForExpression(Use(run, new MethodCallExpression(new MethodReferenceExpression("Items", null), new PrimitiveExpression(0, PrimitiveType.Integer)), 18)));
+			}
+			finally
+			{
+				ParserServices.SetLanguageService(new LanguageService());
+			}
+		}
+
+		/// <summary>
+		/// lib.h: struct Point { int x; }; typedef Point PointAlias; namespace Lib { class Widget { static int count; }; }
+		/// namespace Util { int helper(); }
+		/// main.cpp: #include "lib.h"; using namespace Lib; using Util::helper; int main() { Point* p; const int limit;
+		/// volatile int level; ... }
+		/// </summary>
+		[Fact]
+		public void CPlusPlus_IncludesUsingsTypedefsPointersAndQualifiers()
+		{
+			ProjectElement project = new ProjectElement("Native", "/tmp/native") { Language = LanguageService.CPlusPlus };
+			SourceFile header = project.AddFile(new SourceFile("lib.h"));
+			Struct point = (Struct)header.AddNode(new Struct("Point") { Visibility = MemberVisibility.Public });
+			Variable x = (Variable)point.AddNode(new Variable("x", TypeRef("int")) { Visibility = MemberVisibility.Public });
+			header.AddNode(new Variable("PointAlias", TypeRef("Point")) { IsTypeDef = true });
+			Class widget = (Class)header.AddNode(new Namespace("Lib")).AddNode(new Class("Widget") { Visibility = MemberVisibility.Public });
+			Variable count = (Variable)widget.AddNode(new Variable("count", TypeRef("int")) { Visibility = MemberVisibility.Public, IsStatic = true });
+			Method helper = (Method)header.AddNode(new Namespace("Util")).AddNode(new Method("helper", TypeRef("int")) { Visibility = MemberVisibility.Public });
+
+			SourceFile main = project.AddFile(new SourceFile("main.cpp"));
+			main.Includes.Add("lib.h");
+			main.AddNode(new UsingDeclarationStatement(new NamespaceReference(Ref("Lib"))));
+			main.AddNode(new NamespaceReference(Ref("helper", Ref("Util"))));
+			Method body = (Method)main.AddNode(new Method("main", TypeRef("int")));
+			Use(body, new Variable("p", new TypeReferenceExpression(TypeRef("Point"), TypeReferenceType.Pointer, 0)), 2);
+			Variable limit = Use(body, new Variable("limit", TypeRef("int")) { IsConst = true }, 3);
+			Variable level = Use(body, new Variable("level", TypeRef("int")) { IsVolatile = true }, 4);
+
+			try
+			{
+				SourceTreeResolver resolver = ResolverFor(LanguageService.CPlusPlus);
+				Assert.Same(point, resolver.ResolveExpression(Use(body, TypeRef("Point"), 10)));
+				Assert.Same(widget, resolver.ResolveExpression(Use(body, TypeRef("Widget"), 11)));
+				Assert.Same(helper, resolver.FindFirstDeclaration(Use(body, Ref("helper"), 12)));
+				Assert.Same(point, resolver.ResolveExpression(Use(body, TypeRef("PointAlias"), 13)));
+				Assert.Same(x, resolver.FindFirstDeclaration(Use(body, Ref("x", Ref("p")), 14)));
+				Assert.Same(count, resolver.FindFirstDeclaration(Use(body, Ref("count", Ref("Widget", Ref("Lib"))), 15)));
+
+				ITypeReferenceExpression created = Assert.IsAssignableFrom<ITypeReferenceExpression>(resolver.ResolveExpression(Use(body, new ObjectCreationExpression(TypeRef("Point")), 16)));
+				Assert.Equal(TypeReferenceType.Pointer, created.TypeReferenceType);
+				Assert.Same(point, resolver.ResolveExpression(created.BaseType));
+
+				LiteMemberElement constType = Assert.IsAssignableFrom<LiteMemberElement>(resolver.ResolveElementType(limit));
+				LiteMemberElement volatileType = Assert.IsAssignableFrom<LiteMemberElement>(resolver.ResolveElementType(level));
+				Assert.Equal("System.Int32", constType.FullName);
+				Assert.True(constType.IsConst && !constType.IsVolatile);
+				Assert.True(volatileType.IsVolatile && !volatileType.IsConst);
+			}
+			finally
+			{
+				ParserServices.SetLanguageService(new LanguageService());
+			}
+		}
+
+		/// <summary>
+		/// Site.master: a server tag MainContent. Default.aspx: &lt;%@ Page MasterPageFile="Site.master" Inherits="_Default" %&gt;,
+		/// class _Default { string Title; a content tag naming MainContent; tags and an HTML element using Title }.
+		/// </summary>
+		[Fact]
+		public void WebPages_MasterPageControlsPageClassAndServerTags()
+		{
+			ProjectElement project = new ProjectElement("Site", "/tmp/site");
+			Variable mainContent = (Variable)project.AddFile(new SourceFile("Site.master")).AddNode(new Variable("MainContent", TypeRef("ContentPlaceHolder")) { IsAspxTag = true, IsRunAtServer = true });
+			SourceFile page = project.AddFile(new SourceFile("Default.aspx"));
+			PageDirective directive = (PageDirective)page.AddNode(new PageDirective());
+			directive.AddAttribute("MasterPageFile", "Site.master");
+			HtmlAttribute inherits = directive.AddAttribute("Inherits", "_Default");
+			Class pageClass = (Class)page.AddNode(new Class("_Default") { Visibility = MemberVisibility.Public });
+			Variable title = (Variable)pageClass.AddNode(new Variable("Title", TypeRef("string")));
+			ElementReferenceExpression placeHolderId = Ref("MainContent");
+			pageClass.AddNode(new Variable("Content1", TypeRef("Content"), placeHolderId) { IsAspxTag = true, IsRunAtServer = true, NodeLink = new HtmlElement("asp:Content") });
+			ElementReferenceExpression inServerTag = Ref("Title");
+			ElementReferenceExpression inClientTag = Ref("Title");
+			pageClass.AddNode(new Variable("Label1", TypeRef("Label"), inServerTag) { IsAspxTag = true, IsRunAtServer = true });
+			pageClass.AddNode(new Variable("Label2", TypeRef("Label"), inClientTag) { IsAspxTag = true });
+			HtmlElement div = (HtmlElement)pageClass.AddNode(new HtmlElement("div"));
+			ElementReferenceExpression inHtml = Ref("Title");
+			div.AddAttribute("title", "Title").AddDetailNode(inHtml);
+
+			SourceTreeResolver resolver = new SourceTreeResolver();
+			Assert.Same(mainContent, resolver.FindFirstDeclaration(placeHolderId));
+			Assert.Same(pageClass, resolver.GetDeclaration(inherits));
+			Assert.Same(title, resolver.FindFirstDeclaration(inServerTag));
+			Assert.Empty(resolver.FindDeclarationForExpression(inClientTag));
+			Assert.Empty(resolver.FindDeclarationForExpression(inHtml));
+			div.AddAttribute("runat", "server");
+			Assert.Same(title, resolver.FindFirstDeclaration(inHtml));
+		}
+
+		/// <summary>
+		/// Window1.xaml: &lt;Window x:Class="App.Window1" Title="Main"&gt;. Window1.xaml.cs: namespace App { partial class Window1 }.
+		/// </summary>
+		[Fact]
+		public void Xaml_TheXClassAttributeNamesTheCodeBehindClass()
+		{
+			ProjectElement project = new ProjectElement("App", "/tmp/app");
+			Class window1 = (Class)project.AddFile(new SourceFile("Window1.xaml.cs")).AddNode(new Namespace("App")).AddNode(new Class("Window1") { Visibility = MemberVisibility.Public });
+			HtmlElement root = (HtmlElement)project.AddFile(new SourceFile("Window1.xaml")).AddNode(new HtmlElement("Window"));
+			HtmlAttribute xClass = root.AddAttribute("x:Class", "App.Window1");
+			HtmlAttribute title = root.AddAttribute("Title", "Main");
+
+			SourceTreeResolver resolver = new SourceTreeResolver();
+			Assert.Same(window1, resolver.GetDeclaration(xClass));
+			Assert.Null(resolver.GetDeclaration(title));
+		}
+	}
+}
