@@ -90,7 +90,7 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 		}
 
 		/// <summary>
-		/// lib.h: struct Point { int x; }; typedef Point PointAlias; namespace Lib { class Widget { static int count; }; }
+		/// lib.h: struct Point { int x; }; typedef Point PointAlias; namespace Lib { class Widget { static int count; }; int create(); }
 		/// namespace Util { int helper(); }
 		/// main.cpp: #include "lib.h"; using namespace Lib; using Util::helper; int main() { Point* p; const int limit;
 		/// volatile int level; ... }
@@ -103,7 +103,9 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 			Struct point = (Struct)header.AddNode(new Struct("Point") { Visibility = MemberVisibility.Public });
 			Variable x = (Variable)point.AddNode(new Variable("x", TypeRef("int")) { Visibility = MemberVisibility.Public });
 			header.AddNode(new Variable("PointAlias", TypeRef("Point")) { IsTypeDef = true });
-			Class widget = (Class)header.AddNode(new Namespace("Lib")).AddNode(new Class("Widget") { Visibility = MemberVisibility.Public });
+			LanguageElement lib = header.AddNode(new Namespace("Lib"));
+			Class widget = (Class)lib.AddNode(new Class("Widget") { Visibility = MemberVisibility.Public });
+			Method create = (Method)lib.AddNode(new Method("create", TypeRef("int")) { Visibility = MemberVisibility.Public });
 			Variable count = (Variable)widget.AddNode(new Variable("count", TypeRef("int")) { Visibility = MemberVisibility.Public, IsStatic = true });
 			Method helper = (Method)header.AddNode(new Namespace("Util")).AddNode(new Method("helper", TypeRef("int")) { Visibility = MemberVisibility.Public });
 
@@ -120,7 +122,7 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 			{
 				SourceTreeResolver resolver = ResolverFor(LanguageService.CPlusPlus);
 				Assert.Same(point, resolver.ResolveExpression(Use(body, TypeRef("Point"), 10)));
-				Assert.Same(widget, resolver.ResolveExpression(Use(body, TypeRef("Widget"), 11)));
+				Assert.Same(create, resolver.FindFirstDeclaration(Use(body, Ref("create"), 11)));
 				Assert.Same(helper, resolver.FindFirstDeclaration(Use(body, Ref("helper"), 12)));
 				Assert.Same(point, resolver.ResolveExpression(Use(body, TypeRef("PointAlias"), 13)));
 				Assert.Same(x, resolver.FindFirstDeclaration(Use(body, Ref("x", Ref("p")), 14)));
@@ -143,14 +145,17 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 		}
 
 		/// <summary>
-		/// Site.master: a server tag MainContent. Default.aspx: &lt;%@ Page MasterPageFile="Site.master" Inherits="_Default" %&gt;,
-		/// class _Default { string Title; a content tag naming MainContent; tags and an HTML element using Title }.
+		/// Site.master: a server tag MainContent (its file snapshot is taken when the file is added).
+		/// Default.aspx: &lt;%@ Page MasterPageFile="Site.master" Inherits="_Default" %&gt;, class _Default { string Title;
+		/// a content tag naming MainContent; tags, and an HTML element inside a panel, using Title }.
 		/// </summary>
 		[Fact]
 		public void WebPages_MasterPageControlsPageClassAndServerTags()
 		{
 			ProjectElement project = new ProjectElement("Site", "/tmp/site");
-			Variable mainContent = (Variable)project.AddFile(new SourceFile("Site.master")).AddNode(new Variable("MainContent", TypeRef("ContentPlaceHolder")) { IsAspxTag = true, IsRunAtServer = true });
+			SourceFile master = new SourceFile("Site.master");
+			Variable mainContent = (Variable)master.AddNode(new Variable("MainContent", TypeRef("ContentPlaceHolder")) { IsAspxTag = true, IsRunAtServer = true });
+			project.AddFile(master);
 			SourceFile page = project.AddFile(new SourceFile("Default.aspx"));
 			PageDirective directive = (PageDirective)page.AddNode(new PageDirective());
 			directive.AddAttribute("MasterPageFile", "Site.master");
@@ -163,7 +168,8 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 			ElementReferenceExpression inClientTag = Ref("Title");
 			pageClass.AddNode(new Variable("Label1", TypeRef("Label"), inServerTag) { IsAspxTag = true, IsRunAtServer = true });
 			pageClass.AddNode(new Variable("Label2", TypeRef("Label"), inClientTag) { IsAspxTag = true });
-			HtmlElement div = (HtmlElement)pageClass.AddNode(new HtmlElement("div"));
+			LanguageElement panel = pageClass.AddNode(new Variable("Panel1", TypeRef("Panel")) { IsAspxTag = true, IsRunAtServer = true });
+			HtmlElement div = (HtmlElement)panel.AddNode(new HtmlElement("div"));
 			ElementReferenceExpression inHtml = Ref("Title");
 			div.AddAttribute("title", "Title").AddDetailNode(inHtml);
 
