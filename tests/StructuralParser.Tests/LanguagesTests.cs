@@ -47,25 +47,25 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 		public void Basic_ModulesMyFormsEventsNewMeMyBaseAndDefaultIndexers()
 		{
 			ProjectElement project = new ProjectElement("WinApp", "/tmp/winapp") { Language = LanguageService.Basic };
-			Method answer = new Method("Answer", TypeRef("Integer")) { Visibility = MemberVisibility.Public, IsStatic = true };
-			project.AddFile(new SourceFile("Lib.vb")).AddNode(new Namespace("Lib")).AddNode(new Module("Helpers") { Visibility = MemberVisibility.Public }).AddNode(answer);
+			Method answer = new Method("Answer", TypeRef("Integer")) { IsStatic = true };
+			project.AddFile(new SourceFile("Lib.vb")).AddNode(new Namespace("Lib")).AddNode(new Module("Helpers")).AddNode(answer);
 			Module myProject = new Module("MyProject");
 			project.AddFile(new SourceFile("My.vb")).AddNode(new Namespace("My")).AddNode(myProject);
-			myProject.AddNode(new Class("MyForms") { Visibility = MemberVisibility.Public });
-			myProject.AddNode(new Property("Forms", TypeRef("MyForms")) { Visibility = MemberVisibility.Public, IsStatic = true });
+			myProject.AddNode(new Class("MyForms"));
+			myProject.AddNode(new Property("Forms", TypeRef("MyForms")) { IsStatic = true });
 			project.AddFile(new SourceFile("Forms.vb")).AddNode(new Namespace("System")).AddNode(new Namespace("Windows")).AddNode(new Namespace("Forms"))
-				.AddNode(new Class("Form") { Visibility = MemberVisibility.Public });
+				.AddNode(new Class("Form"));
 
 			LanguageElement app = project.AddFile(new SourceFile("Main.vb")).AddNode(new Namespace("App"));
-			Class form1 = (Class)app.AddNode(new Class("Form1") { Visibility = MemberVisibility.Public });
+			Class form1 = (Class)app.AddNode(new Class("Form1"));
 			form1.PrimaryAncestor = TypeRef("Form", TypeRef("Forms", TypeRef("Windows", TypeRef("System"))));
 			Class baseClass = (Class)app.AddNode(new Class("Base"));
-			Method baseNew = (Method)baseClass.AddNode(new Method("New", null) { IsConstructor = true, Visibility = MemberVisibility.Public });
+			Method baseNew = (Method)baseClass.AddNode(new Method("New", null) { IsConstructor = true });
 			Class itemList = (Class)app.AddNode(new Class("ItemList"));
-			itemList.AddNode(new Property("Item", TypeRef("String"), new Param("i", TypeRef("Integer"))) { Visibility = MemberVisibility.Public });
+			itemList.AddNode(new Property("Item", TypeRef("String"), new Param("i", TypeRef("Integer"))));
 			Class widget = (Class)app.AddNode(new Class("Widget"));
 			widget.PrimaryAncestor = TypeRef("Base");
-			Method widgetNew = (Method)widget.AddNode(new Method("New", null, new Param("x", TypeRef("Integer"))) { IsConstructor = true, Visibility = MemberVisibility.Public });
+			Method widgetNew = (Method)widget.AddNode(new Method("New", null, new Param("x", TypeRef("Integer"))) { IsConstructor = true });
 			Event click = (Event)widget.AddNode(new Event("Click", TypeRef("EventHandler")));
 			Property items = (Property)widget.AddNode(new Property("Items", TypeRef("ItemList")));
 			Method run = (Method)widget.AddNode(new Method("Run", null));
@@ -100,14 +100,14 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 		{
 			ProjectElement project = new ProjectElement("Native", "/tmp/native") { Language = LanguageService.CPlusPlus };
 			SourceFile header = project.AddFile(new SourceFile("lib.h"));
-			Struct point = (Struct)header.AddNode(new Struct("Point") { Visibility = MemberVisibility.Public });
-			Variable x = (Variable)point.AddNode(new Variable("x", TypeRef("int")) { Visibility = MemberVisibility.Public });
+			Struct point = (Struct)header.AddNode(new Struct("Point"));
+			Variable x = (Variable)point.AddNode(new Variable("x", TypeRef("int")));
 			header.AddNode(new Variable("PointAlias", TypeRef("Point")) { IsTypeDef = true });
 			LanguageElement lib = header.AddNode(new Namespace("Lib"));
-			Class widget = (Class)lib.AddNode(new Class("Widget") { Visibility = MemberVisibility.Public });
-			Method create = (Method)lib.AddNode(new Method("create", TypeRef("int")) { Visibility = MemberVisibility.Public });
-			Variable count = (Variable)widget.AddNode(new Variable("count", TypeRef("int")) { Visibility = MemberVisibility.Public, IsStatic = true });
-			Method helper = (Method)header.AddNode(new Namespace("Util")).AddNode(new Method("helper", TypeRef("int")) { Visibility = MemberVisibility.Public });
+			Class widget = (Class)lib.AddNode(new Class("Widget"));
+			Method create = (Method)lib.AddNode(new Method("create", TypeRef("int")));
+			Variable count = (Variable)widget.AddNode(new Variable("count", TypeRef("int")) { IsStatic = true });
+			Method helper = (Method)header.AddNode(new Namespace("Util")).AddNode(new Method("helper", TypeRef("int")));
 
 			SourceFile main = project.AddFile(new SourceFile("main.cpp"));
 			main.Includes.Add("lib.h");
@@ -160,7 +160,7 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 			PageDirective directive = (PageDirective)page.AddNode(new PageDirective());
 			directive.AddAttribute("MasterPageFile", "Site.master");
 			HtmlAttribute inherits = directive.AddAttribute("Inherits", "_Default");
-			Class pageClass = (Class)page.AddNode(new Class("_Default") { Visibility = MemberVisibility.Public });
+			Class pageClass = (Class)page.AddNode(new Class("_Default"));
 			Variable title = (Variable)pageClass.AddNode(new Variable("Title", TypeRef("string")));
 			ElementReferenceExpression placeHolderId = Ref("MainContent");
 			pageClass.AddNode(new Variable("Content1", TypeRef("Content"), placeHolderId) { IsAspxTag = true, IsRunAtServer = true, NodeLink = new HtmlElement("asp:Content") });
@@ -190,7 +190,7 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 		public void Xaml_TheXClassAttributeNamesTheCodeBehindClass()
 		{
 			ProjectElement project = new ProjectElement("App", "/tmp/app");
-			Class window1 = (Class)project.AddFile(new SourceFile("Window1.xaml.cs")).AddNode(new Namespace("App")).AddNode(new Class("Window1") { Visibility = MemberVisibility.Public });
+			Class window1 = (Class)project.AddFile(new SourceFile("Window1.xaml.cs")).AddNode(new Namespace("App")).AddNode(new Class("Window1"));
 			HtmlElement root = (HtmlElement)project.AddFile(new SourceFile("Window1.xaml")).AddNode(new HtmlElement("Window"));
 			HtmlAttribute xClass = root.AddAttribute("x:Class", "App.Window1");
 			HtmlAttribute title = root.AddAttribute("Title", "Main");
