@@ -15,7 +15,7 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 		readonly ProjectElement _Project = new ProjectElement("Shapes", "/tmp");
 		readonly Class _Shape = new Class("Shape");
 		readonly Class _Circle = new Class("Circle");
-		readonly Variable _Name = new Variable("Name", new TypeReferenceExpression("string"));
+		readonly Variable _Name = new Variable("Name", new TypeReferenceExpression("string")) { Visibility = MemberVisibility.Protected };
 		readonly Variable _Radius = new Variable("Radius", new TypeReferenceExpression("double"));
 		readonly Class _Helper = new Class("Helper") { Visibility = MemberVisibility.Public };
 		readonly Method _Grow = new Method("Grow", new TypeReferenceExpression("void"));
@@ -40,7 +40,7 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 			_Step = (Variable)_Grow.AddNode(new Variable("step", new TypeReferenceExpression("double")) { NameRange = new TextRange(11, 10, 11, 14) });
 			_Grow.AddNode(Statement("use2", 12));
 			_Grow.AddNode(_Inner);
-			_Inner.AddNode(new Variable("inner", new TypeReferenceExpression("double")) { NameRange = new TextRange(13, 10, 13, 15) });
+			_Inner.AddNode(new Variable("inner", new TypeReferenceExpression("double")) { NameRange = new TextRange(13, 1, 13, 2) });
 			_Grow.AddNode(Statement("use3", 14));
 			_Grow.AddNode(new Variable("c", new TypeReferenceExpression("Circle")) { NameRange = new TextRange(15, 10, 15, 11) });
 
@@ -102,15 +102,14 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 			Assert.Same(_Helper, resolver.FindFirstDeclaration(Use(Ref("Helper", Ref("Util")), 12)));
 			Assert.Same(_Helper, resolver.FindFirstDeclaration(Use(Ref("H"), 12)));
 			Assert.Same(_Helper, resolver.FindFirstDeclaration(Use(Ref("Helper", Ref("Util", new QualifiedAliasExpression("global"))), 12)));
-			resolver.Options.ResolveAliases = true;
-			Assert.IsType<AliasDeclaration>(resolver.FindFirstDeclaration(Use(Ref("H"), 12)));
-
 			Assert.Same(_Helper, resolver.ResolveType(_Grow, "Helper"));
 			Assert.Same(_Helper, resolver.ResolveFirst(_Grow, "Util.Helper"));
 			Assert.Same(_Circle, resolver.Resolve(_Grow, "Shapes.Circle")[0]);
 			ArrayList list = resolver.ResolveList(_Grow, new StringCollection { "Shape", "Nothing", "Helper" });
 			Assert.Equal(new object[] { _Shape, _Helper }, list.ToArray());
 			Assert.True(resolver.IsTypeReference(_Helper, Use(Ref("Helper"), 12)));
+			resolver.Options.ResolveAliases = true;
+			Assert.IsType<AliasDeclaration>(resolver.FindFirstDeclaration(Use(Ref("H"), 12)));
 		}
 
 		[Fact]
