@@ -186,8 +186,9 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 
 		/// <summary>
-		/// The return type of the static method of that name, in the operand types or their bases,
-		/// that takes the operands; null without one.
+		/// The return type of the static method of that name, in the operand types or their base
+		/// classes, that takes the operands; null without one. The operators of interfaces (the
+		/// generic math ones that int and char implement) do not count.
 		/// </summary>
 		IElement ResolveUserDefinedOperator(string name, IElement leftType, IElement rightType, params IExpression[] operands)
 		{
@@ -197,7 +198,8 @@ namespace DevExpress.SolriNex.StructuralParser
 			foreach (IElement type in leftType == rightType ? new IElement[] { leftType } : new IElement[] { leftType, rightType })
 				if (type is ITypeElement)
 					foreach (IElement member in LiteModelUtils.FindMembers(this, (ITypeElement)type, name, new ConstStaticMembersOrTypesFilter(), true))
-						operators.Add(member);
+						if (!(member.Parent is IInterfaceElement))
+							operators.Add(member);
 			if (operators.Count == 0)
 				return null;
 			LiteExpressionCollection arguments = new LiteExpressionCollection();
