@@ -6,25 +6,23 @@ using Xunit;
 namespace DevExpress.SolriNex.StructuralParser.Tests
 {
 	/// <summary>
-	/// namespace Shapes { using System.Collections.Generic; delegate int Transform(int value);
-	/// class Vector { static Vector op_Addition(Vector, Vector); static Vector op_UnaryNegation(Vector); }
-	/// class Circle { public double Radius; }
-	/// class Host { void Apply(Transform f); void Filter(Func&lt;int, bool&gt; f);
-	///   void Body(int[] numbers, List&lt;int&gt; list, IEnumerable&lt;int&gt; sequence, Circle c, Vector v, int i) { ... } } }
+	/// namespace Shapes { delegate int Transform(int value); class Vector { operator +, unary - }
+	/// class Circle { public double Radius; } class Host { void Apply(Transform f); void Filter(Func&lt;int, bool&gt; f);
+	/// void Body(int[] numbers, List&lt;int&gt; list, IEnumerable&lt;int&gt; sequence, Circle c, Vector v, int i) { ... } } }
 	/// </summary>
 	public class ExpressionsTests
 	{
 		readonly SourceTreeResolver _Resolver = new SourceTreeResolver();
 		readonly Method _Body;
 
-		static TypeReferenceExpression Type(string name, params string[] typeArguments)
+		static TypeReferenceExpression T(string name, params string[] typeArguments)
 		{
 			TypeReferenceExpression type = new TypeReferenceExpression(name);
 			foreach (string typeArgument in typeArguments)
 				type.AddTypeArgument(new TypeReferenceExpression(typeArgument));
 			return type;
 		}
-		static PrimitiveExpression Literal(object value, PrimitiveType type)
+		static PrimitiveExpression Lit(object value, PrimitiveType type)
 		{
 			return new PrimitiveExpression(value, type);
 		}
@@ -32,72 +30,74 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 		{
 			return new ElementReferenceExpression(name);
 		}
+		static M Public<M>(M member) where M : Member
+		{
+			member.Visibility = MemberVisibility.Public;
+			return member;
+		}
 
 		public ExpressionsTests()
 		{
-			ProjectElement project = new ProjectElement("Shapes", Path.GetTempPath());
-			SourceFile file = project.AddFile(new SourceFile("Shapes.cs"));
+			SourceFile file = new ProjectElement("Shapes", Path.GetTempPath()).AddFile(new SourceFile("Shapes.cs"));
 			file.UsingList.Add("System.Collections.Generic", "System.Collections.Generic");
 			file.UsingList.Add("System", "System");
-			Namespace shapes = (Namespace)file.AddNode(new Namespace("Shapes"));
-			shapes.AddNode(new DelegateDefinition("Transform", Type("int"), new Param("value", Type("int"))) { Visibility = MemberVisibility.Public });
-			Class vector = (Class)shapes.AddNode(new Class("Vector") { Visibility = MemberVisibility.Public });
-			vector.AddNode(new Method("op_Addition", Type("Vector"), new Param("a", Type("Vector")), new Param("b", Type("Vector"))) { IsStatic = true, Visibility = MemberVisibility.Public });
-			vector.AddNode(new Method("op_UnaryNegation", Type("Vector"), new Param("a", Type("Vector"))) { IsStatic = true, Visibility = MemberVisibility.Public });
-			Class circle = (Class)shapes.AddNode(new Class("Circle") { Visibility = MemberVisibility.Public });
-			circle.AddNode(new Variable("Radius", Type("double")) { Visibility = MemberVisibility.Public });
-			Class host = (Class)shapes.AddNode(new Class("Host"));
-			host.AddNode(new Method("Apply", Type("void"), new Param("f", Type("Transform"))));
-			host.AddNode(new Method("Filter", Type("void"), new Param("f", Type("Func", "int", "bool"))));
-			TypeReferenceExpression numbers = new TypeReferenceExpression(Type("int"), TypeReferenceType.Array, 1);
-			_Body = (Method)host.AddNode(new Method("Body", Type("void"), new Param("numbers", numbers), new Param("list", Type("List", "int")),
-				new Param("sequence", Type("IEnumerable", "int")), new Param("c", Type("Circle")), new Param("v", Type("Vector")), new Param("i", Type("int"))));
+			LanguageElement shapes = file.AddNode(new Namespace("Shapes"));
+			shapes.AddNode(Public(new DelegateDefinition("Transform", T("int"), new Param("value", T("int")))));
+			LanguageElement vector = shapes.AddNode(Public(new Class("Vector")));
+			vector.AddNode(Public(new Method("op_Addition", T("Vector"), new Param("a", T("Vector")), new Param("b", T("Vector"))) { IsStatic = true }));
+			vector.AddNode(Public(new Method("op_UnaryNegation", T("Vector"), new Param("a", T("Vector"))) { IsStatic = true }));
+			shapes.AddNode(Public(new Class("Circle"))).AddNode(Public(new Variable("Radius", T("double"))));
+			LanguageElement host = shapes.AddNode(new Class("Host"));
+			host.AddNode(new Method("Apply", T("void"), new Param("f", T("Transform"))));
+			host.AddNode(new Method("Filter", T("void"), new Param("f", T("Func", "int", "bool"))));
+			_Body = (Method)host.AddNode(new Method("Body", T("void"), new Param("numbers", new TypeReferenceExpression(T("int"), TypeReferenceType.Array, 1)),
+				new Param("list", T("List", "int")), new Param("sequence", T("IEnumerable", "int")), new Param("c", T("Circle")), new Param("v", T("Vector")), new Param("i", T("int"))));
 		}
 
 		/// <summary>
-		/// Adds the expression to the method body and gives the full name of its type.
+		/// Adds the expression (or local) to the method body and gives the full name of its type (or
+		/// of a reference to the local).
 		/// </summary>
-		string Resolve(Expression expression)
+		string Resolve(LanguageElement element)
 		{
-			_Body.AddNode(expression);
-			IElement type = _Resolver.ResolveExpression(expression);
+			_Body.AddNode(element);
+			IElement type = _Resolver.ResolveExpression(element as IExpression ?? (IExpression)_Body.AddNode(Ref(element.Name)));
 			return type == null ? null : type.FullName;
 		}
-		string ResolveLocal(Variable local, string name)
+		string TypeOf(IExpression expression)
 		{
-			_Body.AddNode(local);
-			return Resolve(Ref(name));
+			return _Resolver.ResolveExpression(expression).FullName;
 		}
 
 		[Fact]
 		public void Operators_PromoteNumbersConcatenateCompareOrCallUserDefinedOperators()
 		{
-			Assert.Equal("System.Int64", Resolve(new BinaryOperatorExpression(Literal(1, PrimitiveType.Integer), BinaryOperatorType.Add, Literal(2L, PrimitiveType.Long))));
-			Assert.Equal("System.Double", Resolve(new BinaryOperatorExpression(Ref("i"), BinaryOperatorType.Multiply, Literal(1.5, PrimitiveType.Double))));
-			Assert.Equal("System.String", Resolve(new BinaryOperatorExpression(Literal("n", PrimitiveType.String), BinaryOperatorType.Add, Ref("i"))));
-			Assert.Equal("System.Boolean", Resolve(new RelationalOperation(Ref("i"), BinaryOperatorType.LessThan, Literal(2, PrimitiveType.Integer))));
-			Assert.Equal("System.Boolean", Resolve(new BinaryOperatorExpression(Ref("i"), BinaryOperatorType.IdentityEquality, Literal(2, PrimitiveType.Integer))));
-			Assert.Equal("System.Boolean", Resolve(new LogicalOperation(Literal(true, PrimitiveType.Bool), "&&", Literal(false, PrimitiveType.Bool))));
+			Assert.Equal("System.Int64", Resolve(new BinaryOperatorExpression(Lit(1, PrimitiveType.Integer), BinaryOperatorType.Add, Lit(2L, PrimitiveType.Long))));
+			Assert.Equal("System.Double", Resolve(new BinaryOperatorExpression(Ref("i"), BinaryOperatorType.Multiply, Lit(1.5, PrimitiveType.Double))));
+			Assert.Equal("System.String", Resolve(new BinaryOperatorExpression(Lit("n", PrimitiveType.String), BinaryOperatorType.Add, Ref("i"))));
+			Assert.Equal("System.Boolean", Resolve(new RelationalOperation(Ref("i"), BinaryOperatorType.LessThan, Ref("i"))));
+			Assert.Equal("System.Boolean", Resolve(new BinaryOperatorExpression(Ref("i"), BinaryOperatorType.IdentityEquality, Ref("i"))));
+			Assert.Equal("System.Boolean", Resolve(new LogicalOperation(Lit(true, PrimitiveType.Bool), "&&", Lit(false, PrimitiveType.Bool))));
 			Assert.Equal("Shapes.Vector", Resolve(new BinaryOperatorExpression(Ref("v"), BinaryOperatorType.Add, Ref("v"))));
 
 			Assert.Equal("Shapes.Vector", Resolve(new UnaryOperatorExpression(UnaryOperatorType.UnaryNegation, Ref("v"))));
-			Assert.Equal("System.Int32", Resolve(new UnaryOperatorExpression(UnaryOperatorType.Complement, Literal((byte)1, PrimitiveType.Byte))));
+			Assert.Equal("System.Int32", Resolve(new UnaryOperatorExpression(UnaryOperatorType.Complement, Lit((byte)1, PrimitiveType.Byte))));
 			Assert.Equal("System.Int32", Resolve(new UnaryIncrement(Ref("i"))));
 			Assert.Equal("System.Int32", Resolve(new UnaryDecrement(Ref("i"))));
-			Assert.Equal("System.Boolean", Resolve(new LogicalInversion(Literal(true, PrimitiveType.Bool))));
+			Assert.Equal("System.Boolean", Resolve(new LogicalInversion(Lit(true, PrimitiveType.Bool))));
 		}
 
 		[Fact]
 		public void OperandWrappers_TakeTheTypeOfTheirOperandOrTarget()
 		{
-			Assert.Equal("System.Double", Resolve(new ConditionalExpression(Literal(true, PrimitiveType.Bool), new ElementReferenceExpression("Radius", Ref("c")), Literal(0.0, PrimitiveType.Double))));
-			Assert.Equal("System.Int32", Resolve(new AssignmentExpression(Ref("i"), Literal(2, PrimitiveType.Integer))));
-			Assert.Equal("System.Int64", Resolve(new TypeCastExpression(Type("long"), Ref("i"))));
-			Assert.Equal("Shapes.Circle", Resolve(new ConditionalTypeCast(Ref("v"), Type("Circle"))));
-			Assert.Equal("System.Boolean", Resolve(new TypeCheck(Ref("v"), Type("Circle"))));
-			Assert.Equal("System.Type", Resolve(new TypeOfExpression(Type("Circle"))));
-			Assert.Equal("System.Int32", Resolve(new SizeOfExpression(Type("long"))));
-			Assert.Equal("Shapes.Circle", Resolve(new DefaultValueExpression(Type("Circle"))));
+			Assert.Equal("System.Double", Resolve(new ConditionalExpression(Lit(true, PrimitiveType.Bool), new ElementReferenceExpression("Radius", Ref("c")), Lit(0.0, PrimitiveType.Double))));
+			Assert.Equal("System.Int32", Resolve(new AssignmentExpression(Ref("i"), Lit(2, PrimitiveType.Integer))));
+			Assert.Equal("System.Int64", Resolve(new TypeCastExpression(T("long"), Ref("i"))));
+			Assert.Equal("Shapes.Circle", Resolve(new ConditionalTypeCast(Ref("v"), T("Circle"))));
+			Assert.Equal("System.Boolean", Resolve(new TypeCheck(Ref("v"), T("Circle"))));
+			Assert.Equal("System.Type", Resolve(new TypeOfExpression(T("Circle"))));
+			Assert.Equal("System.Int32", Resolve(new SizeOfExpression(T("long"))));
+			Assert.Equal("Shapes.Circle", Resolve(new DefaultValueExpression(T("Circle"))));
 			Assert.Equal("System.Int32", Resolve(new CheckedExpression(Ref("i"))));
 			Assert.Equal("System.Int32", Resolve(new UncheckedExpression(Ref("i"))));
 			Assert.Equal("System.Int32", Resolve(new ParenthesizedExpression(Ref("i"))));
@@ -108,8 +108,8 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 		[Fact]
 		public void Arrays_TakeTheirElementTypeOrTheBestCommonTypeOfTheirInitializers()
 		{
-			Assert.Equal("System.Int32[]", Resolve(new ArrayCreateExpression(Type("int"), null, Literal(3, PrimitiveType.Integer))));
-			ArrayInitializerExpression initializer = new ArrayInitializerExpression(Literal(1, PrimitiveType.Integer), Literal(2L, PrimitiveType.Long));
+			Assert.Equal("System.Int32[]", Resolve(new ArrayCreateExpression(T("int"), null, Lit(3, PrimitiveType.Integer))));
+			ArrayInitializerExpression initializer = new ArrayInitializerExpression(Lit(1, PrimitiveType.Integer), Lit(2L, PrimitiveType.Long));
 			Assert.Equal("System.Int64[]", Resolve(new ArrayCreateExpression(new TypeReferenceExpression(null, TypeReferenceType.Array, 1), initializer)));
 		}
 
@@ -117,35 +117,33 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 		public void ObjectCreation_GivesAnonymousTypesAndResolvesInitializedMembers()
 		{
 			ObjectCreationExpression anonymous = new ObjectCreationExpression(null);
-			anonymous.ObjectInitializer = new ObjectInitializerExpression(new MemberInitializerExpression("X", Literal(1, PrimitiveType.Integer)), new ElementReferenceExpression("Radius", Ref("c")));
-			_Body.AddNode(anonymous);
-			ITypeElement type = (ITypeElement)_Resolver.ResolveExpression(anonymous);
-			Assert.Equal(new[] { "X", "Radius" }, Array.ConvertAll(type.Members.GetEnumerable().ToArray(), member => member.Name));
-			Assert.Equal("System.Double", _Resolver.ResolveElementType(type.Members.GetEnumerable().ToArray()[1]).FullName);
+			anonymous.ObjectInitializer = new ObjectInitializerExpression(new MemberInitializerExpression("X", Lit(1, PrimitiveType.Integer)), new ElementReferenceExpression("Radius", Ref("c")));
+			Resolve(anonymous);
+			IElement[] members = ((ITypeElement)_Resolver.ResolveExpression(anonymous)).Members.GetEnumerable().ToArray();
+			Assert.Equal(new[] { "X", "Radius" }, members.Select(member => member.Name));
+			Assert.Equal("System.Double", _Resolver.ResolveElementType(members[1]).FullName);
 
 			MemberInitializerExpression radius = new MemberInitializerExpression("Radius", new MemberAccessExpression("Radius"));
-			ObjectCreationExpression circle = new ObjectCreationExpression(Type("Circle"));
+			ObjectCreationExpression circle = new ObjectCreationExpression(T("Circle"));
 			circle.ObjectInitializer = new ObjectInitializerExpression(radius);
 			Assert.Equal("Shapes.Circle", Resolve(circle));
-			Assert.Equal("System.Double", _Resolver.ResolveExpression(radius).FullName);
-			Assert.Equal("Shapes.Circle", _Resolver.ResolveExpression(radius.Value).FullName);
+			Assert.Equal("System.Double", TypeOf(radius));
+			Assert.Equal("Shapes.Circle", TypeOf(radius.Value));
 
 			MemberAccessExpression inWith = new MemberAccessExpression("Radius");
-			With with = new With(Ref("c"));
-			with.AddNode(inWith);
-			_Body.AddNode(with);
-			Assert.Equal("Shapes.Circle", _Resolver.ResolveExpression(inWith).FullName);
+			_Body.AddNode(new With(Ref("c"))).AddNode(inWith);
+			Assert.Equal("Shapes.Circle", TypeOf(inWith));
 		}
 
 		[Fact]
 		public void ImplicitlyTypedLocals_TakeTheTypeOfTheirValueOrOfTheElementsTheyIterate()
 		{
-			Assert.Equal("System.Int64", ResolveLocal(new Variable("a", Type("var"), Literal(1L, PrimitiveType.Long)) { IsImplicit = true }, "a"));
-			Assert.Equal("System.Int32", ResolveLocal(new Variable("n", Type("var")) { IsImplicit = true, IterationExpression = Ref("numbers") }, "n"));
-			Assert.Equal("System.Int32", ResolveLocal(new Variable("item", Type("var")) { IsImplicit = true, IterationExpression = Ref("list") }, "item"));
-			Assert.Equal("System.Int32", ResolveLocal(new Variable("e", Type("var")) { IsImplicit = true, IterationExpression = Ref("sequence") }, "e"));
-			ArrayCreateExpression doubles = new ArrayCreateExpression(Type("double"), null, Literal(2, PrimitiveType.Integer));
-			Assert.Equal("System.Double", ResolveLocal(new Variable("d", Type("var")) { IsImplicit = true, IterationExpression = doubles }, "d"));
+			Assert.Equal("System.Int64", Resolve(new Variable("a", T("var"), Lit(1L, PrimitiveType.Long)) { IsImplicit = true }));
+			Assert.Equal("System.Int32", Resolve(new Variable("n", T("var")) { IsImplicit = true, IterationExpression = Ref("numbers") }));
+			Assert.Equal("System.Int32", Resolve(new Variable("item", T("var")) { IsImplicit = true, IterationExpression = Ref("list") }));
+			Assert.Equal("System.Int32", Resolve(new Variable("e", T("var")) { IsImplicit = true, IterationExpression = Ref("sequence") }));
+			ArrayCreateExpression doubles = new ArrayCreateExpression(T("double"), null, Lit(2, PrimitiveType.Integer));
+			Assert.Equal("System.Double", Resolve(new Variable("d", T("var")) { IsImplicit = true, IterationExpression = doubles }));
 		}
 
 		[Fact]
@@ -153,42 +151,38 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 		{
 			ElementReferenceExpression x = Ref("x");
 			LambdaExpression lambda = new LambdaExpression(x, new Param("x", null));
-			_Body.AddNode(new MethodCallExpression(new MethodReferenceExpression("Apply", null), lambda));
-			Assert.Equal("Shapes.Transform", _Resolver.ResolveExpression(lambda).FullName);
-			Assert.Equal("System.Int32", _Resolver.ResolveExpression(x).FullName);
-
-			AnonymousMethodExpression anonymousMethod = new AnonymousMethodExpression(new Block(), new Param("y", Type("int")));
-			_Body.AddNode(new MethodCallExpression(new MethodReferenceExpression("Apply", null), anonymousMethod));
-			Assert.Equal("Shapes.Transform", _Resolver.ResolveExpression(anonymousMethod).FullName);
-
+			AnonymousMethodExpression anonymousMethod = new AnonymousMethodExpression(new Block(), new Param("y", T("int")));
 			ElementReferenceExpression z = Ref("z");
+			_Body.AddNode(new MethodCallExpression(new MethodReferenceExpression("Apply", null), lambda));
+			_Body.AddNode(new MethodCallExpression(new MethodReferenceExpression("Apply", null), anonymousMethod));
 			_Body.AddNode(new MethodCallExpression(new MethodReferenceExpression("Filter", null), new LambdaExpression(z, new Param("z", null))));
-			Assert.Equal("System.Int32", _Resolver.ResolveExpression(z).FullName);
+			Assert.Equal("Shapes.Transform", TypeOf(lambda));
+			Assert.Equal("System.Int32", TypeOf(x));
+			Assert.Equal("Shapes.Transform", TypeOf(anonymousMethod));
+			Assert.Equal("System.Int32", TypeOf(z));
 		}
 
 		[Fact]
 		public void Query_RangeVariableTakesTheElementTypeOfItsSource()
 		{
 			ElementReferenceExpression x = Ref("x");
-			QueryExpression query = new QueryExpression(new BinaryOperatorExpression(x, BinaryOperatorType.Multiply, Literal(2L, PrimitiveType.Long)));
+			QueryExpression query = new QueryExpression(new BinaryOperatorExpression(x, BinaryOperatorType.Multiply, Lit(2L, PrimitiveType.Long)));
 			query.AddNode(new QueryIdent("x", null, Ref("list")));
 			Assert.Equal("System.Int64", Resolve(query));
-			Assert.Equal("System.Int32", _Resolver.ResolveExpression(x).FullName);
+			Assert.Equal("System.Int32", TypeOf(x));
 		}
 
 		[Fact]
 		public void XmlExpressions_HaveTheTypesOfSystemXmlLinq()
 		{
-			XmlExpression element = new XmlExpression();
 			XmlExpression document = new XmlExpression();
 			document.AddNode(new XmlProcessingInstruction("xml"));
-			Assert.Equal("System.Xml.Linq.XElement", Resolve(element));
+			Assert.Equal("System.Xml.Linq.XElement", Resolve(new XmlExpression()));
 			Assert.Equal("System.Xml.Linq.XDocument", Resolve(document));
 			Assert.Equal("System.Xml.Linq.XElement", Resolve(new XmlNode("item")));
 			XmlElementReferenceExpression children = new XmlElementReferenceExpression("item", new XmlExpression());
-			_Body.AddNode(children);
-			ITypeElement childrenType = (ITypeElement)_Resolver.ResolveExpression(children);
-			Assert.Equal("System.Collections.Generic.IEnumerable`1", (childrenType.GenericTemplate ?? childrenType).FullName);
+			Assert.Equal("System.Collections.Generic.IEnumerable`1", Resolve(children));
+			Assert.Equal("System.Xml.Linq.XElement", Resolve(new Variable("child", T("var")) { IsImplicit = true, IterationExpression = children }));
 			Assert.Equal("System.String", Resolve(new XmlAttributeReferenceExpression("id", new XmlExpression())));
 			Assert.Equal("System.Xml.Linq.XNamespace", Resolve(new GetXmlNamespaceOperator("ns")));
 		}
@@ -197,8 +191,8 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 		public void ResolvingCache_EndsAResolutionThatComesBackToItselfWithNull()
 		{
 			_Resolver.SetResolvingCache(new ResolvingCache());
-			BinaryOperatorExpression selfSum = new BinaryOperatorExpression(Ref("self"), BinaryOperatorType.Add, Literal(1, PrimitiveType.Integer));
-			Assert.Null(ResolveLocal(new Variable("self", Type("var"), selfSum) { IsImplicit = true }, "self"));
+			BinaryOperatorExpression selfSum = new BinaryOperatorExpression(Ref("self"), BinaryOperatorType.Add, Lit(1, PrimitiveType.Integer));
+			Assert.Null(Resolve(new Variable("self", T("var"), selfSum) { IsImplicit = true }));
 		}
 	}
 }
