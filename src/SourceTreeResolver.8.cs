@@ -253,17 +253,11 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 
 		/// <summary>
-		/// IEnumerable&lt;XElement&gt;, the type of x.&lt;child&gt;.
+		/// IEnumerable&lt;XElement&gt;, the type of x.&lt;child&gt;, which calls XContainer.Elements.
 		/// </summary>
 		public ITypeElement ResolveSystemIEnumerableOfXElement(IElement start)
 		{
-			ITypeElement enumerable = ResolveSystemGenericIEnumerable(start);
-			ITypeElement element = ResolveSystemXElement(start);
-			if (enumerable == null || element == null)
-				return null;
-			ITypeReferenceExpressionCollectionImpl args = new ITypeReferenceExpressionCollectionImpl();
-			args.Add(LiteModelUtils.CreateTypeReferenceExpression(element));
-			return GenericElementActivator.ActivateGenericElementIfNeeded(enumerable, args) as ITypeElement;
+			return ResolveMemberType(ResolveXmlType(start, "XContainer"), "Elements") as ITypeElement;
 		}
 
 		public ITypeElement ResolveXNamespace(IElement start)
