@@ -187,10 +187,13 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 			Assert.Equal("System.Xml.Linq.XNamespace", Resolve(new GetXmlNamespaceOperator("ns")));
 		}
 
-		[Fact]
-		public void ResolvingCache_EndsAResolutionThatComesBackToItselfWithNull()
+		[Theory]
+		[InlineData(false)]
+		[InlineData(true)]
+		public void ResolutionThatComesBackToItself_EndsWithNull(bool withResolvingCache)
 		{
-			_Resolver.SetResolvingCache(new ResolvingCache());
+			if (withResolvingCache)
+				_Resolver.SetResolvingCache(new ResolvingCache());
 			BinaryOperatorExpression selfSum = new BinaryOperatorExpression(Ref("self"), BinaryOperatorType.Add, Lit(1, PrimitiveType.Integer));
 			Assert.Null(Resolve(new Variable("self", T("var"), selfSum) { IsImplicit = true }));
 		}
