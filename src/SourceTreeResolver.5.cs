@@ -349,7 +349,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			IElementCollection found = LiteModelUtils.FindElements(children, name);
 			if (found != null)
 				foreach (IElement element in found)
-					if (!ElementFilters.IsTypeOrNamespace(element))
+					if (ElementFilters.IsMember(element) && !ElementFilters.IsTypeOrNamespace(element))
 						result.Add(element);
 			return result;
 		}
