@@ -19,6 +19,15 @@ static class Program
 		return element == null ? "(nothing)" : element.FullName + " [" + element.ElementType + "]";
 	}
 
+	static string DescribeCall(SourceTreeResolver resolver, MethodCallExpression call)
+	{
+		IElementCollection methods = resolver.FindMethodDeclarations(call.Source, call.Arguments, false);
+		if (methods.Count == 0)
+			return "(nothing)";
+		Param parameter = (Param)((IWithParameters)methods[0]).Parameters[0];
+		return Describe(methods[0]) + " taking " + parameter.Type.Name;
+	}
+
 	static void Main()
 	{
 		// namespace Shapes {
@@ -57,8 +66,8 @@ static class Program
 		SourceTreeResolver resolver = new SourceTreeResolver();
 		IElement source;
 		Console.WriteLine("Name binds to:            " + Describe(resolver.FindDeclarationForExpression(name, true, out source)[0]));
-		Console.WriteLine("Scale(2) calls:           " + Describe(resolver.FindMethodDeclarations(scaleByInt.Source, scaleByInt.Arguments, false)[0]) + " (" + ((IWithParameters)resolver.FindMethodDeclarations(scaleByInt.Source, scaleByInt.Arguments, false)[0]).Parameters[0] + " int)");
-		Console.WriteLine("Scale(step) takes double: " + (((Param)((IWithParameters)resolver.FindMethodDeclarations(scaleByStep.Source, scaleByStep.Arguments, false)[0]).Parameters[0]).Type.Name == "double"));
+		Console.WriteLine("Scale(2) calls:           " + DescribeCall(resolver, scaleByInt));
+		Console.WriteLine("Scale(step) calls:        " + DescribeCall(resolver, scaleByStep));
 		foreach (ITypeElement baseType in resolver.ResolveBaseTypes(circle))
 			Console.WriteLine("Circle derives from:      " + Describe(baseType));
 		Console.WriteLine("_Radius + step is:        " + Describe(resolver.ResolveExpression(sum)));
