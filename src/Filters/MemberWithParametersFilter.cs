@@ -1,18 +1,40 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 
 namespace DevExpress.SolriNex.StructuralParser
 {
 	/// <summary>
-	/// Keeps the members whose parameters take the arguments, and of those the best overload.
+	/// Keeps the members whose parameters take the arguments (count, ref/out, params arrays,
+	/// optional parameters, types) and, unless SkipOverloadResolution, of those the best overloads:
+	/// the ones with the most arguments of exactly their parameter's type. With filterByArguments
+	/// off or no arguments (null) it keeps every member.
 	/// </summary>
 	public class MemberWithParametersFilter : IElementCollectionFilter
 	{
+		/// <summary>
+		/// The implicit numeric conversions of C#: the types each System type widens to.
+		/// </summary>
+		static readonly Dictionary<string, string> _ImplicitNumericConversions = new Dictionary<string, string>
+		{
+			{ "System.SByte", "Int16 Int32 Int64 Single Double Decimal" },
+			{ "System.Byte", "Int16 UInt16 Int32 UInt32 Int64 UInt64 Single Double Decimal" },
+			{ "System.Int16", "Int32 Int64 Single Double Decimal" },
+			{ "System.UInt16", "Int32 UInt32 Int64 UInt64 Single Double Decimal" },
+			{ "System.Char", "UInt16 Int32 UInt32 Int64 UInt64 Single Double Decimal" },
+			{ "System.Int32", "Int64 Single Double Decimal" },
+			{ "System.UInt32", "Int64 UInt64 Single Double Decimal" },
+			{ "System.Int64", "Single Double Decimal" },
+			{ "System.UInt64", "Single Double Decimal" },
+			{ "System.Single", "Double" }
+		};
+
 		ISourceTreeResolver _Resolver;
 		IExpressionCollection _Arguments;
 		bool _FilterByArguments;
 		bool _SkipOverloadResolution;
 		bool _ArgumentCanBeUnresolved;
+		IElement[] _ArgumentTypes;
 
 		public MemberWithParametersFilter(ISourceTreeResolver resolver, IExpressionCollection arguments, bool filterByArguments)
 		{
@@ -23,7 +45,99 @@ namespace DevExpress.SolriNex.StructuralParser
 
 		public IElementCollection Apply(IElementCollection elements)
 		{
-			throw new NotImplementedException();
+			bool filter = _FilterByArguments && _Arguments != null;
+			IElementCollection result = new IElementCollection();
+			int best = 0;
+			foreach (IElement element in elements)
+			{
+				int exactMatches = filter ? CountExactMatches(element) : 0;
+				if (exactMatches < 0 || (!_SkipOverloadResolution && exactMatches < best))
+					continue;
+				if (!_SkipOverloadResolution && exactMatches > best)
+				{
+					result.Clear();
+					best = exactMatches;
+				}
+				result.Add(element);
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// How many arguments have exactly their parameter's type; -1 when the element does not
+		/// take the arguments.
+		/// </summary>
+		int CountExactMatches(IElement element)
+		{
+			if (!new ParamsCountAndDirectionFilter(_Arguments).Apply(element))
+				return -1;
+			ParameterDeclarationCollection parameters = ParamsCountAndDirectionFilter.GetParameters(element);
+			int result = 0;
+			for (int i = 0; i < _Arguments.Count; i++)
+			{
+				IParameterElement parameter = (IParameterElement)parameters[Math.Min(i, parameters.Count - 1)];
+				IElement parameterType = _Resolver.ResolveElementType(parameter);
+				int conversion = GetConversion(_Resolver, GetArgumentType(i), parameterType, _ArgumentCanBeUnresolved);
+				// An argument for a params array that is not an array itself is one of its elements.
+				if (conversion == 0 && parameter.Direction == ArgumentDirection.ParamArray && parameterType is ITypeReferenceExpression)
+					conversion = GetConversion(_Resolver, GetArgumentType(i), _Resolver.ResolveExpression(((ITypeReferenceExpression)parameterType).BaseType), _ArgumentCanBeUnresolved);
+				if (conversion == 0)
+					return -1;
+				if (conversion == 2)
+					result++;
+			}
+			return result;
+		}
+
+		IElement GetArgumentType(int index)
+		{
+			if (_ArgumentTypes == null)
+			{
+				_ArgumentTypes = new IElement[_Arguments.Count];
+				for (int i = 0; i < _Arguments.Count; i++)
+					_ArgumentTypes[i] = _Resolver.ResolveExpression(_Arguments[i]);
+			}
+			return _ArgumentTypes[index];
+		}
+
+		/// <summary>
+		/// 2 when the argument's type is the parameter's, 1 when it converts to it implicitly (to a
+		/// base type or interface, to a wider number, to a type parameter), 0 when it does not. A
+		/// type that is not known converts only when canBeUnresolved.
+		/// </summary>
+		internal static int GetConversion(ISourceTreeResolver resolver, IElement argumentType, IElement parameterType, bool canBeUnresolved)
+		{
+			if (argumentType == null || parameterType == null)
+				return canBeUnresolved ? 1 : 0;
+			if (IsSameType(argumentType, parameterType))
+				return 2;
+			ITypeElement type = argumentType as ITypeElement;
+			ITypeElement target = parameterType as ITypeElement;
+			if (type == null || target == null)
+				return 0;
+			string widerTypes;
+			if (target.IsTypeParameter || (_ImplicitNumericConversions.TryGetValue(type.FullName, out widerTypes) && target.FullName.StartsWith("System.") && Array.IndexOf(widerTypes.Split(' '), target.FullName.Substring(7)) >= 0))
+				return 1;
+			foreach (ITypeElement baseType in resolver.ResolveAllBaseTypes(type))
+				if (IsSameType(baseType, target))
+					return 1;
+			return 0;
+		}
+
+		/// <summary>
+		/// The same element, or types of one full name (signature for type references), as a type
+		/// read again from its declaration.
+		/// </summary>
+		internal static bool IsSameType(IElement first, IElement second)
+		{
+			if (first == second)
+				return true;
+			return first != null && second != null && GetTypeName(first) == GetTypeName(second);
+		}
+		static string GetTypeName(IElement type)
+		{
+			ITypeReferenceExpression reference = type as ITypeReferenceExpression;
+			return reference == null ? type.FullName : reference.FullSignature;
 		}
 
 		public bool SkipOverloadResolution
@@ -39,7 +153,9 @@ namespace DevExpress.SolriNex.StructuralParser
 	}
 
 	/// <summary>
-	/// Tells whether a member's parameters agree with the arguments in count and direction.
+	/// Tells whether a member's parameters agree with the arguments in count and direction: each
+	/// argument has a parameter (the last one, a params array, takes any number), the parameters
+	/// left over are optional, and ref and out are given where the parameter asks for them.
 	/// </summary>
 	public class ParamsCountAndDirectionFilter
 	{
@@ -52,7 +168,38 @@ namespace DevExpress.SolriNex.StructuralParser
 
 		public bool Apply(IElement element)
 		{
-			throw new NotImplementedException();
+			ParameterDeclarationCollection parameters = GetParameters(element);
+			int count = parameters.Count;
+			if (_Arguments.Count > count && (count == 0 || ((IParameterElement)parameters[count - 1]).Direction != ArgumentDirection.ParamArray))
+				return false;
+			for (int i = 0; i < count; i++)
+			{
+				IParameterElement parameter = (IParameterElement)parameters[i];
+				bool isParamArray = parameter.Direction == ArgumentDirection.ParamArray;
+				if (i >= _Arguments.Count)
+				{
+					if (!parameter.IsOptional && !isParamArray)
+						return false;
+				}
+				else if (GetDirection(_Arguments[i]) != (isParamArray ? ArgumentDirection.In : parameter.Direction))
+					return false;
+			}
+			return true;
+		}
+
+		static ArgumentDirection GetDirection(IExpression argument)
+		{
+			IArgumentDirectionExpression directed = argument as IArgumentDirectionExpression;
+			return directed == null ? ArgumentDirection.In : directed.Direction;
+		}
+
+		/// <summary>
+		/// The element's parameters; none for an element that has no parameter list.
+		/// </summary>
+		internal static ParameterDeclarationCollection GetParameters(IElement element)
+		{
+			IWithParameters withParameters = element as IWithParameters;
+			return withParameters == null ? new ParameterDeclarationCollection() : withParameters.Parameters;
 		}
 	}
 }

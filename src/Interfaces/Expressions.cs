@@ -107,6 +107,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	public interface IArgumentDirectionExpression : IExpression
 	{
 		IExpression Expression { get; }
+		ArgumentDirection Direction { get; }
 	}
 	public interface ICheckedExpression : IExpression
 	{

@@ -48,6 +48,9 @@ namespace DevExpress.SolriNex.StructuralParser
 		IElement Resolve(IXmlExpression expression);
 		IElement Resolve(IXmlNode expression);
 		IElement ResolveExpression(IExpression expression);
+		IElement ResolveElementType(IElement element);
+		ITypeElement[] ResolveAllBaseTypes(ITypeElement type);
+		IElementCollection FindMethodDeclarations(IExpression element, bool searchOnlyInCurrentClass);
 	}
 	public interface IResolvingCache
 	{
