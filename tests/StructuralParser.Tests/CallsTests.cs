@@ -1,0 +1,135 @@
+using System.Linq;
+using Xunit;
+
+namespace DevExpress.SolriNex.StructuralParser.Tests
+{
+  /// <summary>
+  /// namespace Shapes {
+  ///   class Shape { public Shape(string name); public string Describe(); }
+  ///   delegate double ScaledHandler(double factor);
+  ///   class Circle : Shape {
+  ///     public Circle(double radius) : base("circle"); public Circle() : this(1.0);
+  ///     public int Scale(int f); public double Scale(double f); public double this[int i];
+  ///     public ScaledHandler OnScaled; public void Apply(ScaledHandler h);
+  ///   }
+  ///   static class CircleExtensions { double Perimeter(this Circle c); int Describe(this Circle c); }
+  ///   class Drawing { Circle c; void Run() { ...the expressions of each test... } }
+  /// }
+  /// </summary>
+  public class CallsTests
+  {
+    Class _Shape, _Circle;
+    Method _ShapeCtor, _CircleCtor, _DefaultCtor, _ScaleInt, _ScaleDouble, _Describe, _Apply, _Perimeter;
+    Property _Indexer;
+    DelegateDefinition _Handler;
+    ConstructorInitializer _BaseCall, _ThisCall;
+    Method _Run;
+    SourceTreeResolver _Resolver = new SourceTreeResolver();
+
+    public CallsTests()
+    {
+      SourceFile file = new ProjectElement("Shapes", "/tmp").AddFile(new SourceFile("Shapes.cs"));
+      Namespace shapes = (Namespace)file.AddNode(new Namespace("Shapes"));
+      _Shape = Add(shapes, new Class("Shape"));
+      _ShapeCtor = Add(_Shape, new Method("Shape", null, new Param("name", T("string"))) { IsConstructor = true });
+      _Describe = Add(_Shape, new Method("Describe", T("string")));
+      _Handler = Add(shapes, new DelegateDefinition("ScaledHandler", T("double"), new Param("factor", T("double"))));
+      _Circle = Add(shapes, new Class("Circle"));
+      _Circle.AddAncestor(T("Shape"));
+      _CircleCtor = Add(_Circle, new Method("Circle", null, new Param("radius", T("double"))) { IsConstructor = true });
+      _BaseCall = (ConstructorInitializer)_CircleCtor.AddNode(new ConstructorInitializer(InitializerTarget.Ancestor, new PrimitiveExpression("circle", PrimitiveType.String)));
+      _DefaultCtor = Add(_Circle, new Method("Circle", null) { IsConstructor = true });
+      _ThisCall = (ConstructorInitializer)_DefaultCtor.AddNode(new ConstructorInitializer(InitializerTarget.ThisClass, new PrimitiveExpression(1.0, PrimitiveType.Double)));
+      _ScaleInt = Add(_Circle, new Method("Scale", T("int"), new Param("f", T("int"))));
+      _ScaleDouble = Add(_Circle, new Method("Scale", T("double"), new Param("f", T("double"))));
+      _Indexer = Add(_Circle, new Property("this", T("double"), new Param("i", T("int"))));
+      Add(_Circle, new Variable("OnScaled", T("ScaledHandler")));
+      _Apply = Add(_Circle, new Method("Apply", T("void"), new Param("h", T("ScaledHandler"))));
+      Class extensions = Add(shapes, new Class("CircleExtensions") { IsStatic = true });
+      _Perimeter = Add(extensions, new Method("Perimeter", T("double"), new Param("c", T("Circle"))) { IsStatic = true, IsExtensionMethod = true });
+      Add(extensions, new Method("Describe", T("int"), new Param("c", T("Circle"))) { IsStatic = true, IsExtensionMethod = true });
+      Class drawing = Add(shapes, new Class("Drawing"));
+      Add(drawing, new Variable("c", T("Circle")));
+      _Run = Add(drawing, new Method("Run", T("void")));
+    }
+
+    static T Add<T>(LanguageElement parent, T member) where T : Member
+    {
+      member.Visibility = MemberVisibility.Public;
+      return (T)parent.AddNode(member);
+    }
+    static TypeReferenceExpression T(string name) { return new TypeReferenceExpression(name); }
+    static PrimitiveExpression Int(int value) { return new PrimitiveExpression(value, PrimitiveType.Integer); }
+    static PrimitiveExpression Double(double value) { return new PrimitiveExpression(value, PrimitiveType.Double); }
+    static ElementReferenceExpression C() { return new ElementReferenceExpression("c"); }
+
+    /// <summary>
+    /// c.name(arguments) as a statement of Run.
+    /// </summary>
+    MethodCallExpression Call(IExpression source, params IExpression[] arguments)
+    {
+      return (MethodCallExpression)_Run.AddNode(new MethodCallExpression(source, arguments));
+    }
+    MethodCallExpression Call(string name, params IExpression[] arguments)
+    {
+      return Call(new MethodReferenceExpression(name, C()), arguments);
+    }
+    IElementCollection Methods(MethodCallExpression call, bool filterByArguments)
+    {
+      return _Resolver.FindMethodDeclarations(call.Source, call.Arguments, false, filterByArguments);
+    }
+
+    [Fact]
+    public void MethodsOverloadsExtensionMethodsAndDelegates()
+    {
+      Assert.Equal(new IElement[] { _ScaleInt }, Methods(Call("Scale", Int(2)), true));
+      Assert.Equal(new IElement[] { _ScaleDouble }, Methods(Call("Scale", Double(2.0)), true));
+      MethodCallExpression wrongCount = Call("Scale", Int(1), Int(2));
+      Assert.Empty(Methods(wrongCount, true));
+      Assert.Equal(new IElement[] { _ScaleInt, _ScaleDouble }, Methods(wrongCount, false));
+      Assert.Equal(new IElement[] { _Describe }, Methods(Call("Describe"), true));
+      Assert.Equal(new IElement[] { _Perimeter }, Methods(Call("Perimeter"), true));
+      Assert.Equal(new IElement[] { _Perimeter }, _Resolver.FindDeclarationForExpression(Call("Perimeter").Source));
+
+      IElementCollection overloads = new IElementCollection { _ScaleInt, _ScaleDouble };
+      ExpressionCollection arguments = new ExpressionCollection { Double(2.0) };
+      Assert.Equal(new IElement[] { _ScaleDouble }, _Resolver.FilterMembers(overloads, arguments));
+      Assert.Equal(2, _Resolver.FilterMembers(overloads, arguments, false).Count);
+
+      MethodCallExpression throughField = Call(new ElementReferenceExpression("OnScaled", C()), Double(2.0));
+      Assert.Equal(new IElement[] { _Handler }, _Resolver.FindMethodOrDelegateDeclarations(throughField.Source, throughField.Arguments));
+
+      ElementReferenceExpression group = new ElementReferenceExpression("Scale", C());
+      _Run.AddNode(group);
+      Assert.Equal(new IElement[] { _ScaleInt, _ScaleDouble }, _Resolver.ResolveMethodGroup(group).Children);
+      ElementReferenceExpression passed = new ElementReferenceExpression("Scale", C());
+      Call("Apply", passed);
+      Assert.Equal(new IElement[] { _ScaleDouble }, _Resolver.ResolveMethodGroup(passed).Children);
+      Assert.Same(_Handler, _Resolver.ResolveExpression(passed));
+    }
+
+    [Fact]
+    public void Constructors()
+    {
+      ObjectCreationExpression creation = (ObjectCreationExpression)_Run.AddNode(new ObjectCreationExpression(T("Circle"), Double(2.0)));
+      Assert.Equal(new IElement[] { _CircleCtor }, _Resolver.FindConstructors(creation, creation.Args));
+      Assert.Equal(new IElement[] { _ShapeCtor }, _Resolver.FindConstructors(_BaseCall, _BaseCall.Args));
+      Assert.Equal(new IElement[] { _CircleCtor }, _Resolver.FindConstructors(_ThisCall, _ThisCall.Args));
+      Assert.Equal(new IElement[] { _DefaultCtor }, _Resolver.FindConstructors(_Circle, new ExpressionCollection()));
+      MethodReferenceExpression reference = (MethodReferenceExpression)_Run.AddNode(new MethodReferenceExpression("Circle", null));
+      Assert.Equal(new IElement[] { _CircleCtor }, _Resolver.FindConstructors(reference, new ExpressionCollection { Int(3) }));
+    }
+
+    [Fact]
+    public void TypesOfCallsAndIndexers()
+    {
+      IElement doubleType = _Resolver.ResolveType(_Run, "double");
+      Assert.Equal("System.Int32", _Resolver.ResolveExpression(Call("Scale", Int(2))).FullName);
+      Assert.Same(doubleType, _Resolver.ResolveExpression(Call("Scale", Double(2.0))));
+      Assert.Same(doubleType, _Resolver.ResolveExpression(Call(new ElementReferenceExpression("OnScaled", C()), Double(2.0))));
+      Assert.Same(doubleType, _Resolver.ResolveExpression(_Run.AddNode(new IndexerExpression(C(), Int(0))) as IExpression));
+      Assert.Same(_Circle, _Resolver.ResolveExpression(_Run.AddNode(new ObjectCreationExpression(T("Circle"), Double(2.0))) as IExpression));
+      Assert.Equal("System.String", _Resolver.ResolveExpression(Call("Describe").Source).FullName);
+    }
+  }
+}
