@@ -18,21 +18,19 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
   /// </summary>
   public class CallsTests
   {
-    Class _Shape, _Circle;
-    Method _ShapeCtor, _CircleCtor, _DefaultCtor, _ScaleInt, _ScaleDouble, _Describe, _Apply, _Perimeter;
-    Property _Indexer;
+    Class _Circle;
+    Method _ShapeCtor, _CircleCtor, _DefaultCtor, _ScaleInt, _ScaleDouble, _Describe, _Perimeter, _Run;
     DelegateDefinition _Handler;
     ConstructorInitializer _BaseCall, _ThisCall;
-    Method _Run;
     SourceTreeResolver _Resolver = new SourceTreeResolver();
 
     public CallsTests()
     {
       SourceFile file = new ProjectElement("Shapes", "/tmp").AddFile(new SourceFile("Shapes.cs"));
       Namespace shapes = (Namespace)file.AddNode(new Namespace("Shapes"));
-      _Shape = Add(shapes, new Class("Shape"));
-      _ShapeCtor = Add(_Shape, new Method("Shape", null, new Param("name", T("string"))) { IsConstructor = true });
-      _Describe = Add(_Shape, new Method("Describe", T("string")));
+      Class shape = Add(shapes, new Class("Shape"));
+      _ShapeCtor = Add(shape, new Method("Shape", null, new Param("name", T("string"))) { IsConstructor = true });
+      _Describe = Add(shape, new Method("Describe", T("string")));
       _Handler = Add(shapes, new DelegateDefinition("ScaledHandler", T("double"), new Param("factor", T("double"))));
       _Circle = Add(shapes, new Class("Circle"));
       _Circle.AddAncestor(T("Shape"));
@@ -42,9 +40,9 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
       _ThisCall = (ConstructorInitializer)_DefaultCtor.AddNode(new ConstructorInitializer(InitializerTarget.ThisClass, new PrimitiveExpression(1.0, PrimitiveType.Double)));
       _ScaleInt = Add(_Circle, new Method("Scale", T("int"), new Param("f", T("int"))));
       _ScaleDouble = Add(_Circle, new Method("Scale", T("double"), new Param("f", T("double"))));
-      _Indexer = Add(_Circle, new Property("this", T("double"), new Param("i", T("int"))));
+      Add(_Circle, new Property("this", T("double"), new Param("i", T("int"))));
       Add(_Circle, new Variable("OnScaled", T("ScaledHandler")));
-      _Apply = Add(_Circle, new Method("Apply", T("void"), new Param("h", T("ScaledHandler"))));
+      Add(_Circle, new Method("Apply", T("void"), new Param("h", T("ScaledHandler"))));
       Class extensions = Add(shapes, new Class("CircleExtensions") { IsStatic = true });
       _Perimeter = Add(extensions, new Method("Perimeter", T("double"), new Param("c", T("Circle"))) { IsStatic = true, IsExtensionMethod = true });
       Add(extensions, new Method("Describe", T("int"), new Param("c", T("Circle"))) { IsStatic = true, IsExtensionMethod = true });
@@ -63,9 +61,6 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
     static PrimitiveExpression Double(double value) { return new PrimitiveExpression(value, PrimitiveType.Double); }
     static ElementReferenceExpression C() { return new ElementReferenceExpression("c"); }
 
-    /// <summary>
-    /// c.name(arguments) as a statement of Run.
-    /// </summary>
     MethodCallExpression Call(IExpression source, params IExpression[] arguments)
     {
       return (MethodCallExpression)_Run.AddNode(new MethodCallExpression(source, arguments));
