@@ -9,13 +9,11 @@ namespace DevExpress.SolriNex.StructuralParser
 	{
 		/// <summary>
 		/// The members that take the arguments, the best overloads first (see
-		/// MemberWithParametersFilter); with filterByArguments off or no arguments, all of them. An
-		/// argument whose type is not known fits any parameter.
+		/// MemberWithParametersFilter); with filterByArguments off or no arguments, all of them.
 		/// </summary>
 		public IElementCollection FilterMembers(IElementCollection members, IExpressionCollection arguments, bool filterByArguments)
 		{
-			MemberWithParametersFilter filter = new MemberWithParametersFilter(this, arguments, filterByArguments) { ArgumentCanBeUnresolved = true };
-			IElementCollection result = filter.Apply(members);
+			IElementCollection result = new MemberWithParametersFilter(this, arguments, filterByArguments).Apply(members);
 			// Of overloads that take the arguments alike, the one with fewer optional parameters wins.
 			result.Sort(OptionalParametersCountComparer.Default);
 			return result;
