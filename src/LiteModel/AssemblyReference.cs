@@ -39,31 +39,37 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// </summary>
 		public static AssemblyReference Get(string path)
 		{
-			string fullPath = Path.GetFullPath(path);
-			AssemblyReference result;
-			if (!_Cache.TryGetValue(fullPath, out result))
-				_Cache[fullPath] = result = new AssemblyReference(fullPath);
-			return result;
+			lock (LiteElement.LoadLock)
+			{
+				string fullPath = Path.GetFullPath(path);
+				AssemblyReference result;
+				if (!_Cache.TryGetValue(fullPath, out result))
+					_Cache[fullPath] = result = new AssemblyReference(fullPath);
+				return result;
+			}
 		}
 		/// <summary>
 		/// The core library, then the other managed assemblies of the runtime's folder.
 		/// </summary>
 		public static AssemblyReferenceCollection GetFrameworkAssemblies()
 		{
-			if (_FrameworkAssemblies == null)
+			lock (LiteElement.LoadLock)
 			{
-				List<AssemblyReference> assemblies = new List<AssemblyReference>();
-				assemblies.Add(Get(CoreLibraryPath));
-				string[] paths = Directory.GetFiles(Path.GetDirectoryName(CoreLibraryPath), "*.dll");
-				Array.Sort(paths, StringComparer.Ordinal);
-				foreach (string path in paths)
-					if (path != CoreLibraryPath && HasMetadata(path))
-						assemblies.Add(Get(path));
-				_FrameworkAssemblies = assemblies.ToArray();
+				if (_FrameworkAssemblies == null)
+				{
+					List<AssemblyReference> assemblies = new List<AssemblyReference>();
+					assemblies.Add(Get(CoreLibraryPath));
+					string[] paths = Directory.GetFiles(Path.GetDirectoryName(CoreLibraryPath), "*.dll");
+					Array.Sort(paths, StringComparer.Ordinal);
+					foreach (string path in paths)
+						if (path != CoreLibraryPath && HasMetadata(path))
+							assemblies.Add(Get(path));
+					_FrameworkAssemblies = assemblies.ToArray();
+				}
+				AssemblyReferenceCollection result = new AssemblyReferenceCollection();
+				result.AddRange(_FrameworkAssemblies);
+				return result;
 			}
-			AssemblyReferenceCollection result = new AssemblyReferenceCollection();
-			result.AddRange(_FrameworkAssemblies);
-			return result;
 		}
 		static bool HasMetadata(string path)
 		{
@@ -73,18 +79,21 @@ namespace DevExpress.SolriNex.StructuralParser
 
 		public IElement FindElementByFullName(string fullName, bool includeNamespaces, bool isCaseSensitive)
 		{
-			if (_Index == null)
+			lock (LiteElement.LoadLock)
 			{
-				_Index = new Dictionary<string, Handle>(StringComparer.Ordinal);
-				_IndexIgnoreCase = new Dictionary<string, Handle>(StringComparer.OrdinalIgnoreCase);
-				AddToIndex(Reader.GetNamespaceDefinitionRoot(), String.Empty);
+				if (_Index == null)
+				{
+					_Index = new Dictionary<string, Handle>(StringComparer.Ordinal);
+					_IndexIgnoreCase = new Dictionary<string, Handle>(StringComparer.OrdinalIgnoreCase);
+					AddToIndex(Reader.GetNamespaceDefinitionRoot(), String.Empty);
+				}
+				Handle handle;
+				if (!(isCaseSensitive ? _Index : _IndexIgnoreCase).TryGetValue(fullName, out handle))
+					return null;
+				if (handle.Kind == HandleKind.NamespaceDefinition && !includeNamespaces)
+					return null;
+				return GetElement(handle);
 			}
-			Handle handle;
-			if (!(isCaseSensitive ? _Index : _IndexIgnoreCase).TryGetValue(fullName, out handle))
-				return null;
-			if (handle.Kind == HandleKind.NamespaceDefinition && !includeNamespaces)
-				return null;
-			return GetElement(handle);
 		}
 		public IElement FindElementByFullName(string fullName, bool isCaseSensitive)
 		{

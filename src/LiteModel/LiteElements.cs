@@ -12,6 +12,11 @@ namespace DevExpress.SolriNex.StructuralParser
 		IElementCollection _Members = new IElementCollection();
 		IAssemblyModel _AssemblyModel;
 		Action<LiteElement> _ChildrenLoader;
+		/// <summary>
+		/// Serializes the lazy reading of assemblies and members, which resolvers on several
+		/// threads share.
+		/// </summary>
+		internal static readonly object LoadLock = new object();
 
 		public LiteElement(string name)
 			: base(name)
@@ -39,11 +44,13 @@ namespace DevExpress.SolriNex.StructuralParser
 			get
 			{
 				if (_ChildrenLoader != null)
-				{
-					Action<LiteElement> loader = _ChildrenLoader;
-					_ChildrenLoader = null;
-					loader(this);
-				}
+					lock (LoadLock)
+						if (_ChildrenLoader != null)
+						{
+							Action<LiteElement> loader = _ChildrenLoader;
+							_ChildrenLoader = null;
+							loader(this);
+						}
 				return _Members;
 			}
 		}
