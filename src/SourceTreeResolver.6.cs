@@ -52,6 +52,9 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// </summary>
 		ITypeElement FindElementInCoreAssembly(string typeName, bool isCaseSensitive)
 		{
+			// The null literal has no type name.
+			if (String.IsNullOrEmpty(typeName))
+				return null;
 			foreach (AssemblyReference assembly in GetAllAssemblies())
 				if (assembly.FindElementByFullName("System.Object", true) != null)
 					return assembly.FindElementByFullName(typeName, isCaseSensitive) as ITypeElement;

@@ -85,6 +85,7 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 			Assert.Equal("System.Int32", Resolve(new UnaryIncrement(Ref("i"))));
 			Assert.Equal("System.Int32", Resolve(new UnaryDecrement(Ref("i"))));
 			Assert.Equal("System.Boolean", Resolve(new LogicalInversion(Lit(true, PrimitiveType.Bool))));
+			Assert.Null(Resolve(Lit(null, PrimitiveType.Null)));
 		}
 
 		[Fact]
