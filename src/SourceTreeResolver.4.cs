@@ -1381,7 +1381,8 @@ namespace DevExpress.SolriNex.StructuralParser
 
 				if (part != null && part.Length > 0)
 				{
-					fullName.Append(separator);
+					if (fullName.Length > 0)
+						fullName.Append(separator);
 					// Convert Book::Author (Managed C++) to Book.Author which is the same as VB
 					part = SourceModelUtils.ReplaceAccessOperators(part);
 					fullName.Append(part);

@@ -141,6 +141,16 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 		}
 
 		[Fact]
+		public void Names_JoinPartsAndDeclarationsStandAlone()
+		{
+			Assert.Equal("A.B.C", SourceTreeResolver.GetFullName("A", "", "B::C"));
+			Assert.Equal("B", SourceTreeResolver.GetFullName(null, "B"));
+			SourceTreeResolver resolver = new SourceTreeResolver();
+			Assert.Equal(new object[] { _Circle }, resolver.FindAllPartialDeclarations(_Circle).ToArray());
+			Assert.Null(resolver.FindRealization(new MethodPrototype("Grow", null)));
+		}
+
+		[Fact]
 		public void Basic_IgnoresCase()
 		{
 			Assert.Empty(new SourceTreeResolver().FindDeclarationForExpression(Use(Ref("RADIUS"), 12)));
