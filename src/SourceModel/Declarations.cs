@@ -127,11 +127,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			_Type = returnType;
 			AddDetailNode(returnType as LanguageElement);
-			foreach (Param parameter in parameters)
-			{
-				AddDetailNode(parameter);
-				_Parameters.Add(parameter);
-			}
+			AddDetailNodes(_Parameters, parameters);
 		}
 
 		public override LanguageElementType ElementType { get { return LanguageElementType.Delegate; } }
@@ -157,11 +153,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			_Type = returnType;
 			AddDetailNode(returnType as LanguageElement);
-			foreach (Param parameter in parameters)
-			{
-				AddDetailNode(parameter);
-				_Parameters.Add(parameter);
-			}
+			AddDetailNodes(_Parameters, parameters);
 		}
 
 		public void AddTypeParameter(TypeParameter typeParameter)
@@ -219,11 +211,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			_Type = type;
 			AddDetailNode(type as LanguageElement);
-			foreach (Param parameter in parameters)
-			{
-				AddDetailNode(parameter);
-				_Parameters.Add(parameter);
-			}
+			AddDetailNodes(_Parameters, parameters);
 		}
 
 		/// <summary>
@@ -355,11 +343,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			_Qualifier = qualifier;
 			AddDetailNode(qualifier as LanguageElement);
-			foreach (IExpression argument in arguments)
-			{
-				AddDetailNode(argument as LanguageElement);
-				_Arguments.Add(argument);
-			}
+			AddDetailNodes(_Arguments, arguments);
 		}
 
 		public override LanguageElementType ElementType { get { return LanguageElementType.Attribute; } }
@@ -374,11 +358,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		public TypeParameter(string name, params TypeParameterConstraint[] constraints)
 			: base(name)
 		{
-			foreach (TypeParameterConstraint constraint in constraints)
-			{
-				AddDetailNode(constraint);
-				_Constraints.Add(constraint);
-			}
+			AddDetailNodes(_Constraints, constraints);
 		}
 
 		public override LanguageElementType ElementType { get { return LanguageElementType.TypeParameter; } }
@@ -484,11 +464,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			: base(target == InitializerTarget.Ancestor ? "base" : "this")
 		{
 			_Target = target;
-			foreach (IExpression argument in arguments)
-			{
-				AddDetailNode(argument as LanguageElement);
-				_Arguments.Add(argument);
-			}
+			AddDetailNodes(_Arguments, arguments);
 		}
 
 		public InitializerTarget Target { get { return _Target; } }

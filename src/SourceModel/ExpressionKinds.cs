@@ -548,11 +548,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		public FunctionExpression(string name, LanguageElement body, Param[] parameters)
 			: base(name)
 		{
-			foreach (Param parameter in parameters)
-			{
-				AddDetailNode(parameter);
-				_Parameters.Add(parameter);
-			}
+			AddDetailNodes(_Parameters, parameters);
 			AddNode(body);
 		}
 		public ParameterDeclarationCollection Parameters { get { return _Parameters; } }

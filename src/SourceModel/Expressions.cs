@@ -20,13 +20,8 @@ namespace DevExpress.SolriNex.StructuralParser
 		protected ExpressionCollection AddDetailNodes(IExpression[] expressions)
 		{
 			ExpressionCollection result = new ExpressionCollection();
-			if (expressions == null)
-				return result;
-			foreach (IExpression expression in expressions)
-			{
-				AddDetailNode(expression as LanguageElement);
-				result.Add(expression);
-			}
+			if (expressions != null)
+				AddDetailNodes(result, expressions);
 			return result;
 		}
 
@@ -210,11 +205,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			_Source = source;
 			AddNode(source as LanguageElement);
-			foreach (IExpression argument in arguments)
-			{
-				AddDetailNode(argument as LanguageElement);
-				_Arguments.Add(argument);
-			}
+			AddDetailNodes(_Arguments, arguments);
 		}
 
 		public override string Name { get { return _Source == null ? null : _Source.Name; } }

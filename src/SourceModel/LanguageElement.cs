@@ -45,6 +45,18 @@ namespace DevExpress.SolriNex.StructuralParser
 			return node;
 		}
 
+		/// <summary>
+		/// Adds the parts as detail nodes and to the list that holds them.
+		/// </summary>
+		protected void AddDetailNodes(IList list, IEnumerable parts)
+		{
+			foreach (object part in parts)
+			{
+				AddDetailNode(part as LanguageElement);
+				list.Add(part);
+			}
+		}
+
 		public LanguageElement FindChildByName(string name)
 		{
 			foreach (LanguageElement child in _Nodes)
