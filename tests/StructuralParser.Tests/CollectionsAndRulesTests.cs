@@ -73,6 +73,15 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
       values.Remove("k");
       Assert.Empty(values);
 
+      ReadOnlySortedList list = ReadOnlySortedList.Empty;
+      Assert.Same(list, ReadOnlySortedList.Empty);
+      list.Add("k", 1);
+      list["k"] = 2;
+      list.Remove("k");
+      list.Clear();
+      Assert.Empty(list);
+      Assert.True(list.IsReadOnly);
+
       Assert.Same(ReadOnlyStringCollection.Empty, ReadOnlyStringCollection.Empty);
       Assert.Empty(ReadOnlyStringCollection.Empty);
     }
