@@ -259,16 +259,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		IElement FindInTheCurrentType(IElement start, string name)
 		{
 			ITypeElement type = start is ITypeElement ? (ITypeElement)start : GetParentType(start);
-			return FindNestedType(type, name, IsLanguageCaseSensitive(start));
-		}
-		IElement FindNestedType(ITypeElement type, string name, bool caseSensitive)
-		{
-			if (type == null)
-				return null;
-			foreach (IElement member in type.Members)
-				if (member is ITypeElement && LiteModelUtils.NamesMatch(member, name, caseSensitive))
-					return member;
-			return null;
+			return type == null ? null : LiteModelUtils.FindTypeOrNamespace(type, name, false, IsLanguageCaseSensitive(start));
 		}
 
 		/// <summary>
@@ -280,7 +271,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			ITypeElement type = start is ITypeElement ? (ITypeElement)start : GetParentType(start);
 			for (ITypeElement parent = type == null ? null : type.ParentType; parent != null; parent = parent.ParentType)
 			{
-				IElement result = FindNestedType(parent, name, caseSensitive);
+				IElement result = LiteModelUtils.FindTypeOrNamespace(parent, name, false, caseSensitive);
 				if (result != null)
 					return result;
 			}

@@ -92,20 +92,22 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		IElement FindAncestorClassOrStruct(ITypeElement type, LiteTypeReferenceExpressionCollection ancestors)
 		{
-			foreach (ITypeReferenceExpression ancestor in ancestors)
-			{
-				IElement result = ResolveExpression(ancestor);
-				if (result != type && result != null && (result.ElementType == LanguageElementType.Class || result.ElementType == LanguageElementType.Struct))
-					return result;
-			}
-			return null;
+			return FindAncestor(type, ancestors, result => result.ElementType == LanguageElementType.Class || result.ElementType == LanguageElementType.Struct);
 		}
 		IElement FindAncestorInterface(ITypeElement type, LiteTypeReferenceExpressionCollection ancestors)
+		{
+			return FindAncestor(type, ancestors, result => result is IInterfaceElement);
+		}
+		/// <summary>
+		/// The first of the ancestors that resolves to a type other than type itself and of the kind
+		/// asked for.
+		/// </summary>
+		IElement FindAncestor(ITypeElement type, LiteTypeReferenceExpressionCollection ancestors, Predicate<IElement> isKind)
 		{
 			foreach (ITypeReferenceExpression ancestor in ancestors)
 			{
 				IElement result = ResolveExpression(ancestor);
-				if (result != type && result is IInterfaceElement)
+				if (result != type && result != null && isKind(result))
 					return result;
 			}
 			return null;

@@ -114,7 +114,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		public static IElement FindTypeOrNamespace(IElement scope, string name, bool searchNested, bool caseSensitive)
 		{
 			foreach (IElement element in searchNested ? scope.AllChildren : scope.Children)
-				if ((IsTypeDeclaration(element) || IsNamespace(element)) && NamesMatch(element, name, caseSensitive))
+				if (ElementFilters.IsTypeOrNamespace(element) && NamesMatch(element, name, caseSensitive))
 					return element;
 			return null;
 		}
@@ -124,7 +124,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		public static IElement FindTypeOrNamespaceByLocation(ISourceFile file, string fullName, bool caseSensitive)
 		{
 			foreach (IElement element in file.AllChildren)
-				if ((IsTypeDeclaration(element) || IsNamespace(element)) && NamesMatch(element.FullName, fullName, caseSensitive))
+				if (ElementFilters.IsTypeOrNamespace(element) && NamesMatch(element.FullName, fullName, caseSensitive))
 					return element;
 			return null;
 		}

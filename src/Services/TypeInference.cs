@@ -35,20 +35,6 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 
 		/// <summary>
-		/// A value of the type from (null for the null literal) converts implicitly to the type to:
-		/// the same type, a base type or a wider numeric type.
-		/// </summary>
-		static bool ConvertsTo(IElement from, IElement to)
-		{
-			if (from == null || from == to || from.FullName == to.FullName)
-				return true;
-			ITypeElement fromType = from as ITypeElement;
-			if (fromType != null && to is ITypeElement && fromType.DescendsFrom((ITypeElement)to))
-				return true;
-			return GetPromotedTypeName(from, to) == to.FullName;
-		}
-
-		/// <summary>
 		/// The type of one of the expressions that the types of all the others convert to (new[] { 1,
 		/// 2L } gives long); null when there is none.
 		/// </summary>
@@ -59,7 +45,8 @@ namespace DevExpress.SolriNex.StructuralParser
 			for (int i = 0; i < types.Length; i++)
 				types[i] = resolver.ResolveExpression(expressions[i]);
 			foreach (IElement candidate in types)
-				if (candidate != null && Array.TrueForAll(types, type => ConvertsTo(type, candidate)))
+				// A type that is not known (the null literal) converts to any.
+				if (candidate != null && Array.TrueForAll(types, type => MemberWithParametersFilter.GetConversion(resolver, type, candidate, true) > 0))
 					return LiteModelUtils.CreateTypeReferenceExpression(candidate);
 			return null;
 		}

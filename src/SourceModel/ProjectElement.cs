@@ -64,7 +64,7 @@ namespace DevExpress.SolriNex.StructuralParser
 
 		public bool IsCaseSensitive(IElement element)
 		{
-			return ParserServices.LanguageService.GetLanguageID(element) != LanguageService.Basic;
+			return LiteModelUtils.IsCaseSensitive(element);
 		}
 
 		/// <summary>
@@ -96,9 +96,13 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			if (String.IsNullOrEmpty(fullName))
 				return null;
-			foreach (IElement element in AllChildren)
-				if ((element is ITypeElement || element is INamespaceElement) && LiteModelUtils.NamesMatch(element.FullName, fullName, caseSensitive))
+			ISourceFileCollection files = GetAllFiles();
+			for (int i = 0; i < files.Count; i++)
+			{
+				IElement element = LiteModelUtils.FindTypeOrNamespaceByLocation(files[i], fullName, caseSensitive);
+				if (element != null)
 					return element;
+			}
 			foreach (AssemblyReference reference in GetAllReferences())
 			{
 				IElement element = reference.FindElementByFullName(fullName, true, caseSensitive);

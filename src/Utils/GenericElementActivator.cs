@@ -259,7 +259,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			IElement secondType = resolver.ResolveExpression(second);
 			if (firstType == null || secondType == null)
 				return first.FullSignature == second.FullSignature;
-			return firstType == secondType || firstType.FullName == secondType.FullName;
+			return MemberWithParametersFilter.IsSameType(firstType, secondType);
 		}
 	}
 
