@@ -119,15 +119,15 @@ namespace DevExpress.SolriNex.StructuralParser
     }
 
     /// <summary>
-    /// Example: 1000 bytes gives 1000 / 504 + 1 = 2 clusters. 504 bytes also gives 2, the second
-    /// holding zero data bytes.
+    /// Example: 1000 bytes gives (1000 + 503) / 504 = 2 clusters, 504 bytes gives 1 and 1008
+    /// gives 2.
     /// </summary>
     private int GetClusterCount(long fileDataLength)
     {
       if (fileDataLength == 0)
         return 0;
       else
-        return (int)(fileDataLength / INT_ClusterDataSize) + 1;
+        return (int)((fileDataLength + INT_ClusterDataSize - 1) / INT_ClusterDataSize);
     }
 
     private List<byte[]> SplitFileDataByClusters(Stream fileData)

@@ -93,7 +93,7 @@ namespace DevExpress.SolriNex.StructuralParser
     private void ReloadFileInfo(Stream stream, string fileName)
     {
       int index = _FileInfoPositions[fileName];
-      _FileInfoList[index] = Read(stream, index, true);
+      _FileInfoList[index] = Read(stream, index, false);
     }
 
     private void ReloadFreeClusters(Stream stream)
@@ -124,12 +124,12 @@ namespace DevExpress.SolriNex.StructuralParser
 
     private int GetRecordsCount(Stream stream)
     {
-      // The 4-byte header is shorter than one record and is dropped by the division. Example: 4 +
-      // 3 * 25 = 79 bytes gives 3.
+      // Records follow the 4-byte header; a cut last record is not counted. Example: 4 + 3 * 25 =
+      // 79 bytes gives 3, 78 bytes gives 2.
       if (stream.Length == 0)
         return 0;
       else
-        return (int)(stream.Length / CacheFileInfo.INT_FileInfoSize);
+        return (int)((stream.Length - sizeof(int)) / CacheFileInfo.INT_FileInfoSize);
     }
 
     public bool Contains(string fileName)

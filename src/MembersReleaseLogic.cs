@@ -14,6 +14,8 @@ namespace DevExpress.SolriNex.StructuralParser
 		public static bool ReleaseAllLogic(ICachedMemberType type, IPriority priority, long currentTime)
 		{
 			MembersAccessPriority priority_copy = priority as MembersAccessPriority;
+			if (priority_copy == null)
+				return false;
 			return currentTime - priority_copy.LastAccessTime > FrequentAccess;
 		}
 

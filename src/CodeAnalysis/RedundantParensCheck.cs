@@ -69,8 +69,6 @@ namespace DevExpress.SolriNex.StructuralParser.CodeAnalysis {
 		bool CheckSubAddOperations(BinaryOperatorType op, BinaryOperatorType parensOp) {
 			if(!IsSubOrAdd(op) || !IsSubOrAdd(parensOp))
 				return false;
-			if(IsSub(op))
-				return IsSub(parensOp);
 			// Under Add, a Subtract or Add child regroups the same way: a + (b - c) equals a + b -
 			// c.
 			if(IsAdd(op))
@@ -90,8 +88,8 @@ namespace DevExpress.SolriNex.StructuralParser.CodeAnalysis {
 					BinaryOperatorType parentOp = parentBinary.BinaryOperator;
 					BinaryOperatorType childOp = binaryOp.BinaryOperator;
 					if(parentOp == childOp) {
-						// Division is not associative, so a / (b / c) keeps its parens.
-						if(parentOp == BinaryOperatorType.Divide && childOp == BinaryOperatorType.Divide)
+						// Only + and * regroup on the right: a - (b - c) and a / (b / c) keep their parens.
+						if(parentBinary.RightSide == exprContainerNode && parentOp != BinaryOperatorType.Add && parentOp != BinaryOperatorType.Multiply)
 							return false;
 						return true;
 					}
@@ -116,13 +114,11 @@ namespace DevExpress.SolriNex.StructuralParser.CodeAnalysis {
 		bool CanRemoveParensFromUnaryOperator(UnaryOperatorExpression unaryOp) {
 			if(unaryOp == null)
 				return false;
-			// A dereference whose container sits under a reference expression keeps its parens:
-			// (*p).x groups differently from *p.x.
-			if(unaryOp.UnaryOperator == UnaryOperatorType.PointerDereference) {
-				LanguageElement parent = unaryOp.Parent;
-				if(parent.Parent is IReferenceExpression && !parent.IsDetailNode)
-					return false;
-			}
+			// A unary operator whose container sits under a reference expression keeps its parens:
+			// (*p).x and (-a).x group differently from *p.x and -a.x.
+			LanguageElement parent = unaryOp.Parent;
+			if(parent.Parent is IReferenceExpression && !parent.IsDetailNode)
+				return false;
 			return true;
 		}
 

@@ -99,6 +99,42 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
       cache.Close();
     }
 
+    [Fact]
+    public void Write_FullClusters_TakeNoEmptyCluster()
+    {
+      CacheFileSystem cache = Open();
+      Assert.Equal(INT_ClusterSize, Write(cache, "a", 504));
+      Assert.Equal(3 * INT_ClusterSize, Write(cache, "b", 1008));
+      Assert.Equal(3 * INT_ClusterSize, Write(cache, "b", 504)); // frees 1
+      Assert.Equal(3 * INT_ClusterSize, Write(cache, "c", 504)); // reuses it
+      AssertAllReadBack(cache);
+      cache.Close();
+    }
+
+    [Fact]
+    public void Index_ReloadedRecordKeepsName_CutLastRecordIsDropped()
+    {
+      MemoryStream index = new MemoryStream();
+      CacheFileTable table = new CacheFileTable(index);
+      string name = CacheUtils.GetHashedFileName("a");
+      table.UpdateFileInfo(index, name, 10, 0);
+      table.UpdateTable(index, name, true);
+      table.Write(index);
+      Assert.Equal(10, new CacheFileTable(index).GetFileSize(name));
+
+      CacheFileSystem cache = Open();
+      Write(cache, "a", 10);
+      Write(cache, "b", 10);
+      cache.Close();
+      using (FileStream stream = File.OpenWrite(IndexPath))
+        stream.SetLength(stream.Length - 1);
+      _Expected.Remove("b");
+      cache = Open();
+      AssertAllReadBack(cache);
+      Assert.False(cache.FileExists(CacheUtils.GetHashedFileName("b")));
+      cache.Close();
+    }
+
     [Theory]
     [InlineData(false)]
     [InlineData(true)]

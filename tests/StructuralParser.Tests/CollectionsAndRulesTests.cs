@@ -113,6 +113,7 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
     public void Rules_KeepOtherPriorities()
     {
       OtherPriority priority = new OtherPriority();
+      Assert.False(MembersReleaseLogic.ReleaseAllLogic(null, priority, long.MaxValue));
       Assert.False(MembersReleaseLogic.ReleaseUnusedLogic(null, priority, long.MaxValue));
       Assert.False(MembersReleaseLogic.ReleaseNotOftenUsedLogic(null, priority, long.MaxValue));
       Assert.False(MembersReleaseLogic.ReleaseAllExceptMostPopularLogic(null, priority, long.MaxValue));

@@ -40,6 +40,11 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 		[InlineData(true, BinaryOperatorType.Multiply, BinaryOperatorType.Divide, true)]
 		[InlineData(false, BinaryOperatorType.Divide, BinaryOperatorType.Multiply, false)]
 		[InlineData(false, BinaryOperatorType.LessThan, BinaryOperatorType.Add, true)]
+		[InlineData(false, BinaryOperatorType.Subtract, BinaryOperatorType.Subtract, false)]
+		[InlineData(false, BinaryOperatorType.Modulus, BinaryOperatorType.Modulus, false)]
+		[InlineData(false, BinaryOperatorType.LessThan, BinaryOperatorType.LessThan, false)]
+		[InlineData(true, BinaryOperatorType.Subtract, BinaryOperatorType.Subtract, true)]
+		[InlineData(false, BinaryOperatorType.Add, BinaryOperatorType.Subtract, true)]
 		public void IsAvailable_InsideBinaryOperator_FollowsPrecedence(bool parensOnLeft, BinaryOperatorType op1, BinaryOperatorType op2, bool expected)
 		{
 			Assert.Equal(expected, new RedundantParensCheck().IsAvailable(Binary(parensOnLeft, op1, op2)));
@@ -63,9 +68,12 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 			Assert.True(check.IsAvailable(new ParenthesizedExpression(new ElementReferenceExpression("b", Ref("a")))));
 			Assert.False(check.IsAvailable(new ParenthesizedExpression(new ElementReferenceExpression("b", call))));
 
-			ParenthesizedExpression dereference = new ParenthesizedExpression(new UnaryOperatorExpression(UnaryOperatorType.PointerDereference, Ref("p")));
-			new ElementReferenceExpression("x", dereference);
-			Assert.False(check.IsAvailable(dereference));
+			foreach (UnaryOperatorType op in System.Enum.GetValues<UnaryOperatorType>())
+			{
+				ParenthesizedExpression unary = new ParenthesizedExpression(new UnaryOperatorExpression(op, Ref("p")));
+				new ElementReferenceExpression("x", unary);
+				Assert.False(check.IsAvailable(unary));
+			}
 
 			Assert.False(check.IsAvailable(null));
 			Assert.False(check.IsAvailable(Ref("x")));
