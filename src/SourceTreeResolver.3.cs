@@ -918,17 +918,13 @@ namespace DevExpress.SolriNex.StructuralParser
 			BaseVariable v = GetDeclaration(innerExpression) as BaseVariable;
 			if (v == null)
 				return;
-			// Checked in this order, so a variable marked both const and volatile only gets
-			// IsConst unless IsConstVolatile alone is set.
 			if (v.IsConst)
 			{
 				pointerExp.IsConst = true;
-				return;
 			}
 			if (v.IsVolatile)
 			{
 				pointerExp.IsVolatile = true;
-				return;
 			}
 			if (v.IsConstVolatile)
 			{

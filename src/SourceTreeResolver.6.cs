@@ -16,7 +16,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			foreach (ITypeElement baseType in ResolveAllBaseTypes(type))
 			{
-				IElementCollection matches = FindMatchingMembers(new IElementCollection(LiteModelUtils.GetMembers(baseType)), target);
+				IElementCollection matches = FindMatchingMembers(new IElementCollection(LiteModelUtils.GetMembers(baseType)), target, true);
 				if (matches != null && matches.Count > 0)
 					return GetBaseMember((IMemberElement)matches[0]);
 			}

@@ -135,13 +135,14 @@ namespace DevExpress.SolriNex.StructuralParser
                 {
                     IElement elem = members_result[0];
                     // A type reference can only bind to a type or namespace, so a member hit whose
-                    // first element is anything else is ignored and the search continues.
+                    // first element is anything else is ignored and the search continues; so is a
+                    // constructor, whose name is its class's and which no name binds to.
                     if (expr as ITypeReferenceExpression != null)
                     {
 						if (ElementFilters.IsTypeOrNamespace(elem))
 							return members_result;
 					}
-                    else
+                    else if (!ElementFilters.IsConstructor(elem))
 						return members_result;
 				}
 

@@ -140,7 +140,7 @@ namespace DevExpress.SolriNex.Core
 		}
 		public string GetBasicEventName(IExpression expression)
 		{
-			string name = expression.Name;
+			string name = expression == null ? null : expression.Name;
 			if (!(expression is IReferenceExpression) || GetLanguageID(expression) != Basic
 				|| name.Length <= BasicEventSuffix.Length || !name.EndsWith(BasicEventSuffix, StringComparison.OrdinalIgnoreCase))
 				return null;

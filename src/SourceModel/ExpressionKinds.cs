@@ -482,15 +482,11 @@ namespace DevExpress.SolriNex.StructuralParser
 	}
 
 	/// <summary>
-	/// .Name without a qualifier: a member of the object of an enclosing With block or object
-	/// initializer.
+	/// The implicit qualifier of .Name: it stands for the object of an enclosing With block or
+	/// object initializer, and resolves to that object's type.
 	/// </summary>
 	public class MemberAccessExpression : Expression, IMemberAccessExpression
 	{
-		public MemberAccessExpression(string name)
-			: base(name)
-		{
-		}
 		public override IElement Resolve(ISourceTreeResolver resolver)
 		{
 			return resolver.Resolve(this);

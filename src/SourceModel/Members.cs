@@ -33,7 +33,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		public bool IsAbstract
 		{
-			get { return _IsAbstract; }
+			get { return _IsAbstract || Parent is Interface; }
 			set { _IsAbstract = value; }
 		}
 		public bool IsNew

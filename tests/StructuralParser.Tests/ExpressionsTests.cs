@@ -124,16 +124,19 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 			Assert.Equal(new[] { "X", "Radius" }, members.Select(member => member.Name));
 			Assert.Equal("System.Double", _Resolver.ResolveElementType(members[1]).FullName);
 
-			MemberInitializerExpression radius = new MemberInitializerExpression("Radius", new MemberAccessExpression("Radius"));
+			ElementReferenceExpression memo = new ElementReferenceExpression("Radius", new MemberAccessExpression());
+			MemberInitializerExpression radius = new MemberInitializerExpression("Radius", memo);
 			ObjectCreationExpression circle = new ObjectCreationExpression(T("Circle"));
 			circle.ObjectInitializer = new ObjectInitializerExpression(radius);
 			Assert.Equal("Shapes.Circle", Resolve(circle));
 			Assert.Equal("System.Double", TypeOf(radius));
-			Assert.Equal("Shapes.Circle", TypeOf(radius.Value));
+			Assert.Equal("System.Double", TypeOf(memo));
+			Assert.Equal("Shapes.Circle", TypeOf(memo.Source));
 
-			MemberAccessExpression inWith = new MemberAccessExpression("Radius");
+			ElementReferenceExpression inWith = new ElementReferenceExpression("Radius", new MemberAccessExpression());
 			_Body.AddNode(new With(Ref("c"))).AddNode(inWith);
-			Assert.Equal("Shapes.Circle", TypeOf(inWith));
+			Assert.Equal("System.Double", TypeOf(inWith));
+			Assert.Equal("Shapes.Circle", TypeOf(inWith.Source));
 		}
 
 		[Fact]

@@ -93,7 +93,7 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 		/// lib.h: struct Point { int x; }; typedef Point PointAlias; namespace Lib { class Widget { static int count; }; int create(); }
 		/// namespace Util { int helper(); }
 		/// main.cpp: #include "lib.h"; using namespace Lib; using Util::helper; int main() { Point* p; const int limit;
-		/// volatile int level; ... }
+		/// volatile int level; const volatile int both; ... }
 		/// </summary>
 		[Fact]
 		public void CPlusPlus_IncludesUsingsTypedefsPointersAndQualifiers()
@@ -117,6 +117,7 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 			Use(body, new Variable("p", new TypeReferenceExpression(TypeRef("Point"), TypeReferenceType.Pointer, 0)), 2);
 			Variable limit = Use(body, new Variable("limit", TypeRef("int")) { IsConst = true }, 3);
 			Variable level = Use(body, new Variable("level", TypeRef("int")) { IsVolatile = true }, 4);
+			Use(body, new Variable("both", TypeRef("int")) { IsConst = true, IsVolatile = true }, 5);
 
 			try
 			{
@@ -137,6 +138,8 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 				Assert.Equal("System.Int32", constType.FullName);
 				Assert.True(constType.IsConst && !constType.IsVolatile);
 				Assert.True(volatileType.IsVolatile && !volatileType.IsConst);
+				LitePointerTypeReferenceExpression pointer = Assert.IsType<LitePointerTypeReferenceExpression>(resolver.ResolveExpression(Use(body, new AddressOfExpression(Ref("both")), 17)));
+				Assert.True(pointer.IsConst && pointer.IsVolatile);
 			}
 			finally
 			{

@@ -92,6 +92,10 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 			Assert.Same(_Radius, found[0]);
 			Assert.Same(_Circle, sourceType);
 			Assert.Empty(resolver.FindDeclarationForExpression(Use(Ref("Unknown"), 12)));
+			Assert.Empty(resolver.FindDeclarationForExpression(null));
+			Assert.Null(resolver.FindFirstDeclaration(null));
+			_Circle.AddNode(new Method("Circle", null) { IsConstructor = true });
+			Assert.Same(_Radius, resolver.FindFirstDeclaration(Use(Ref("Radius", Ref("Circle")), 12)));
 		}
 
 		[Fact]

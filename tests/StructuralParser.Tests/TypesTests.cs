@@ -137,6 +137,16 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 			IElementCollection shapeMembers = new IElementCollection(_Shape.Nodes);
 			Assert.Same(_Move, _Resolver.FindMatchingMember(shapeMembers, _CircleMove));
 			Assert.Equal(new IElement[] { _Move }, _Resolver.FindMatchingMembers(shapeMembers, _CircleMove).ToArray());
+
+			Method brush = Add(_IShape, new Method("Brush", Type("void")));
+			Class poodle = Add(_Shapes, new Class("Poodle"));
+			poodle.AddAncestor(Type("IShape"));
+			poodle.AddAncestor(Type("IDisposable"));
+			Method poodleBrush = Add(poodle, new Method("Brush", Type("void")));
+			Assert.Same(brush, _Resolver.GetBaseMember(poodleBrush));
+			Assert.True(_Resolver.IsDeclarationOverriden(brush, poodleBrush));
+			Method dispose = Add(poodle, new Method("Dispose", Type("void")) { NameQualifier = new ElementReferenceExpression("IDisposable") });
+			Assert.Equal("System.IDisposable.Dispose", _Resolver.GetBaseMember(dispose).FullName);
 		}
 
 		[Fact]
