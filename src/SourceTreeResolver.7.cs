@@ -30,7 +30,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// <summary>
 		/// The members named like the reference in the type of its qualifier (the current type when
 		/// it has none) that take the arguments; when that type has none, those of its nearest base
-		/// type that has any, unless searchOnlyInCurrentClass.
+		/// type that has any, unless searchOnlyInCurrentClass or it names a Basic constructor (New).
 		/// </summary>
 		IElementCollection FindInstanceMemberDeclarations(IExpression element, IExpressionCollection arguments, bool searchOnlyInCurrentClass, bool filterByArguments)
 		{
@@ -38,11 +38,11 @@ namespace DevExpress.SolriNex.StructuralParser
 			ITypeElement type = reference != null && reference.Source != null ? ResolveSource(reference.Source) as ITypeElement : GetParentType(element);
 			if (type == null)
 				return IElementCollection.Empty;
+			string name = LiteModelUtils.GetSignaturePart(element);
 			ArrayList types = new ArrayList();
 			types.Add(type);
-			if (!searchOnlyInCurrentClass)
+			if (!searchOnlyInCurrentClass && !IsConstructorReference(element, name))
 				types.AddRange(ResolveAllBaseTypes(type));
-			string name = LiteModelUtils.GetSignaturePart(element);
 			bool caseSensitive = IsLanguageCaseSensitive(element);
 			bool useTypeArguments = LiteModelUtils.HasGenericNameSeparator(name);
 			foreach (ITypeElement candidate in types)
@@ -50,6 +50,8 @@ namespace DevExpress.SolriNex.StructuralParser
 				// Private members of base types, and internal ones this project may not see, are left out.
 				IEnumerable<IElement> members = candidate == type ? type.Members.GetEnumerable() : GetVisibleMembers(candidate, GetMemberVisibilityFilter(candidate, element));
 				IElementCollection found = ActivateGenericElements(FindMembersOrGetSetMethods(members, name, caseSensitive, useTypeArguments), element);
+				if (found.Count == 0 && candidate is IDelegateElement)
+					found = FindDelegateMembers((IDelegateElement)candidate, element, name) ?? found;
 				IElementCollection result = FilterMembers(found, arguments, filterByArguments);
 				if (result.Count > 0)
 					return result;

@@ -7,8 +7,8 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// <summary>
 	/// Keeps the members whose parameters take the arguments (count, ref/out, params arrays,
 	/// optional parameters, types) and, unless SkipOverloadResolution, of those the best overloads:
-	/// the ones with the most arguments of exactly their parameter's type. With filterByArguments
-	/// off or no arguments (null) it keeps every member.
+	/// the ones with the most arguments of exactly their parameter's type, the better first. With
+	/// filterByArguments off or no arguments (null) it keeps every member.
 	/// </summary>
 	public class MemberWithParametersFilter : IElementCollectionFilter
 	{
@@ -58,9 +58,31 @@ namespace DevExpress.SolriNex.StructuralParser
 					result.Clear();
 					best = exactMatches;
 				}
-				result.Add(element);
+				// The better of the overloads that fit alike goes before the others.
+				int position = 0;
+				while (position < result.Count && !(filter && !_SkipOverloadResolution && IsBetter(element, result[position])))
+					position++;
+				result.Insert(position, element);
 			}
 			return result;
+		}
+
+		/// <summary>
+		/// True when each parameter type of first that takes an argument converts to second's and one
+		/// does not convert back, or on a full tie first needs no params expansion and second does.
+		/// </summary>
+		bool IsBetter(IElement first, IElement second)
+		{
+			bool better = false, firstExpanded = false, secondExpanded = false;
+			for (int i = 0; i < _Arguments.Count; i++)
+			{
+				IElement firstType = GetParameterType(first, i, ref firstExpanded);
+				IElement secondType = GetParameterType(second, i, ref secondExpanded);
+				if (GetConversion(_Resolver, firstType, secondType, false) == 0)
+					return false;
+				better |= GetConversion(_Resolver, secondType, firstType, false) == 0;
+			}
+			return better || (!firstExpanded && secondExpanded);
 		}
 
 		/// <summary>
@@ -71,22 +93,32 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			if (!new ParamsCountAndDirectionFilter(_Arguments).Apply(element))
 				return -1;
-			ParameterDeclarationCollection parameters = ParamsCountAndDirectionFilter.GetParameters(element);
 			int result = 0;
+			bool expanded = false;
 			for (int i = 0; i < _Arguments.Count; i++)
 			{
-				IParameterElement parameter = (IParameterElement)parameters[Math.Min(i, parameters.Count - 1)];
-				IElement parameterType = _Resolver.ResolveElementType(parameter);
-				int conversion = GetConversion(_Resolver, GetArgumentType(i), parameterType, _ArgumentCanBeUnresolved);
-				// An argument for a params array that is not an array itself is one of its elements.
-				if (conversion == 0 && parameter.Direction == ArgumentDirection.ParamArray && parameterType is ITypeReferenceExpression)
-					conversion = GetConversion(_Resolver, GetArgumentType(i), _Resolver.ResolveExpression(((ITypeReferenceExpression)parameterType).BaseType), _ArgumentCanBeUnresolved);
+				int conversion = GetConversion(_Resolver, GetArgumentType(i), GetParameterType(element, i, ref expanded), _ArgumentCanBeUnresolved);
 				if (conversion == 0)
 					return -1;
 				if (conversion == 2)
 					result++;
 			}
 			return result;
+		}
+
+		/// <summary>
+		/// The type of the parameter that takes the argument at index; for an argument of a params
+		/// array that is not an array itself, the array's element type (expanded is set then).
+		/// </summary>
+		IElement GetParameterType(IElement element, int index, ref bool expanded)
+		{
+			ParameterDeclarationCollection parameters = ParamsCountAndDirectionFilter.GetParameters(element);
+			IParameterElement parameter = (IParameterElement)parameters[Math.Min(index, parameters.Count - 1)];
+			IElement parameterType = _Resolver.ResolveElementType(parameter);
+			if (parameter.Direction != ArgumentDirection.ParamArray || !(parameterType is ITypeReferenceExpression) || GetConversion(_Resolver, GetArgumentType(index), parameterType, _ArgumentCanBeUnresolved) != 0)
+				return parameterType;
+			expanded = true;
+			return _Resolver.ResolveExpression(((ITypeReferenceExpression)parameterType).BaseType);
 		}
 
 		IElement GetArgumentType(int index)

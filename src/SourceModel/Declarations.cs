@@ -133,7 +133,10 @@ namespace DevExpress.SolriNex.StructuralParser
 		public override LanguageElementType ElementType { get { return LanguageElementType.Delegate; } }
 		public ITypeReferenceExpression Type { get { return _Type; } }
 		public ParameterDeclarationCollection Parameters { get { return _Parameters; } }
-		public IElementCollection DelegateMethods { get { return new IElementCollection(); } }
+		/// <summary>
+		/// Its Invoke method: a lite method with the delegate's return type and parameters.
+		/// </summary>
+		public IElementCollection DelegateMethods { get { return new IElementCollection { GenericElementActivator.ActivateMember(this, "Invoke", null, this) }; } }
 	}
 
 	/// <summary>

@@ -96,7 +96,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// A lite copy of a typed member (method, property, field, event, parameter) under parent,
 		/// its type references activated; a member without a type is shared as it is.
 		/// </summary>
-		static IElement ActivateMember(IElement member, string name, Hashtable map, IElement parent)
+		internal static IElement ActivateMember(IElement member, string name, Hashtable map, IElement parent)
 		{
 			IHasType typed = member as IHasType;
 			if (typed == null || typed.Type == null)

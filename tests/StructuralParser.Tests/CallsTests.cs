@@ -1,3 +1,4 @@
+using DevExpress.SolriNex.Core;
 using System.Linq;
 using Xunit;
 
@@ -16,6 +17,7 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
   ///   class Drawing { Circle c; void Run() { ...the expressions of each test... } }
   /// }
   /// </summary>
+  [Collection("ParserServices")]
   public class CallsTests
   {
     Class _Circle;
@@ -93,6 +95,10 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 
       MethodCallExpression throughField = Call(new ElementReferenceExpression("OnScaled", C()), Double(2.0));
       Assert.Equal(new IElement[] { _Handler }, _Resolver.FindMethodOrDelegateDeclarations(throughField.Source, throughField.Arguments));
+      MethodCallExpression invoke = Call(new MethodReferenceExpression("Invoke", throughField.Source), Double(2.0));
+      Assert.Equal("Invoke", Assert.Single(_Resolver.FindMethodOrDelegateDeclarations(invoke.Source, invoke.Arguments)).Name);
+      Assert.Equal("System.Double", _Resolver.ResolveExpression(invoke).FullName);
+      Assert.Single(Methods(invoke, true));
 
       ElementReferenceExpression group = new ElementReferenceExpression("Scale", C());
       _Run.AddNode(group);
@@ -101,6 +107,56 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
       Call("Apply", passed);
       Assert.Equal(new IElement[] { _ScaleDouble }, _Resolver.ResolveMethodGroup(passed).Children);
       Assert.Same(_Handler, _Resolver.ResolveExpression(passed));
+    }
+
+    [Fact]
+    public void BetterOverloadComesFirst()
+    {
+      Method widenDouble = Add(_Circle, new Method("Widen", T("double"), new Param("v", T("double"))));
+      Method widenLong = Add(_Circle, new Method("Widen", T("long"), new Param("v", T("long"))));
+      Add(_Circle, new Method("Take", T("void"), new Param("o", T("object"))));
+      Method takeShape = Add(_Circle, new Method("Take", T("void"), new Param("s", T("Shape"))));
+      Add(_Circle, new Method("Join", T("void"), new Param("parts", new TypeReferenceExpression(T("string"), TypeReferenceType.Array, 1)) { Direction = ArgumentDirection.ParamArray }));
+      Method join = Add(_Circle, new Method("Join", T("void"), new Param("a", T("string")), new Param("b", T("string"))));
+      PrimitiveExpression text = new PrimitiveExpression("a", PrimitiveType.String);
+      MethodCallExpression widen = Call("Widen", Int(7));
+      Assert.Equal(new IElement[] { widenLong, widenDouble }, Methods(widen, true));
+      Assert.Equal("System.Int64", _Resolver.ResolveExpression(widen).FullName);
+      Assert.Same(takeShape, Methods(Call("Take", C()), true)[0]);
+      Assert.Same(join, Methods(Call("Join", text, text), true)[0]);
+    }
+
+    /// <summary>
+    /// Class Account: Sub New(owner As String), Sub New(). Class SavingsAccount Inherits Account: Sub New(rate As Double).
+    /// </summary>
+    [Fact]
+    public void Basic_MeNewCallsOwnConstructorsOnly()
+    {
+      ParserServices.SetLanguageService(new LanguageService(LanguageService.Basic));
+      try
+      {
+        LanguageElement bank = new ProjectElement("Bank", "/tmp") { Language = LanguageService.Basic }.AddFile(new SourceFile("Bank.vb")).AddNode(new Namespace("Bank"));
+        Class account = Add(bank, new Class("Account"));
+        Method owner = Add(account, new Method("New", null, new Param("owner", T("String"))) { IsConstructor = true });
+        Add(account, new Method("New", null) { IsConstructor = true });
+        Class savings = Add(bank, new Class("SavingsAccount"));
+        savings.PrimaryAncestor = T("Account");
+        Add(savings, new Method("New", null, new Param("rate", T("Double"))) { IsConstructor = true });
+        Method run = Add(savings, new Method("Run", null));
+        SourceTreeResolver resolver = new SourceTreeResolver();
+        IElementCollection New(IExpression me, params IExpression[] arguments)
+        {
+          MethodCallExpression call = (MethodCallExpression)run.AddNode(new MethodCallExpression(new MethodReferenceExpression("New", me), arguments));
+          return resolver.FindMethodDeclarations(call.Source, call.Arguments, false, true);
+        }
+        PrimitiveExpression branch = new PrimitiveExpression("branch", PrimitiveType.String);
+        Assert.Empty(New(new ThisReferenceExpression { Name = "Me" }, branch));
+        Assert.Equal(new IElement[] { owner }, New(new BaseReferenceExpression { Name = "MyBase" }, branch));
+      }
+      finally
+      {
+        ParserServices.SetLanguageService(new LanguageService());
+      }
     }
 
     [Fact]
