@@ -364,18 +364,11 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 
 		/// <summary>
-		/// Members declared at the root of the project's files, outside any namespace.
+		/// Members declared at the root of the start's file, outside any namespace.
 		/// </summary>
 		IElementCollection FindMembersInTheDefaultNamespace(IElement start, string name)
 		{
-			IElementCollection result = new IElementCollection();
-			IProjectElement project = GetProject(start);
-			if (project == null)
-				return start != null && start.FirstFile != null ? FindNamespaceGlobals(start.FirstFile.Children, name) : result;
-			ISourceFileCollection files = project.GetAllFiles();
-			for (int i = 0; i < files.Count; i++)
-				result.AddRange(FindNamespaceGlobals(files[i].Children, name));
-			return result;
+			return start != null && start.FirstFile != null ? FindNamespaceGlobals(start.FirstFile.Children, name) : new IElementCollection();
 		}
 
 		/// <summary>

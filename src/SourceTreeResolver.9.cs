@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using DevExpress.Xml;
 
 namespace DevExpress.SolriNex.StructuralParser
@@ -17,21 +16,9 @@ namespace DevExpress.SolriNex.StructuralParser
 			if (parent == null)
 				return result;
 			CompleteElementIfNeeded(parent);
-			List<IElement> scopes = new List<IElement>();
-			scopes.Add(parent);
-			IProjectElement project = parent is INamespaceElement ? parent.Project : null;
-			if (project != null)
-			{
-				ISourceFileCollection files = project.GetAllFiles();
-				for (int i = 0; i < files.Count; i++)
-					foreach (IElement element in files[i].AllChildren)
-						if (element != parent && element is INamespaceElement && LiteModelUtils.NamesMatch(element.FullName, parent.FullName, IsLanguageCaseSensitive(element)))
-							scopes.Add(element);
-			}
-			foreach (IElement scope in scopes)
-				foreach (IElement child in scope.Children)
-					if (child.ElementType == LanguageElementType.Module)
-						result.Add(child);
+			foreach (IElement child in LiteModelUtils.GetScopeChildren(parent))
+				if (child.ElementType == LanguageElementType.Module)
+					result.Add(child);
 			return result;
 		}
 

@@ -502,7 +502,7 @@ namespace DevExpress.SolriNex.StructuralParser
 					return result;
 				}
 
-				result = FindNamespaceGlobals(currentNamespace.Children, name);
+				result = FindNamespaceGlobals(LiteModelUtils.GetScopeChildren(currentNamespace), name);
 				if(result != null)
 					CompleteElementsIfNeeded((IElement[])result.ToArray(typeof(IElement)));
 				return result;

@@ -93,6 +93,25 @@ namespace DevExpress.SolriNex.StructuralParser
 			IElementCollection found = FindElements(elements, name, caseSensitive, HasGenericNameSeparator(name));
 			return found == null || found.Count == 0 ? null : found[0];
 		}
+		/// <summary>
+		/// The children of scope; for a namespace of a project, those of every declaration of that
+		/// namespace in the project's files.
+		/// </summary>
+		public static IElementCollection GetScopeChildren(IElement scope)
+		{
+			IElementCollection result = new IElementCollection();
+			result.AddRange(scope.Children);
+			IProjectElement project = scope is INamespaceElement ? scope.Project : null;
+			if (project != null)
+			{
+				ISourceFileCollection files = project.GetAllFiles();
+				for (int i = 0; i < files.Count; i++)
+					foreach (IElement element in files[i].AllChildren)
+						if (element != scope && element is INamespaceElement && NamesMatch(element.FullName, scope.FullName, IsCaseSensitive(element)))
+							result.AddRange(element.Children);
+			}
+			return result;
+		}
 		public static IElementCollection FindFields(ITypeElement type, string name, bool caseSensitive, bool useTypeArguments)
 		{
 			return new PredicateElementFilter(element => element is IFieldElement).Apply(FindMembers(type, name, caseSensitive, useTypeArguments));

@@ -60,7 +60,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			IElement result = project.FindElementByFullName(scopeName + "." + name);
 			IElement scope = result == null ? project.FindElementByFullName(scopeName) : null;
 			if (scope != null)
-				result = LiteModelUtils.FindElement(scope.Children, name, caseSensitive);
+				result = LiteModelUtils.FindElement(LiteModelUtils.GetScopeChildren(scope), name, caseSensitive);
 			return result;
 		}
 

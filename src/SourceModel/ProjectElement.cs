@@ -36,9 +36,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		public SourceFile AddFile(SourceFile file)
 		{
 			AddNode(file);
-			FileReferencesCache cache = new FileReferencesCache();
-			cache.LiteElements.AddRange(file.Nodes);
-			_SourceModel.FileTables[file] = cache;
+			_SourceModel.FileTables[file] = new FileReferencesCache(file.Nodes);
 			return file;
 		}
 
@@ -59,6 +57,8 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			if (String.IsNullOrEmpty(fileName) || String.IsNullOrEmpty(_Folder))
 				return fileName;
+			if (fileName.StartsWith("~/"))
+				fileName = fileName.Substring(2);
 			return Path.GetFullPath(Path.Combine(_Folder, fileName.Replace('\\', Path.DirectorySeparatorChar)));
 		}
 

@@ -48,11 +48,17 @@ namespace DevExpress.SolriNex.StructuralParser
 	}
 
 	/// <summary>
-	/// The root elements of one file, as the project's source model keeps them.
+	/// The root elements of one file, as the project's source model keeps them: the file's own
+	/// node list, so nodes added after the file joined the project are seen.
 	/// </summary>
 	public class FileReferencesCache
 	{
-		IElementCollection _LiteElements = new IElementCollection();
+		IElementCollection _LiteElements;
+
+		public FileReferencesCache(IElementCollection liteElements)
+		{
+			_LiteElements = liteElements;
+		}
 
 		public IElementCollection LiteElements { get { return _LiteElements; } }
 	}

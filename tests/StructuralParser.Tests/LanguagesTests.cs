@@ -94,9 +94,10 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 		/// namespace Util { int helper(); }
 		/// main.cpp: #include "lib.h"; using namespace Lib; using Util::helper; int main() { Point* p; const int limit;
 		/// volatile int level; ... }
+		/// mesh.cpp: namespace Lib { int tessellate(); }. island.cpp (includes nothing): void island() { main; }
 		/// </summary>
 		[Fact]
-		public void CPlusPlus_IncludesUsingsTypedefsPointersAndQualifiers()
+		public void CPlusPlus_IncludesUsingsTypedefsPointersQualifiersReopenedNamespacesAndFileRoots()
 		{
 			ProjectElement project = new ProjectElement("Native", "/tmp/native") { Language = LanguageService.CPlusPlus };
 			SourceFile header = project.AddFile(new SourceFile("lib.h"));
@@ -117,6 +118,8 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 			Use(body, new Variable("p", new TypeReferenceExpression(TypeRef("Point"), TypeReferenceType.Pointer, 0)), 2);
 			Variable limit = Use(body, new Variable("limit", TypeRef("int")) { IsConst = true }, 3);
 			Variable level = Use(body, new Variable("level", TypeRef("int")) { IsVolatile = true }, 4);
+			Method tessellate = (Method)project.AddFile(new SourceFile("mesh.cpp")).AddNode(new Namespace("Lib")).AddNode(new Method("tessellate", TypeRef("int")));
+			Method island = (Method)project.AddFile(new SourceFile("island.cpp")).AddNode(new Method("island", null));
 
 			try
 			{
@@ -127,6 +130,9 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 				Assert.Same(point, resolver.ResolveExpression(Use(body, TypeRef("PointAlias"), 13)));
 				Assert.Same(x, resolver.FindFirstDeclaration(Use(body, Ref("x", Ref("p")), 14)));
 				Assert.Same(count, resolver.FindFirstDeclaration(Use(body, Ref("count", Ref("Widget", Ref("Lib"))), 15)));
+				Assert.Same(tessellate, resolver.FindFirstDeclaration(Use(body, Ref("tessellate"), 17)));
+				Assert.Same(tessellate, resolver.FindFirstDeclaration(Use(body, Ref("tessellate", Ref("Lib")), 18)));
+				Assert.Empty(resolver.FindDeclarationForExpression(Use(island, Ref("main"), 2)));
 
 				ITypeReferenceExpression created = Assert.IsAssignableFrom<ITypeReferenceExpression>(resolver.ResolveExpression(Use(body, new ObjectCreationExpression(TypeRef("Point")), 16)));
 				Assert.Equal(TypeReferenceType.Pointer, created.TypeReferenceType);
@@ -145,20 +151,20 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 		}
 
 		/// <summary>
-		/// Site.master: a server tag MainContent (its file snapshot is taken when the file is added).
-		/// Default.aspx: &lt;%@ Page MasterPageFile="Site.master" Inherits="_Default" %&gt;, class _Default { string Title;
+		/// Site.master: a server tag MainContent (added after the file joined the project).
+		/// Default.aspx: &lt;%@ Page MasterPageFile="~/Site.master" Inherits="_Default" %&gt;, class _Default { string Title;
 		/// a content tag naming MainContent; tags, and an HTML element inside a panel, using Title }.
+		/// Lost.aspx: MasterPageFile="Gone.master" (no such file), class Lost { a content tag naming MainContent }.
 		/// </summary>
 		[Fact]
 		public void WebPages_MasterPageControlsPageClassAndServerTags()
 		{
 			ProjectElement project = new ProjectElement("Site", "/tmp/site");
-			SourceFile master = new SourceFile("Site.master");
+			SourceFile master = project.AddFile(new SourceFile("Site.master"));
 			Variable mainContent = (Variable)master.AddNode(new Variable("MainContent", TypeRef("ContentPlaceHolder")) { IsAspxTag = true, IsRunAtServer = true });
-			project.AddFile(master);
 			SourceFile page = project.AddFile(new SourceFile("Default.aspx"));
 			PageDirective directive = (PageDirective)page.AddNode(new PageDirective());
-			directive.AddAttribute("MasterPageFile", "Site.master");
+			directive.AddAttribute("MasterPageFile", "~/Site.master");
 			HtmlAttribute inherits = directive.AddAttribute("Inherits", "_Default");
 			Class pageClass = (Class)page.AddNode(new Class("_Default"));
 			Variable title = (Variable)pageClass.AddNode(new Variable("Title", TypeRef("string")));
@@ -172,9 +178,14 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 			HtmlElement div = (HtmlElement)panel.AddNode(new HtmlElement("div"));
 			ElementReferenceExpression inHtml = Ref("Title");
 			div.AddAttribute("title", "Title").AddDetailNode(inHtml);
+			SourceFile lost = project.AddFile(new SourceFile("Lost.aspx"));
+			((PageDirective)lost.AddNode(new PageDirective())).AddAttribute("MasterPageFile", "Gone.master");
+			ElementReferenceExpression lostId = Ref("MainContent");
+			lost.AddNode(new Class("Lost")).AddNode(new Variable("Content1", TypeRef("Content"), lostId) { IsAspxTag = true, IsRunAtServer = true, NodeLink = new HtmlElement("asp:Content") });
 
 			SourceTreeResolver resolver = new SourceTreeResolver();
 			Assert.Same(mainContent, resolver.FindFirstDeclaration(placeHolderId));
+			Assert.Empty(resolver.FindDeclarationForExpression(lostId));
 			Assert.Same(pageClass, resolver.GetDeclaration(inherits));
 			Assert.Same(title, resolver.FindFirstDeclaration(inServerTag));
 			Assert.Empty(resolver.FindDeclarationForExpression(inClientTag));
