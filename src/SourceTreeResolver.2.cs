@@ -61,9 +61,8 @@ namespace DevExpress.SolriNex.StructuralParser {
                     return members;
 
                 current = parentNamespace;
-                // At the default-namespace level the prefix stays empty. Every StartsWith test
-                // then passes, so every non-null candidate from the project is accepted there, not
-                // only those outside any namespace.
+                // The default-namespace level takes only modules outside any namespace; a namespace
+                // level only modules of exactly that namespace.
                 string namespaceText = string.Empty;
                 if (!isDefaultNamespace)
                     namespaceText = current.FullName;
@@ -74,7 +73,7 @@ namespace DevExpress.SolriNex.StructuralParser {
                         if (isDefaultNamespace && IsInDefaultNamespace(element))
                             members.Add(element);
                         else {
-                            if (element.FullName.StartsWith(namespaceText))
+                            if (GetParentNamespace(element) != null && GetParentNamespace(element).FullName == namespaceText)
                                 members.Add(element);
                         }
                     }

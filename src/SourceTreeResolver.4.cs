@@ -1466,7 +1466,6 @@ namespace DevExpress.SolriNex.StructuralParser
 				IMemberElement member = (IMemberElement)element;
 				return member.Visibility == MemberVisibility.Public
 					|| member.Visibility == MemberVisibility.Published
-					|| member.Visibility == MemberVisibility.Private
 					|| (member.Visibility == MemberVisibility.Internal
 						// the element might be from another file that uses InternalsVisibleTo
 						&& InternalsAreVisibleToProject(element, project));

@@ -582,7 +582,7 @@ namespace DevExpress.SolriNex.StructuralParser
                 return MemberWithParametersSearcher.FilterByContext(this, expr, members);
             }
             IElementCollection delegateMethods = new IElementCollection();
-            MemberWithParametersFilter filter = new MemberWithParametersFilter(this, arguments, true);
+            MemberWithParametersFilter filter = new MemberWithParametersFilter(this, arguments, filterByArguments);
             // Whether an argument may stay unresolved follows the caller's filterByArguments flag.
             filter.ArgumentCanBeUnresolved = filterByArguments;
             IElementCollection membersWithVariableTypes = new IElementCollection();
@@ -775,9 +775,7 @@ namespace DevExpress.SolriNex.StructuralParser
             {
                 IElement type = elements[i];
                 bool useTypeArgs = LiteModelUtils.HasGenericNameSeparator(name);
-                // Members are taken from the element passed in, not from the declaration at this
-                // index.
-                IElementCollection members = GetVisibleMembers(element, filter);
+                IElementCollection members = GetVisibleMembers(type, filter);
                 IElementCollection itemsWithMatchingName = LiteModelUtils.FindElements(members, name, caseSensitive, useTypeArgs);
                 if (itemsWithMatchingName != null && itemsWithMatchingName.Count > 0)
                 {
@@ -1060,7 +1058,7 @@ namespace DevExpress.SolriNex.StructuralParser
             if (cache.ContainsModuleMembers(parent, name, caseSensitive))
                 return cache.GetModuleMembers(parent, name, caseSensitive);
             IElementCollection result = FindModuleMembersInternal(parent, name, caseSensitive);
-            cache.AddModuleMembers(parent, name, result);
+            cache.AddModuleMembers(parent, name, caseSensitive, result);
             return result;
         }
     }

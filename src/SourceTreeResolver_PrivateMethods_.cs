@@ -72,15 +72,6 @@ namespace DevExpress.SolriNex.StructuralParser
 			// reference to one, so the search falls through to the outer scopes.
 			if (resultElement != null && resultElement != start)
 			{
-				IVariableDeclarationStatement varDecl = resultElement as IVariableDeclarationStatement;
-				// For an implicitly typed local, member lookup from start is preferred when it
-				// finds anything; otherwise the local itself is returned.
-				if (varDecl != null && varDecl.IsImplicit)
-				{
-					IElementCollection members = FindAllMembers(start, expr, name, true);
-					if(members != null && members.Count > 0)
-						return members;
-				}
                 // This overload's return value is discarded, unlike the other steps, which keep
                 // the activated element.
                 GenericElementActivator.ActivateGenericElementIfNeeded(resultElement, expr);

@@ -56,7 +56,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	{
 		bool ContainsModuleMembers(IElement parent, string name, bool caseSensitive);
 		IElementCollection GetModuleMembers(IElement parent, string name, bool caseSensitive);
-		void AddModuleMembers(IElement parent, string name, IElementCollection members);
+		void AddModuleMembers(IElement parent, string name, bool caseSensitive, IElementCollection members);
 		bool ContainsResolvedElement(IExpression expression);
 		IElement GetResolvedElement(IExpression expression);
 		void AddResolvedElement(IExpression expression, IElement element);

@@ -26,7 +26,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			HybridObjectStorage members;
 			return _ModuleMembers.TryGetValue(parent, out members) ? (IElementCollection)members.Get(name, !caseSensitive) : null;
 		}
-		public void AddModuleMembers(IElement parent, string name, IElementCollection members)
+		public void AddModuleMembers(IElement parent, string name, bool caseSensitive, IElementCollection members)
 		{
 			HybridObjectStorage storage;
 			if (!_ModuleMembers.TryGetValue(parent, out storage))
@@ -34,7 +34,7 @@ namespace DevExpress.SolriNex.StructuralParser
 				storage = new HybridObjectStorage();
 				_ModuleMembers.Add(parent, storage);
 			}
-			storage.Add(name, members);
+			storage.Add(name, members, !caseSensitive);
 		}
 		public bool ContainsResolvedElement(IExpression expression)
 		{

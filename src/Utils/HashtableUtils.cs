@@ -44,5 +44,13 @@ namespace DevExpress.SolriNex.Common
 			if (!_IgnoreCase.ContainsKey(key))
 				_IgnoreCase.Add(key, value);
 		}
+
+		/// <summary>
+		/// Stores the value for one case rule only, found again only under that rule.
+		/// </summary>
+		public void Add(string key, object value, bool ignoreCase)
+		{
+			(ignoreCase ? _IgnoreCase : _Exact)[key] = value;
+		}
 	}
 }

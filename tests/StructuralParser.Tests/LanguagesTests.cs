@@ -36,7 +36,8 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 		}
 
 		/// <summary>
-		/// Lib.vb: Namespace Lib / Module Helpers / Function Answer() As Integer.
+		/// Lib.vb: Namespace AppLib / Module Helpers / Function Answer() As Integer. Root.vb: Module Globals / Function Answer().
+		/// Cs.cs: namespace CsLib { Module Tools { int Count() } class Cs { void M() } }.
 		/// My.vb: Namespace My / Module MyProject / Property Forms As MyForms / Class MyForms.
 		/// Forms.vb: Namespace System.Windows.Forms / Class Form.
 		/// Main.vb: Namespace App / Class Form1 Inherits System.Windows.Forms.Form / Class Base (Sub New()) /
@@ -48,7 +49,11 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 		{
 			ProjectElement project = new ProjectElement("WinApp", "/tmp/winapp") { Language = LanguageService.Basic };
 			Method answer = new Method("Answer", TypeRef("Integer")) { IsStatic = true };
-			project.AddFile(new SourceFile("Lib.vb")).AddNode(new Namespace("Lib")).AddNode(new Module("Helpers")).AddNode(answer);
+			project.AddFile(new SourceFile("Lib.vb")).AddNode(new Namespace("AppLib")).AddNode(new Module("Helpers")).AddNode(answer);
+			Method rootAnswer = (Method)project.AddFile(new SourceFile("Root.vb")).AddNode(new Module("Globals")).AddNode(new Method("Answer", TypeRef("Integer")));
+			LanguageElement csLib = project.AddFile(new SourceFile("Cs.cs")).AddNode(new Namespace("CsLib"));
+			Method count = (Method)csLib.AddNode(new Module("Tools")).AddNode(new Method("Count", TypeRef("int")));
+			Method cs = (Method)csLib.AddNode(new Class("Cs")).AddNode(new Method("M", null));
 			Module myProject = new Module("MyProject");
 			project.AddFile(new SourceFile("My.vb")).AddNode(new Namespace("My")).AddNode(myProject);
 			myProject.AddNode(new Class("MyForms"));
@@ -73,8 +78,11 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 			try
 			{
 				SourceTreeResolver resolver = ResolverFor(LanguageService.Basic);
-				Assert.Same(answer, resolver.FindFirstDeclaration(Use(run, Ref("answer"), 10)));
-				Assert.Same(answer, resolver.FindFirstDeclaration(Use(run, Ref("Answer", Ref("Lib")), 11)));
+				resolver.SetResolvingCache(new ResolvingCache());
+				Assert.Same(rootAnswer, resolver.FindFirstDeclaration(Use(run, Ref("answer"), 10)));
+				Assert.Empty(resolver.FindDeclarationForExpression(Use(cs, Ref("count", Ref("CsLib")), 1)));
+				Assert.Same(count, resolver.FindFirstDeclaration(Use(run, Ref("Count", Ref("CsLib")), 19)));
+				Assert.Same(answer, resolver.FindFirstDeclaration(Use(run, Ref("answer", Ref("AppLib")), 11)));
 				Assert.Same(form1, resolver.FindFirstDeclaration(Use(run, Ref("Form1", Ref("Forms", Ref("My"))), 12)));
 				Assert.Same(click, resolver.FindFirstDeclaration(Use(run, Ref("ClickEvent"), 13)));
 				Assert.Same(baseNew, resolver.FindFirstDeclaration(Use(run, new MethodCallExpression(new MethodReferenceExpression("New", new BaseReferenceExpression { Name = "MyBase" })), 14)));

@@ -94,6 +94,33 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 			Assert.Empty(resolver.FindDeclarationForExpression(Use(Ref("Unknown"), 12)));
 		}
 
+		/// <summary>
+		/// Circle { int count; void Scale(int f); void Scale(double f); Grow() { ...; var count = 5; count; c.Scale(1, 2); } };
+		/// Square.cs: namespace Shapes { class Shape { } class Square : Shape { void Draw() { Name; } } }.
+		/// </summary>
+		[Fact]
+		public void Lookups_LocalsHideMembersTheFilterFollowsTheFlagBasesUseTheirDeclaration()
+		{
+			_Circle.AddNode(new Variable("count", new TypeReferenceExpression("int")));
+			Variable count = (Variable)_Grow.AddNode(new Variable("count", null) { IsImplicit = true, NameRange = new TextRange(16, 10, 16, 15) });
+			Method[] scale = { new Method("Scale", null, new Param("f", new TypeReferenceExpression("int"))), new Method("Scale", null, new Param("f", new TypeReferenceExpression("double"))) };
+			_Circle.AddNode(scale[0]);
+			_Circle.AddNode(scale[1]);
+			MethodReferenceExpression call = new MethodReferenceExpression("Scale", Ref("c"));
+			_Grow.AddNode(new MethodCallExpression(call, new PrimitiveExpression(1, PrimitiveType.Integer), new PrimitiveExpression(2, PrimitiveType.Integer)));
+			call.NameRange = new TextRange(18, 5, 18, 9);
+			LanguageElement square = _Project.AddFile(new SourceFile("Square.cs")).AddNode(new Namespace("Shapes"));
+			square.AddNode(new Class("Shape"));
+			Class squareClass = (Class)square.AddNode(new Class("Square"));
+			squareClass.AddAncestor(new TypeReferenceExpression("Shape"));
+			ElementReferenceExpression name = (ElementReferenceExpression)squareClass.AddNode(new Method("Draw", null)).AddNode(Ref("Name"));
+
+			SourceTreeResolver resolver = new SourceTreeResolver();
+			Assert.Same(count, resolver.FindFirstDeclaration(Use(Ref("count"), 17)));
+			Assert.Equal(scale, resolver.FindDeclarationForExpression(call, false).ToArray());
+			Assert.Same(_Name, resolver.FindFirstDeclaration(name));
+		}
+
 		[Fact]
 		public void Types_AreFoundThroughUsingsFullNamesAliasesAndGlobal()
 		{
@@ -125,6 +152,7 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 			Assert.False(SourceTreeResolver.IsVisibleFromImports(_Project, internalType));
 			other.FriendAssemblies.Add("Shapes");
 			Assert.True(SourceTreeResolver.IsVisibleFromImports(_Project, internalType));
+			Assert.False(SourceTreeResolver.IsVisibleFromImports(_Project, ns.AddNode(new Class("Secret") { Visibility = MemberVisibility.Private })));
 		}
 
 		[Fact]
