@@ -411,7 +411,8 @@ namespace DevExpress.SolriNex.StructuralParser
 
 		/// <summary>
 		/// Returns null for System.Object, which has no ancestor. Every enumeration's ancestor is
-		/// System.Enum. If no ancestor is found, the result falls back to System.Object.
+		/// System.Enum. If no ancestor is found, the result falls back to System.ValueType for a
+		/// struct and to System.Object for any other type.
 		/// </summary>
 		public IElement ResolveTypeAncestor(ITypeElement type)
 		{
@@ -453,6 +454,8 @@ namespace DevExpress.SolriNex.StructuralParser
 				if (primaryTypeAcestor != null)
 					return primaryTypeAcestor;
 			}
+			if (type.ElementType == LanguageElementType.Struct)
+				return ResolveSystemValueType(type);
 			return ResolveSystemObject(type);
 		}
 
@@ -955,7 +958,7 @@ namespace DevExpress.SolriNex.StructuralParser
 				return null;
 			IExpressionCollection initializers = initializer.Initializers;
 			TypeInference typeInference = new TypeInference();
-			ITypeReferenceExpression bestType = typeInference.InferBestCommonType(initializers);
+			ITypeReferenceExpression bestType = typeInference.InferBestCommonType(initializers, this);
 
 			if (bestType == null)
 				return null;
@@ -1072,14 +1075,13 @@ namespace DevExpress.SolriNex.StructuralParser
 			IElement falseType = null;
 			if (falseExp != null)
 				falseType = falseExp.Resolve(this);
-			// When both branches resolve, the true branch's type is used without finding a common
-			// type; a branch that fails to resolve is skipped.
+			// When both branches resolve, the type is the one both convert to (the true branch's
+			// when there is none); a branch that fails to resolve is skipped.
 			if (trueType == null)
 				return ResolveElementType(falseType);
 			if (falseType == null)
 				return ResolveElementType(trueType);
-			// returns true by default
-			return ResolveElementType(trueType);
+			return ResolveElementType(TypeInference.GetBestCommonType(this, trueType, falseType) ?? trueType);
 		}
 
 		public IElement Resolve(IUncheckedExpression expression)

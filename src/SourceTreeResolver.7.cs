@@ -101,8 +101,8 @@ namespace DevExpress.SolriNex.StructuralParser
 		IElement FindIndexerDeclaration(IIndexerExpression expression)
 		{
 			IElement sourceType = ResolveSource(expression.Source);
-			if (IsArray(sourceType))
-				return ResolveType(((ITypeReferenceExpression)sourceType).BaseType);
+			if (IsArray(sourceType) || sourceType is IArrayTypeElement)
+				return ResolveIterationElementType(sourceType);
 			return FindIndexer(sourceType as ITypeElement, expression.Args);
 		}
 

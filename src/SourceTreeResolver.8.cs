@@ -212,7 +212,8 @@ namespace DevExpress.SolriNex.StructuralParser
 
 		/// <summary>
 		/// &amp;x gives a pointer to the operand's type; +x, -x and ~x promote a number smaller than
-		/// int to int. Other operators keep the operand's type.
+		/// int to int, and -x promotes uint to long, as 0 - x does. Other operators keep the
+		/// operand's type.
 		/// </summary>
 		IElement ChooseAppropriateType(IUnaryOperatorExpression expression, IElement type)
 		{
@@ -221,7 +222,7 @@ namespace DevExpress.SolriNex.StructuralParser
 				return type;
 			if (unary.UnaryOperator == UnaryOperatorType.AddressOf)
 				return LiteModelUtils.CreateTypeReferenceExpression(type, true, false);
-			string promotedTypeName = TypeInference.GetPromotedTypeName(type, type);
+			string promotedTypeName = TypeInference.GetPromotedTypeName(type, unary.UnaryOperator == UnaryOperatorType.UnaryNegation ? ResolveCoreType(expression, "System.Int32") : type);
 			if (promotedTypeName == null)
 				return type;
 			return ResolveCoreType(expression, promotedTypeName);

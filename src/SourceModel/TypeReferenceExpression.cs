@@ -21,15 +21,15 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 		}
 		/// <summary>
-		/// A reference of the given kind (array, pointer, nullable) to an element type.
+		/// A reference of the given kind (array, pointer, nullable) to an element type, which is
+		/// also its source.
 		/// </summary>
 		public TypeReferenceExpression(ITypeReferenceExpression baseType, TypeReferenceType typeReferenceType, int rank)
-			: base(baseType == null ? null : baseType.Name, null)
+			: base(baseType == null ? null : baseType.Name, baseType)
 		{
 			_BaseType = baseType;
 			_TypeReferenceType = typeReferenceType;
 			_Rank = rank;
-			AddDetailNode(baseType as LanguageElement);
 		}
 
 		public override IElement Resolve(ISourceTreeResolver resolver)

@@ -79,9 +79,11 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 			Assert.Equal("System.Boolean", Resolve(new BinaryOperatorExpression(Ref("i"), BinaryOperatorType.IdentityEquality, Ref("i"))));
 			Assert.Equal("System.Boolean", Resolve(new LogicalOperation(Lit(true, PrimitiveType.Bool), "&&", Lit(false, PrimitiveType.Bool))));
 			Assert.Equal("Shapes.Vector", Resolve(new BinaryOperatorExpression(Ref("v"), BinaryOperatorType.Add, Ref("v"))));
+			Assert.Equal("System.Int64", Resolve(new BinaryOperatorExpression(Lit(1u, PrimitiveType.UInteger), BinaryOperatorType.Add, Ref("i"))));
 
 			Assert.Equal("Shapes.Vector", Resolve(new UnaryOperatorExpression(UnaryOperatorType.UnaryNegation, Ref("v"))));
 			Assert.Equal("System.Int32", Resolve(new UnaryOperatorExpression(UnaryOperatorType.Complement, Lit((byte)1, PrimitiveType.Byte))));
+			Assert.Equal("System.Int64", Resolve(new UnaryOperatorExpression(UnaryOperatorType.UnaryNegation, Lit(1u, PrimitiveType.UInteger))));
 			Assert.Equal("System.Int32", Resolve(new UnaryIncrement(Ref("i"))));
 			Assert.Equal("System.Int32", Resolve(new UnaryDecrement(Ref("i"))));
 			Assert.Equal("System.Boolean", Resolve(new LogicalInversion(Lit(true, PrimitiveType.Bool))));
@@ -92,6 +94,7 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 		public void OperandWrappers_TakeTheTypeOfTheirOperandOrTarget()
 		{
 			Assert.Equal("System.Double", Resolve(new ConditionalExpression(Lit(true, PrimitiveType.Bool), new ElementReferenceExpression("Radius", Ref("c")), Lit(0.0, PrimitiveType.Double))));
+			Assert.Equal("System.Int64", Resolve(new ConditionalExpression(Lit(true, PrimitiveType.Bool), Ref("i"), Lit(2L, PrimitiveType.Long))));
 			Assert.Equal("System.Int32", Resolve(new AssignmentExpression(Ref("i"), Lit(2, PrimitiveType.Integer))));
 			Assert.Equal("System.Int64", Resolve(new TypeCastExpression(T("long"), Ref("i"))));
 			Assert.Equal("Shapes.Circle", Resolve(new ConditionalTypeCast(Ref("v"), T("Circle"))));
@@ -112,6 +115,12 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 			Assert.Equal("System.Int32[]", Resolve(new ArrayCreateExpression(T("int"), null, Lit(3, PrimitiveType.Integer))));
 			ArrayInitializerExpression initializer = new ArrayInitializerExpression(Lit(1, PrimitiveType.Integer), Lit(2L, PrimitiveType.Long));
 			Assert.Equal("System.Int64[]", Resolve(new ArrayCreateExpression(new TypeReferenceExpression(null, TypeReferenceType.Array, 1), initializer)));
+			_Body.AddNode(new Variable("pair", T("var"), new ArrayCreateExpression(new TypeReferenceExpression(null, TypeReferenceType.Array, 1), new ArrayInitializerExpression(Lit(3, PrimitiveType.Integer)))) { IsImplicit = true });
+			Assert.Equal("System.Int32", Resolve(new IndexerExpression(Ref("pair"), Lit(1, PrimitiveType.Integer))));
+			Assert.Equal("System.Double", Resolve(new IndexerExpression(new ArrayCreateExpression(T("double"), null, Ref("i")), Ref("i"))));
+			TypeReferenceExpression ints = new TypeReferenceExpression(T("int"), TypeReferenceType.Array, 1), nullableInt = new TypeReferenceExpression(T("int"), TypeReferenceType.Nullable, 0);
+			Assert.Same(ints, _Resolver.ResolveExpression((IExpression)_Body.AddNode(new TypeCastExpression(ints, Ref("i")))));
+			Assert.Same(nullableInt, _Resolver.ResolveExpression((IExpression)_Body.AddNode(new ConditionalTypeCast(Ref("i"), nullableInt))));
 		}
 
 		[Fact]
@@ -197,6 +206,8 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 				_Resolver.SetResolvingCache(new ResolvingCache());
 			BinaryOperatorExpression selfSum = new BinaryOperatorExpression(Ref("self"), BinaryOperatorType.Add, Lit(1, PrimitiveType.Integer));
 			Assert.Null(Resolve(new Variable("self", T("var"), selfSum) { IsImplicit = true }));
+			ArrayInitializerExpression withItself = new ArrayInitializerExpression(Lit(1, PrimitiveType.Integer), Ref("items"));
+			Assert.Null(Resolve(new Variable("items", T("var"), new ArrayCreateExpression(new TypeReferenceExpression(null, TypeReferenceType.Array, 1), withItself)) { IsImplicit = true }));
 		}
 	}
 }

@@ -41,7 +41,7 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 		/// Forms.vb: Namespace System.Windows.Forms / Class Form.
 		/// Main.vb: Namespace App / Class Form1 Inherits System.Windows.Forms.Form / Class Base (Sub New()) /
 		/// Class ItemList (Default Property Item(i As Integer) As String) / Class Widget Inherits Base
-		/// (Sub New(x As Integer), Event Click, Property Items As ItemList, Sub Run()).
+		/// (Sub New(x As Integer), Event Click, Property Items As ItemList, Sub Run(), Property Rates As Double()).
 		/// </summary>
 		[Fact]
 		public void Basic_ModulesMyFormsEventsNewMeMyBaseAndDefaultIndexers()
@@ -69,6 +69,7 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 			Event click = (Event)widget.AddNode(new Event("Click", TypeRef("EventHandler")));
 			Property items = (Property)widget.AddNode(new Property("Items", TypeRef("ItemList")));
 			Method run = (Method)widget.AddNode(new Method("Run", null));
+			Property rates = (Property)widget.AddNode(new Property("Rates", new TypeReferenceExpression(TypeRef("Double"), TypeReferenceType.Array, 1)));
 
 			try
 			{
@@ -82,6 +83,7 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 				Assert.Same(widget, resolver.ResolveExpression(Use(run, new ThisReferenceExpression { Name = "Me" }, 16)));
 				Assert.Same(baseClass, resolver.ResolveExpression(Use(run, new BaseReferenceExpression { Name = "MyBase" }, 17)));
 				Assert.Contains(items, resolver.FindDeclarationForExpression(Use(run, new MethodCallExpression(new MethodReferenceExpression("Items", null), new PrimitiveExpression(0, PrimitiveType.Integer)), 18)));
+				Assert.Contains(rates, resolver.FindDeclarationForExpression(Use(run, new MethodCallExpression(new MethodReferenceExpression("Rates", null), new PrimitiveExpression(1, PrimitiveType.Integer)), 19)));
 			}
 			finally
 			{

@@ -84,6 +84,7 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 		{
 			Assert.Same(_Shape, _Resolver.ResolveTypeAncestor(_Circle));
 			Assert.Equal("System.Enum", _Resolver.ResolveTypeAncestor(_Kind).FullName);
+			Assert.Equal("System.ValueType", _Resolver.ResolveTypeAncestor((ITypeElement)_Shapes.FindChildByName("Point")).FullName);
 			Assert.Equal("System.IComparable", _Resolver.ResolveTypeAncestor(_IShape).FullName);
 			ITypeElement obj = (ITypeElement)_Resolver.ResolveTypeAncestor(_Shape);
 			Assert.Equal("System.Object", obj.FullName);
@@ -121,7 +122,7 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 			Assert.Equal("System.IComparable", _Resolver.Resolve(comparable).FullName);
 			Assert.True(((ITypeElement)_Resolver.Resolve(_Items.Type)).IsActivatedGeneric);
 			TypeReferenceExpression circles = Add(_Shape, new Variable("Circles", new TypeReferenceExpression(Type("Circle"), TypeReferenceType.Array, 1))).Type as TypeReferenceExpression;
-			Assert.Same(_Circle, _Resolver.Resolve(circles));
+			Assert.Same(circles, _Resolver.Resolve(circles));
 			Assert.True(((ITypeReferenceExpression)_Resolver.ResolveElementType(circles.Parent)).IsArrayType);
 		}
 
