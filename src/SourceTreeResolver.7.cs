@@ -59,8 +59,10 @@ namespace DevExpress.SolriNex.StructuralParser
 
 		/// <summary>
 		/// The extension methods named like the reference, declared in the project in the namespaces
-		/// that enclose it or that its file imports, whose this-parameter takes the qualifier. The
-		/// qualifier is matched as their first argument.
+		/// that enclose it or that its file imports, or in the static classes of those namespaces in
+		/// its referenced assemblies, whose this-parameter takes the qualifier. The qualifier is
+		/// matched as their first argument, and gives generic ones their type arguments with the
+		/// call's arguments.
 		/// </summary>
 		IElementCollection FindExtensionMethodDeclarations(IExpression element, IExpressionCollection arguments, bool filterByArguments)
 		{
@@ -75,17 +77,28 @@ namespace DevExpress.SolriNex.StructuralParser
 			string name = LiteModelUtils.GetSignaturePart(element);
 			bool caseSensitive = IsLanguageCaseSensitive(element);
 			IElementCollection candidates = new IElementCollection();
+			List<IElement> elements = new List<IElement>();
 			ISourceFileCollection files = project.GetAllFiles();
 			for (int i = 0; i < files.Count; i++)
-				foreach (IElement child in files[i].AllChildren)
+				elements.AddRange(files[i].AllChildren);
+			ProjectElement projectElement = project as ProjectElement;
+			foreach (string imported in namespaces)
+				foreach (AssemblyReference assembly in projectElement == null ? GetAllAssemblies() : projectElement.GetAllReferences())
 				{
-					IMethodElement method = child as IMethodElement;
-					if (method == null || !method.IsExtensionMethod || !LiteModelUtils.NamesMatch(method, name, caseSensitive))
-						continue;
-					INamespaceElement ns = GetParentNamespace(method);
-					if ((ns == null || namespaces.Contains(ns.FullName)) && MemberWithParametersFilter.GetConversion(this, receiverType, ResolveElementType(method.Parameters[0]), false) > 0)
-						candidates.Add(method);
+					IElement ns = assembly.FindElementByFullName(imported, true, caseSensitive);
+					foreach (IElement type in ns is INamespaceElement ? ns.Children : IElementCollection.Empty)
+						if (type is ITypeElement && ((ITypeElement)type).IsStatic)
+							elements.AddRange(((ITypeElement)type).Members.GetEnumerable());
 				}
+			foreach (IElement child in elements)
+			{
+				IMethodElement method = child as IMethodElement;
+				if (method == null || !method.IsExtensionMethod || !LiteModelUtils.NamesMatch(method, name, caseSensitive))
+					continue;
+				INamespaceElement ns = GetParentNamespace(method);
+				if ((ns == null || namespaces.Contains(ns.FullName)) && MemberWithParametersFilter.GetConversion(this, receiverType, ResolveElementType(method.Parameters[0]), false) > 0)
+					candidates.Add(GenericElementActivator.InferTypeArguments(this, method, element, reference.Source));
+			}
 			if (arguments == null)
 				return FilterMembers(candidates, null, filterByArguments);
 			LiteExpressionCollection receiverAndArguments = new LiteExpressionCollection();

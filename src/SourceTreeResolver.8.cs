@@ -59,7 +59,9 @@ namespace DevExpress.SolriNex.StructuralParser
 			if (withParameters == null)
 				return null;
 			int index = withParameters.Parameters.IndexOf(element);
-			IDelegateElement delegateType = ResolveExpression(function) as IDelegateElement;
+			// Meanwhile the parameter counts as untyped, for a generic method that infers its type
+			// arguments from the function's body comes back to it.
+			IDelegateElement delegateType = InferImplicitType(element, () => ResolveExpression(function)) as IDelegateElement;
 			if (index < 0 || delegateType == null || index >= delegateType.Parameters.Count)
 				return null;
 			return ResolveElementType(delegateType.Parameters[index]);

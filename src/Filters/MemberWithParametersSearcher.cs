@@ -70,7 +70,9 @@ namespace DevExpress.SolriNex.StructuralParser
 			foreach (IElement candidate in candidates)
 			{
 				ParameterDeclarationCollection parameters = ParamsCountAndDirectionFilter.GetParameters(candidate);
-				IElement type = index < parameters.Count ? resolver.ResolveElementType(parameters[index]) : null;
+				// An extension method called on its receiver takes the receiver first.
+				int shift = candidate is IMethodElement && ((IMethodElement)candidate).IsExtensionMethod && parameters.Count > arguments.Count ? 1 : 0;
+				IElement type = index + shift < parameters.Count ? resolver.ResolveElementType(parameters[index + shift]) : null;
 				if (type is IDelegateElement)
 					return type;
 			}

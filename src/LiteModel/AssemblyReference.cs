@@ -207,6 +207,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			result.SetAssemblyModel(this);
 			result.Visibility = TypeVisibilities[(int)(attributes & TypeAttributes.VisibilityMask)];
 			result.IsAbstract = (attributes & TypeAttributes.Abstract) != 0;
+			result.IsStatic = (attributes & (TypeAttributes.Abstract | TypeAttributes.Sealed)) == (TypeAttributes.Abstract | TypeAttributes.Sealed);
 			int outerTypeParameters = 0;
 			if (definition.IsNested)
 			{

@@ -147,6 +147,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		ITypeReferenceExpressionCollectionImpl _SecondaryAncestors = new ITypeReferenceExpressionCollectionImpl();
 		TypeParameterCollection _TypeParameters = new TypeParameterCollection();
 		IElement _GenericTemplate;
+		ITypeReferenceExpressionCollection _TypeArguments;
 		bool _IsTypeParameter;
 
 		public LiteTypeElement(string name)
@@ -191,6 +192,14 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			get { return _GenericTemplate; }
 			set { _GenericTemplate = value; }
+		}
+		/// <summary>
+		/// The type arguments an activated generic type was made with.
+		/// </summary>
+		public ITypeReferenceExpressionCollection TypeArguments
+		{
+			get { return _TypeArguments; }
+			set { _TypeArguments = value; }
 		}
 	}
 

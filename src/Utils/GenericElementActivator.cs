@@ -17,7 +17,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	{
 		public static IElement ActivateGenericElementIfNeeded(ISourceTreeResolver resolver, IElement element, IExpression expression)
 		{
-			return ActivateGenericElementIfNeeded(element, expression);
+			return InferTypeArguments(resolver, ActivateGenericElementIfNeeded(element, expression), expression, null);
 		}
 		public static IElement ActivateGenericElementIfNeeded(IElement element, IExpression expression)
 		{
@@ -34,7 +34,7 @@ namespace DevExpress.SolriNex.StructuralParser
 				return null;
 			IElementCollection result = new IElementCollection();
 			foreach (IElement element in elements)
-				result.Add(ActivateGenericElementIfNeeded(element, expression));
+				result.Add(ActivateGenericElementIfNeeded(resolver, element, expression));
 			return result;
 		}
 		/// <summary>
@@ -59,9 +59,76 @@ namespace DevExpress.SolriNex.StructuralParser
 			for (int i = 0; i < typeArguments.Count; i++)
 				map[generic.TypeParameters[i].Name] = typeArguments[i];
 			ITypeElement type = element as ITypeElement;
-			return type == null ? ActivateMember(element, element.Name, map, element.Parent) : ActivateType(type, map);
+			return type == null ? ActivateMember(element, element.Name, map, element.Parent) : ActivateType(type, map, typeArguments);
 		}
-		static LiteTypeElement ActivateType(ITypeElement template, Hashtable map)
+		/// <summary>
+		/// A generic method that the reference calls without type arguments, activated with those
+		/// its arguments give (the receiver first, for an extension method called on it); a type
+		/// parameter that no argument gives stays. Anything else is returned as it is.
+		/// </summary>
+		public static IElement InferTypeArguments(ISourceTreeResolver resolver, IElement element, IExpression reference, IExpression receiver)
+		{
+			IMethodElement method = element as IMethodElement;
+			IWithArguments call = reference == null ? null : reference.Parent as IWithArguments;
+			if (method == null || !method.IsGeneric || call == null || ((IWithSource)call).Source != reference)
+				return element;
+			Hashtable map = HashtableUtils.CreateHashtable(LiteModelUtils.IsCaseSensitive(element));
+			int first = receiver == null ? 0 : 1;
+			for (int i = 0; i < method.Parameters.Count && i < call.Args.Count + first; i++)
+			{
+				IExpression argument = i < first ? receiver : call.Args[i - first];
+				ITypeReferenceExpression type = ((IParameterElement)method.Parameters[i]).Type;
+				// A lambda gives the last type argument of its delegate (TResult of Func) the type of
+				// its body; it is not resolved itself, as its type is what is being inferred.
+				if (argument is IWithParameters)
+				{
+					if (type != null && type.IsGeneric)
+						Infer(resolver, method, type.TypeArguments[type.TypeArguments.Count - 1], resolver.ResolveExpression(argument.Children[0] as IExpression), map);
+				}
+				else
+					Infer(resolver, method, type, resolver.ResolveExpression(argument), map);
+			}
+			return map.Count == 0 ? element : ActivateMember(element, element.Name, map, element.Parent);
+		}
+		/// <summary>
+		/// Maps the method's type parameters that the parameter's type names to what the argument's
+		/// type gives them: T the type itself, T[] the element type of an array, G&lt;T&gt; the type
+		/// argument of G that the type, one of its base types or interfaces was made with. A type
+		/// parameter keeps its first mapping.
+		/// </summary>
+		static void Infer(ISourceTreeResolver resolver, IMethodElement method, ITypeReferenceExpression parameterType, IElement argumentType, Hashtable map)
+		{
+			ITypeReferenceExpression argumentReference = argumentType as ITypeReferenceExpression;
+			ITypeElement type = argumentType as ITypeElement;
+			LiteArrayTypeElement array = argumentType as LiteArrayTypeElement;
+			if (parameterType == null || argumentType == null)
+				return;
+			if (parameterType.HasElementType)
+			{
+				if (array != null || (argumentReference != null && argumentReference.HasElementType))
+					Infer(resolver, method, parameterType.BaseType, array != null ? array.ArrayElementType : resolver.ResolveExpression(argumentReference.BaseType), map);
+			}
+			else if (!parameterType.IsGeneric)
+			{
+				for (int i = 0; i < method.TypeParameters.Count; i++)
+					if (parameterType.Source == null && method.TypeParameters[i].Name == parameterType.Name && !map.ContainsKey(parameterType.Name))
+						map[parameterType.Name] = argumentReference ?? new LiteTypeReferenceCopy(argumentType.FullName, null, method);
+			}
+			else if (type != null)
+			{
+				IElement generic = resolver.ResolveExpression(parameterType);
+				ArrayList types = new ArrayList(resolver.ResolveAllBaseTypes(type));
+				types.Insert(0, type);
+				foreach (ITypeElement candidate in types)
+				{
+					LiteTypeElement activated = candidate as LiteTypeElement;
+					if (activated != null && activated.TypeArguments != null && MemberWithParametersFilter.IsSameType(activated, generic))
+						for (int i = 0; i < parameterType.TypeArguments.Count; i++)
+							Infer(resolver, method, parameterType.TypeArguments[i], resolver.ResolveExpression(activated.TypeArguments[i]), map);
+				}
+			}
+		}
+		static LiteTypeElement ActivateType(ITypeElement template, Hashtable map, ITypeReferenceExpressionCollection typeArguments)
 		{
 			LiteTypeElement result;
 			if (template is IInterfaceElement)
@@ -73,6 +140,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			else
 				result = new LiteClassElement(template.Name);
 			result.GenericTemplate = template;
+			result.TypeArguments = typeArguments;
 			result.SetParent(template.Parent);
 			result.SetAssemblyModel(template.AssemblyModel);
 			CopyModifiers(result, template);

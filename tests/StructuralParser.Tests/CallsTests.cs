@@ -104,6 +104,17 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
     }
 
     [Fact]
+    public void GenericMethodsCalledWithoutTypeArguments_TakeThemFromTheArguments()
+    {
+      Method pick = Add(_Circle, new Method("Pick", T("T"), new Param("a", T("T")), new Param("b", T("T"))));
+      pick.AddTypeParameter(new TypeParameter("T"));
+      Method last = Add(_Circle, new Method("Last", T("T"), new Param("items", new TypeReferenceExpression(T("T"), TypeReferenceType.Array, 1))));
+      last.AddTypeParameter(new TypeParameter("T"));
+      Assert.Equal("System.Int32", _Resolver.ResolveExpression(Call("Pick", Int(2), Int(3))).FullName);
+      Assert.Same(_Circle, _Resolver.ResolveExpression(Call("Last", new ArrayCreateExpression(T("Circle"), null, Int(2)))));
+    }
+
+    [Fact]
     public void Constructors()
     {
       ObjectCreationExpression creation = (ObjectCreationExpression)_Run.AddNode(new ObjectCreationExpression(T("Circle"), Double(2.0)));

@@ -41,6 +41,7 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 			SourceFile file = new ProjectElement("Shapes", Path.GetTempPath()).AddFile(new SourceFile("Shapes.cs"));
 			file.UsingList.Add("System.Collections.Generic", "System.Collections.Generic");
 			file.UsingList.Add("System", "System");
+			file.UsingList.Add("System.Linq", "System.Linq");
 			LanguageElement shapes = file.AddNode(new Namespace("Shapes"));
 			shapes.AddNode(Public(new DelegateDefinition("Transform", T("int"), new Param("value", T("int")))));
 			LanguageElement vector = shapes.AddNode(Public(new Class("Vector")));
@@ -171,6 +172,19 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 			query.AddNode(new QueryIdent("x", null, Ref("list")));
 			Assert.Equal("System.Int64", Resolve(query));
 			Assert.Equal("System.Int32", TypeOf(x));
+		}
+
+		[Fact]
+		public void FrameworkGenericAndExtensionMethods_TakeTypeArgumentsFromTheArguments()
+		{
+			Assert.Equal("System.Int32", Resolve(new MethodCallExpression(new MethodReferenceExpression("First", Ref("Enumerable")), Ref("list"))));
+			Assert.Equal("System.Int32", Resolve(new MethodCallExpression(new MethodReferenceExpression("First", Ref("list")))));
+			Assert.Equal("System.Int32", Resolve(new MethodCallExpression(new MethodReferenceExpression("First", Ref("sequence")))));
+			ElementReferenceExpression q = Ref("q");
+			LambdaExpression selector = new LambdaExpression(new BinaryOperatorExpression(q, BinaryOperatorType.Multiply, Lit(1.5, PrimitiveType.Double)), new Param("q", null));
+			QueryExpression query = new QueryExpression(new MethodCallExpression(new MethodReferenceExpression("Select", Ref("list")), selector));
+			Assert.Equal("System.Double", Resolve(new Variable("d", T("var")) { IsImplicit = true, IterationExpression = query }));
+			Assert.Equal("System.Int32", TypeOf(q));
 		}
 
 		[Fact]
