@@ -86,13 +86,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// </summary>
 		bool ContainsTypeAccessedElement(IElementCollection elements)
 		{
-			if (elements == null)
-				return false;
-			ConstStaticMembersOrTypesFilter filter = new ConstStaticMembersOrTypesFilter();
-			foreach (IElement element in elements)
-				if (filter.Apply(element))
-					return true;
-			return false;
+			return FilterConstStaticMembersOrTypes(elements).Count > 0;
 		}
 
 		/// <summary>

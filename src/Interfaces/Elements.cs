@@ -89,7 +89,6 @@ namespace DevExpress.SolriNex.StructuralParser
 	public interface IFieldElement : IBaseVariable
 	{
 		bool IsConst { get; }
-		bool IsTypeDef { get; }
 		object NodeLink { get; }
 	}
 	public interface IDelegateElement : ITypeElement, IHasType, IWithParameters

@@ -8,17 +8,14 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// </summary>
 	public class AliasDeclaration : LiteElement
 	{
-		IExpression _Expression;
 		SourceRange _NameRange;
 
 		public AliasDeclaration(string name, IExpression expression)
 			: base(name)
 		{
-			_Expression = expression;
 		}
 
 		public override LanguageElementType ElementType { get { return LanguageElementType.NamespaceReference; } }
-		public IExpression Expression { get { return _Expression; } }
 		public SourceRange NameRange
 		{
 			get { return _NameRange; }

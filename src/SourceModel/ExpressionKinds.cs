@@ -254,14 +254,12 @@ namespace DevExpress.SolriNex.StructuralParser
 
 	public class ConditionalExpression : Expression, IConditionalExpression
 	{
-		IExpression _Condition;
 		IExpression _TrueExpression;
 		IExpression _FalseExpression;
 
 		public ConditionalExpression(IExpression condition, IExpression trueExpression, IExpression falseExpression)
 			: base("?:")
 		{
-			_Condition = condition;
 			_TrueExpression = trueExpression;
 			_FalseExpression = falseExpression;
 			AddDetailNode(condition as LanguageElement);
@@ -272,7 +270,6 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			return resolver.Resolve(this);
 		}
-		public IExpression Condition { get { return _Condition; } }
 		public IExpression TrueExpression { get { return _TrueExpression; } }
 		public IExpression FalseExpression { get { return _FalseExpression; } }
 	}

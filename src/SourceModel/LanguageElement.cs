@@ -15,7 +15,6 @@ namespace DevExpress.SolriNex.StructuralParser
 		IElementCollection _Nodes = new IElementCollection();
 		IElementCollection _DetailNodes = new IElementCollection();
 		TextRange _NameRange;
-		TextRange _Range;
 
 		public LanguageElement()
 			: base(null)
@@ -82,11 +81,6 @@ namespace DevExpress.SolriNex.StructuralParser
 			get { return _NameRange; }
 			set { _NameRange = value; }
 		}
-		public TextRange Range
-		{
-			get { return _Range; }
-			set { _Range = value; }
-		}
 		public override TextRange FirstNameRange { get { return _NameRange; } }
 		public override ITextRangeCollection NameRanges
 		{
@@ -95,16 +89,6 @@ namespace DevExpress.SolriNex.StructuralParser
 				TextRangeCollection ranges = new TextRangeCollection();
 				if (!_NameRange.IsEmpty)
 					ranges.Add(_NameRange);
-				return ranges;
-			}
-		}
-		public override ITextRangeCollection Ranges
-		{
-			get
-			{
-				TextRangeCollection ranges = new TextRangeCollection();
-				if (!_Range.IsEmpty)
-					ranges.Add(_Range);
 				return ranges;
 			}
 		}

@@ -247,7 +247,6 @@ namespace DevExpress.SolriNex.StructuralParser
 		public override LanguageElementType ElementType { get { return LanguageElementType.Project; } }
 		public override IProjectElement Project { get { return this; } }
 		public string AssemblyName { get { return _AssemblyName; } }
-		public string Folder { get { return _Folder; } }
 		/// <summary>
 		/// The language ID of the project: "CSharp" (the default), "Basic" or "C/C++".
 		/// </summary>
@@ -266,7 +265,6 @@ namespace DevExpress.SolriNex.StructuralParser
 		public bool IsCaseSensitiveLanguage { get { return _Language != LanguageService.Basic; } }
 		public bool CanUseAspImportedNamespaces { get { return _IsWebSite; } }
 		public StringCollection ImportedNamespaces { get { return _ImportedNamespaces; } }
-		public AssemblyReferenceCollection References { get { return _References; } }
 		public ProjectSourceModelCache SourceModel { get { return _SourceModel; } }
 	}
 }

@@ -74,7 +74,6 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 
 		public SourcePoint Start { get { return _Start; } }
-		public SourcePoint End { get { return _End; } }
 		public bool IsEmpty { get { return _Start.IsEmpty && _End.IsEmpty; } }
 	}
 
@@ -96,8 +95,5 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			return _Start <= range._Start && range._End <= _End;
 		}
-
-		public SourcePoint Start { get { return _Start; } }
-		public SourcePoint End { get { return _End; } }
 	}
 }
