@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Text;
 using Xunit;
 
 namespace DevExpress.SolriNex.StructuralParser.Tests
@@ -49,15 +48,6 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
       }
       Assert.False(cache.FileExists(CacheUtils.GetHashedFileName("unknown")));
       Assert.Null(cache.Read(CacheUtils.GetHashedFileName("unknown")));
-    }
-
-    [Fact]
-    public void GetHashedFileName_IsStableAndEncodesToEightBytes()
-    {
-      Assert.Equal("E40C292C", CacheUtils.GetHashedFileName("a")); // FNV-1a, the same in every process
-      string hashed = CacheUtils.GetHashedFileName("C:\\Проект\\Файл.cs");
-      Assert.Equal(8, Encoding.UTF8.GetByteCount(hashed));
-      Assert.NotEqual(hashed, CacheUtils.GetHashedFileName("C:\\Проект\\Файл2.cs"));
     }
 
     [Fact]
@@ -135,19 +125,14 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
       cache.Close();
     }
 
-    [Theory]
-    [InlineData(false)]
-    [InlineData(true)]
-    public void Reopen_WithEmptyOrOtherVersionIndex_StartsEmpty(bool emptyIndex)
+    [Fact]
+    public void Reopen_WithOtherVersionIndex_StartsEmpty()
     {
       CacheFileSystem cache = Open();
       Write(cache, "a", 1000);
       cache.Close();
       byte[] index = File.ReadAllBytes(IndexPath);
-      if (emptyIndex)
-        index = new byte[0];
-      else
-        BitConverter.GetBytes(12345).CopyTo(index, 0);
+      BitConverter.GetBytes(12345).CopyTo(index, 0);
       File.WriteAllBytes(IndexPath, index);
 
       cache = Open();

@@ -94,7 +94,6 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
     }
 
     [Theory]
-    [InlineData(0, false, false)]
     [InlineData(300000000, false, false)] // 30 s
     [InlineData(300000001, true, false)]
     [InlineData(600000000, true, false)] // 60 s

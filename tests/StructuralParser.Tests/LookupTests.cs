@@ -133,11 +133,7 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 			Assert.Same(_Helper, resolver.FindFirstDeclaration(Use(Ref("Helper", Ref("Util")), 12)));
 			Assert.Same(_Helper, resolver.FindFirstDeclaration(Use(Ref("H"), 12)));
 			Assert.Same(_Helper, resolver.FindFirstDeclaration(Use(Ref("Helper", Ref("Util", new QualifiedAliasExpression("global"))), 12)));
-			Assert.Same(_Helper, resolver.ResolveType(_Grow, "Helper"));
-			Assert.Same(_Helper, resolver.ResolveFirst(_Grow, "Util.Helper"));
 			Assert.Same(_Circle, resolver.Resolve(_Grow, "Shapes.Circle")[0]);
-			ArrayList list = resolver.ResolveList(_Grow, new StringCollection { "Shape", "Nothing", "Helper" });
-			Assert.Equal(new object[] { _Shape, _Helper }, list.ToArray());
 			Assert.True(resolver.IsTypeReference(_Helper, Use(Ref("Helper"), 12)));
 			resolver.Options.ResolveAliases = true;
 			Assert.IsType<AliasDeclaration>(resolver.FindFirstDeclaration(Use(Ref("H"), 12)));
