@@ -274,10 +274,9 @@ namespace DevExpress.SolriNex.StructuralParser {
                 return new AliasDeclaration(reference.NameExpression.Name, reference.Expression) { NameRange = (SourceRange)reference.NameExpression.FirstNameRange };
 
             IElement result;
-            INamespaceElement start_NamespaceElement = GetParentNamespace(start);
-            // The alias target is resolved from the namespace enclosing the start element. If that
-            // fails, it is looked up as a full name from the start element.
-            result = ResolveInContext(start.Files[0], start_NamespaceElement, reference.Expression);
+            // The alias target is resolved where the alias is declared (its file or namespace). If
+            // that fails, it is looked up as a full name from the start element.
+            result = ResolveInContext(start.Files[0], reference.Parent, reference.Expression);
 
             if (result == null)
                 result = FindElementByFullName(start, reference.Expression.Name);
@@ -657,9 +656,9 @@ namespace DevExpress.SolriNex.StructuralParser {
                 else
                     return null;
             }
-            // Aliases are tried before the scoped type search, so an alias hides a type or
-            // namespace of the same name.
-            result = FindAlias(start, name);
+            // The enclosing types and namespaces are searched before the aliases, so a type there
+            // hides an alias of the same name; an alias hides what the rest of the search finds.
+            result = FindInTheCurrentType(start, name) ?? FindInTheParentTypes(start, name) ?? FindInTheCurrentNamespace(start, name) ?? FindInParentNamespaces(start, name) ?? FindAlias(start, name);
             if (result != null)
                 return result;
             result = FindTypeOrNamespace(start, name);

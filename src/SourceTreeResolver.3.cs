@@ -103,8 +103,8 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 
 		/// <summary>
-		/// Always returns a collection holding only the element passed in, whether or not it
-		/// belongs to a project. Passing null returns the shared empty collection.
+		/// Every declaration of the element's type in the project's files (one in each file); the
+		/// element alone without a project. Passing null returns the shared empty collection.
 		/// </summary>
 		public IElementCollection FindAllPartialDeclarations(IElement element)
 		{
@@ -120,7 +120,13 @@ namespace DevExpress.SolriNex.StructuralParser
 				return declarations;
 			}
 
-			declarations.Add(element);
+			ISourceFileCollection files = project.GetAllFiles();
+			for (int i = 0; i < files.Count; i++)
+			{
+				IElement declaration = LiteModelUtils.FindTypeOrNamespaceByLocation(files[i], element.FullName, IsLanguageCaseSensitive(element));
+				if (declaration != null)
+					declarations.Add(declaration);
+			}
 			return declarations;
 		}
 
@@ -810,11 +816,37 @@ namespace DevExpress.SolriNex.StructuralParser
 			return result;
 		}
 
+		/// <summary>
+		/// The method at the root of the project's files (or in a root extern block) whose
+		/// signature matches the prototype and whose name qualifier names the prototype's type.
+		/// </summary>
 		public IMethodElement FindRealization(IMethodPrototypeElement prototype)
 		{
 			if (prototype == null)
 				return null;
-			return null;
+			IProjectElement project = GetProject(prototype);
+			if (project == null)
+				return null;
+			ITypeElement type = GetParentType(prototype);
+			IElementCollection members = new IElementCollection();
+			foreach (FilteredSourceFile file in project.FilterDiskFiles(prototype.Name))
+				CollectPrototypeMembers(members, file.File.Children, LiteModelUtils.GetSignaturePart(prototype));
+			var realizations = new PredicateElementFilter(element => element.ElementType == LanguageElementType.Method && (type == null || (((IMemberElement)element).NameQualifier != null && ((IMemberElement)element).NameQualifier.Name == type.Name)));
+			return FindMatchingMember(realizations.Apply(members), prototype, true) as IMethodElement;
+		}
+
+		/// <summary>
+		/// The prototypes of a C++ definition: those in its namespace, else in the namespaces
+		/// around it, else at the root of the project's files.
+		/// </summary>
+		public IMemberElement[] FindPrototypes(IMemberElement member)
+		{
+			IMemberElement[] result = FindPrototypesInCurrentNamespace(member);
+			if (result == null || result.Length == 0)
+				result = FindPrototypesInParentNamespaces(member);
+			if (result == null || result.Length == 0)
+				result = FindPrototypesInDefaultNamespace(member);
+			return result;
 		}
 
 		private ITypeElement FindAttributeDeclaration(IAttributeElement attribute, string name)

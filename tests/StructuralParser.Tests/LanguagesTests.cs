@@ -94,6 +94,8 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 		/// namespace Util { int helper(); }
 		/// main.cpp: #include "lib.h"; using namespace Lib; using Util::helper; int main() { Point* p; const int limit;
 		/// volatile int level; ... }
+		/// shape.cpp: class Shape { void draw(int); }; void log(); void Widget::draw(int) { } void Shape::draw(double) { }
+		/// void Shape::draw(int) { } void log() { }
 		/// </summary>
 		[Fact]
 		public void CPlusPlus_IncludesUsingsTypedefsPointersAndQualifiers()
@@ -117,6 +119,14 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 			Use(body, new Variable("p", new TypeReferenceExpression(TypeRef("Point"), TypeReferenceType.Pointer, 0)), 2);
 			Variable limit = Use(body, new Variable("limit", TypeRef("int")) { IsConst = true }, 3);
 			Variable level = Use(body, new Variable("level", TypeRef("int")) { IsVolatile = true }, 4);
+			SourceFile shape = new SourceFile("shape.cpp");
+			MethodPrototype draw = (MethodPrototype)shape.AddNode(new Class("Shape")).AddNode(new MethodPrototype("draw", TypeRef("void"), new Param("n", TypeRef("int"))));
+			MethodPrototype log = (MethodPrototype)shape.AddNode(new MethodPrototype("log", TypeRef("void")));
+			shape.AddNode(new Method("draw", TypeRef("void"), new Param("n", TypeRef("int"))) { NameQualifier = Ref("Widget") });
+			shape.AddNode(new Method("draw", TypeRef("void"), new Param("n", TypeRef("double"))) { NameQualifier = Ref("Shape") });
+			LanguageElement drawBody = shape.AddNode(new Method("draw", TypeRef("void"), new Param("n", TypeRef("int"))) { NameQualifier = Ref("Shape") });
+			Method logBody = (Method)shape.AddNode(new Method("log", TypeRef("void")));
+			project.AddFile(shape);
 
 			try
 			{
@@ -137,6 +147,10 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 				Assert.Equal("System.Int32", constType.FullName);
 				Assert.True(constType.IsConst && !constType.IsVolatile);
 				Assert.True(volatileType.IsVolatile && !volatileType.IsConst);
+
+				Assert.Same(drawBody, resolver.FindRealization(draw));
+				Assert.Same(logBody, resolver.FindRealization(log));
+				Assert.Equal(new IMemberElement[] { log }, resolver.FindPrototypes(logBody));
 			}
 			finally
 			{

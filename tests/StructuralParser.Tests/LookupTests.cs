@@ -112,6 +112,20 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 			Assert.IsType<AliasDeclaration>(resolver.FindFirstDeclaration(Use(Ref("H"), 12)));
 		}
 
+		/// <summary>
+		/// namespace Shapes { namespace Util { class Helper { } } ... class Circle { class H { } ... } }
+		/// </summary>
+		[Fact]
+		public void Aliases_ResolveWhereDeclaredAndYieldToEnclosingTypes()
+		{
+			SourceTreeResolver resolver = new SourceTreeResolver();
+			_Shape.Parent.AddNode(new Namespace("Util")).AddNode(new Class("Helper"));
+			Assert.Same(_Helper, resolver.FindFirstDeclaration(Use(Ref("H"), 12)));
+			Assert.Same(_Helper, resolver.ResolveType(_Grow, "H"));
+			Class nested = (Class)_Circle.AddNode(new Class("H"));
+			Assert.Same(nested, resolver.ResolveType(_Grow, "H"));
+		}
+
 		[Fact]
 		public void Visibility_FollowsProjectsAndFriendAssemblies()
 		{
@@ -141,12 +155,13 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 		}
 
 		[Fact]
-		public void Names_JoinPartsAndDeclarationsStandAlone()
+		public void Names_JoinPartsAndPartialTypesGatherTheirDeclarations()
 		{
 			Assert.Equal("A.B.C", SourceTreeResolver.GetFullName("A", "", "B::C"));
 			Assert.Equal("B", SourceTreeResolver.GetFullName(null, "B"));
 			SourceTreeResolver resolver = new SourceTreeResolver();
-			Assert.Equal(new object[] { _Circle }, resolver.FindAllPartialDeclarations(_Circle).ToArray());
+			LanguageElement circle = _Helper.Parent.Parent.AddNode(new Namespace("Shapes")).AddNode(new Class("Circle"));
+			Assert.Equal(new object[] { _Circle, circle }, resolver.FindAllPartialDeclarations(_Circle).ToArray());
 			Assert.Null(resolver.FindRealization(new MethodPrototype("Grow", null)));
 		}
 
