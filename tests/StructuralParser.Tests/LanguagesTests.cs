@@ -105,6 +105,8 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 		/// main.cpp: #include "lib.h"; using namespace Lib; using Util::helper; int main() { Point* p; const int limit;
 		/// volatile int level; const volatile int both; ... }
 		/// mesh.cpp: namespace Lib { int tessellate(); }. island.cpp (includes nothing): void island() { main; }
+		/// shape.cpp: class Shape { void draw(int); }; void log(); void Widget::draw(int) { } void Shape::draw(double) { }
+		/// void Shape::draw(int) { } void log() { }
 		/// </summary>
 		[Fact]
 		public void CPlusPlus_IncludesUsingsTypedefsPointersQualifiersReopenedNamespacesAndFileRoots()
@@ -131,6 +133,14 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 			Use(body, new Variable("both", TypeRef("int")) { IsConst = true, IsVolatile = true }, 5);
 			Method tessellate = (Method)project.AddFile(new SourceFile("mesh.cpp")).AddNode(new Namespace("Lib")).AddNode(new Method("tessellate", TypeRef("int")));
 			Method island = (Method)project.AddFile(new SourceFile("island.cpp")).AddNode(new Method("island", null));
+			SourceFile shape = new SourceFile("shape.cpp");
+			MethodPrototype draw = (MethodPrototype)shape.AddNode(new Class("Shape")).AddNode(new MethodPrototype("draw", TypeRef("void"), new Param("n", TypeRef("int"))));
+			MethodPrototype log = (MethodPrototype)shape.AddNode(new MethodPrototype("log", TypeRef("void")));
+			shape.AddNode(new Method("draw", TypeRef("void"), new Param("n", TypeRef("int"))) { NameQualifier = Ref("Widget") });
+			shape.AddNode(new Method("draw", TypeRef("void"), new Param("n", TypeRef("double"))) { NameQualifier = Ref("Shape") });
+			LanguageElement drawBody = shape.AddNode(new Method("draw", TypeRef("void"), new Param("n", TypeRef("int"))) { NameQualifier = Ref("Shape") });
+			Method logBody = (Method)shape.AddNode(new Method("log", TypeRef("void")));
+			project.AddFile(shape);
 
 			try
 			{
@@ -156,6 +166,10 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 				Assert.True(volatileType.IsVolatile && !volatileType.IsConst);
 				LitePointerTypeReferenceExpression pointer = Assert.IsType<LitePointerTypeReferenceExpression>(resolver.ResolveExpression(Use(body, new AddressOfExpression(Ref("both")), 17)));
 				Assert.True(pointer.IsConst && pointer.IsVolatile);
+
+				Assert.Same(drawBody, resolver.FindRealization(draw));
+				Assert.Same(logBody, resolver.FindRealization(log));
+				Assert.Equal(new IMemberElement[] { log }, resolver.FindPrototypes(logBody));
 			}
 			finally
 			{
