@@ -834,7 +834,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			IElementCollection members = new IElementCollection();
 			foreach (FilteredSourceFile file in project.FilterDiskFiles(prototype.Name))
 				CollectPrototypeMembers(members, file.File.Children, LiteModelUtils.GetSignaturePart(prototype));
-			var realizations = new PredicateElementFilter(element => element.ElementType == LanguageElementType.Method && (type == null || (((IMemberElement)element).NameQualifier != null && ((IMemberElement)element).NameQualifier.Name == type.Name)));
+			PredicateElementFilter realizations = new PredicateElementFilter(element => element.ElementType == LanguageElementType.Method && (type == null || (((IMemberElement)element).NameQualifier != null && ((IMemberElement)element).NameQualifier.Name == type.Name)));
 			return FindMatchingMember(realizations.Apply(members), prototype, true) as IMethodElement;
 		}
 

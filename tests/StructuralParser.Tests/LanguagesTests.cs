@@ -81,6 +81,7 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 				SourceTreeResolver resolver = ResolverFor(LanguageService.Basic);
 				resolver.SetResolvingCache(new ResolvingCache());
 				Assert.Same(rootAnswer, resolver.FindFirstDeclaration(Use(run, Ref("answer"), 10)));
+				Assert.Equal("System.Int32", resolver.ResolveType(run, "INTEGER").FullName);
 				Assert.Empty(resolver.FindDeclarationForExpression(Use(cs, Ref("count", Ref("CsLib")), 1)));
 				Assert.Same(count, resolver.FindFirstDeclaration(Use(run, Ref("Count", Ref("CsLib")), 19)));
 				Assert.Same(answer, resolver.FindFirstDeclaration(Use(run, Ref("answer", Ref("AppLib")), 11)));
@@ -182,11 +183,14 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 		/// Default.aspx: &lt;%@ Page MasterPageFile="~/Site.master" Inherits="_Default" %&gt;, class _Default { string Title;
 		/// a content tag naming MainContent; tags, and an HTML element inside a panel, using Title }.
 		/// Lost.aspx: MasterPageFile="Gone.master" (no such file), class Lost { a content tag naming MainContent }.
+		/// web.config imports System.Text, for a web site only.
 		/// </summary>
 		[Fact]
 		public void WebPages_MasterPageControlsPageClassAndServerTags()
 		{
-			ProjectElement project = new ProjectElement("Site", "/tmp/site");
+			string folder = System.IO.Directory.CreateTempSubdirectory().FullName;
+			System.IO.File.WriteAllText(folder + "/web.config", "<configuration><system.web><pages><namespaces><add namespace=\"System.Text\"/></namespaces></pages></system.web></configuration>");
+			ProjectElement project = new ProjectElement("Site", folder);
 			SourceFile master = project.AddFile(new SourceFile("Site.master"));
 			Variable mainContent = (Variable)master.AddNode(new Variable("MainContent", TypeRef("ContentPlaceHolder")) { IsAspxTag = true, IsRunAtServer = true });
 			SourceFile page = project.AddFile(new SourceFile("Default.aspx"));
@@ -219,6 +223,10 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 			Assert.Empty(resolver.FindDeclarationForExpression(inHtml));
 			div.AddAttribute("runat", "server");
 			Assert.Same(title, resolver.FindFirstDeclaration(inHtml));
+			Assert.Null(resolver.ResolveType(title, "StringBuilder"));
+			project.IsWebSite = true;
+			Assert.Equal("System.Text.StringBuilder", new SourceTreeResolver().ResolveType(title, "StringBuilder").FullName);
+			System.IO.Directory.Delete(folder, true);
 		}
 
 		/// <summary>

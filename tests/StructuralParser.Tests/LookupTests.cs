@@ -1,5 +1,3 @@
-using System.Collections;
-using System.Collections.Specialized;
 using Xunit;
 
 namespace DevExpress.SolriNex.StructuralParser.Tests
@@ -167,6 +165,10 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 			other.FriendAssemblies.Add("Shapes");
 			Assert.True(SourceTreeResolver.IsVisibleFromImports(_Project, internalType));
 			Assert.False(SourceTreeResolver.IsVisibleFromImports(_Project, ns.AddNode(new Class("Secret") { Visibility = MemberVisibility.Private })));
+			// The library's InternalsVisibleTo names the tests' assembly as its friend.
+			IElement sortedList = AssemblyReference.Get(typeof(SourceTreeResolver).Assembly.Location).FindElementByFullName(typeof(ReadOnlySortedList).FullName, false, true);
+			Assert.False(SourceTreeResolver.IsVisibleFromImports(_Project, sortedList));
+			Assert.True(SourceTreeResolver.IsVisibleFromImports(new ProjectElement("StructuralParser.Tests", "/tmp"), sortedList));
 		}
 
 		[Fact]
