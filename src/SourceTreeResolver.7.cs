@@ -83,9 +83,9 @@ namespace DevExpress.SolriNex.StructuralParser
 			ISourceFileCollection files = project.GetAllFiles();
 			for (int i = 0; i < files.Count; i++)
 				elements.AddRange(files[i].AllChildren);
-			ProjectElement projectElement = project as ProjectElement;
+			AssemblyReferenceCollection assemblies = project is ProjectElement ? ((ProjectElement)project).GetAllReferences() : GetAllAssemblies();
 			foreach (string imported in namespaces)
-				foreach (AssemblyReference assembly in projectElement == null ? GetAllAssemblies() : projectElement.GetAllReferences())
+				foreach (AssemblyReference assembly in assemblies)
 				{
 					IElement ns = assembly.FindElementByFullName(imported, true, caseSensitive);
 					foreach (IElement type in ns is INamespaceElement ? ns.Children : IElementCollection.Empty)
