@@ -104,7 +104,8 @@ namespace DevExpress.SolriNex.StructuralParser
 
 		/// <summary>
 		/// Every declaration of the element's type in the project's files (one in each file); the
-		/// element alone without a project. Passing null returns the shared empty collection.
+		/// element alone without a project or when no file declares it. Passing null returns the
+		/// shared empty collection.
 		/// </summary>
 		public IElementCollection FindAllPartialDeclarations(IElement element)
 		{
@@ -127,6 +128,9 @@ namespace DevExpress.SolriNex.StructuralParser
 				if (declaration != null)
 					declarations.Add(declaration);
 			}
+			// A type that no file declares (read from an assembly) is its own declaration.
+			if (declarations.Count == 0)
+				declarations.Add(element);
 			return declarations;
 		}
 

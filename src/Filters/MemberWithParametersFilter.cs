@@ -28,6 +28,11 @@ namespace DevExpress.SolriNex.StructuralParser
 			{ "System.UInt64", "Single Double Decimal" },
 			{ "System.Single", "Double" }
 		};
+		/// <summary>
+		/// The generic interfaces that a one-dimensional array implements with its element type.
+		/// </summary>
+		static readonly string[] _ArrayInterfaces = { "System.Collections.Generic.IEnumerable`1", "System.Collections.Generic.ICollection`1",
+			"System.Collections.Generic.IList`1", "System.Collections.Generic.IReadOnlyCollection`1", "System.Collections.Generic.IReadOnlyList`1" };
 
 		ISourceTreeResolver _Resolver;
 		IExpressionCollection _Arguments;
@@ -134,36 +139,75 @@ namespace DevExpress.SolriNex.StructuralParser
 
 		/// <summary>
 		/// 2 when the argument's type is the parameter's, 1 when it converts to it implicitly (to a
-		/// base type or interface, to a wider number, to a type parameter), 0 when it does not. A
-		/// type that is not known converts only when canBeUnresolved.
+		/// base type or interface, to a wider number, to a type parameter; an array as System.Array
+		/// does, and a one-dimensional one also to the generic collection interfaces of its element
+		/// type), 0 when it does not. A type that is not known converts only when canBeUnresolved.
 		/// </summary>
 		internal static int GetConversion(ISourceTreeResolver resolver, IElement argumentType, IElement parameterType, bool canBeUnresolved)
 		{
 			if (argumentType == null || parameterType == null)
 				return canBeUnresolved ? 1 : 0;
-			if (IsSameType(argumentType, parameterType))
+			if (IsSameType(resolver, argumentType, parameterType))
 				return 2;
-			ITypeElement type = argumentType as ITypeElement;
+			int rank;
+			IElement elementType = GetArrayElementType(resolver, argumentType, out rank);
+			ITypeElement type = rank > 0 ? resolver.ResolveSystemArray(argumentType) : argumentType as ITypeElement;
 			ITypeElement target = parameterType as ITypeElement;
 			if (type == null || target == null)
 				return 0;
 			string widerTypes;
 			if (target.IsTypeParameter || (_ImplicitNumericConversions.TryGetValue(type.FullName, out widerTypes) && target.FullName.StartsWith("System.") && Array.IndexOf(widerTypes.Split(' '), target.FullName.Substring(7)) >= 0))
 				return 1;
+			if (rank > 0 && (IsSameType(resolver, type, target) || (rank == 1 && IsArrayInterface(target) && IsMadeWith(resolver, target, elementType))))
+				return 1;
 			foreach (ITypeElement baseType in resolver.ResolveAllBaseTypes(type))
-				if (IsSameType(baseType, target))
+				if (IsSameType(resolver, baseType, target))
 					return 1;
 			return 0;
 		}
 
 		/// <summary>
-		/// The same element, or types of one full name (signature for type references), as a type
-		/// read again from its declaration.
+		/// Whether the type is one of the generic interfaces that a one-dimensional array implements.
 		/// </summary>
-		internal static bool IsSameType(IElement first, IElement second)
+		internal static bool IsArrayInterface(IElement type)
+		{
+			return type != null && Array.IndexOf(_ArrayInterfaces, type.FullName) >= 0;
+		}
+		/// <summary>
+		/// Whether the activated type's first type argument is the type or a type parameter.
+		/// </summary>
+		static bool IsMadeWith(ISourceTreeResolver resolver, ITypeElement activated, IElement type)
+		{
+			LiteTypeElement generic = activated as LiteTypeElement;
+			ITypeElement argument = generic == null || generic.TypeArguments == null ? null : resolver.ResolveExpression(generic.TypeArguments[0]) as ITypeElement;
+			return argument != null && (argument.IsTypeParameter || IsSameType(resolver, argument, type));
+		}
+
+		/// <summary>
+		/// The element type of an array type (a reference to one, or an array type element) and its
+		/// rank; null and 0 for any other type.
+		/// </summary>
+		internal static IElement GetArrayElementType(ISourceTreeResolver resolver, IElement type, out int rank)
+		{
+			LiteArrayTypeElement array = type as LiteArrayTypeElement;
+			ITypeReferenceExpression reference = type as ITypeReferenceExpression;
+			rank = array != null ? array.Rank : reference != null && reference.IsArrayType ? reference.Rank : 0;
+			return array != null ? array.ArrayElementType : rank > 0 ? resolver.ResolveExpression(reference.BaseType) : null;
+		}
+
+		/// <summary>
+		/// The same element, two arrays of one rank whose element types are the same, or types of
+		/// one full name (signature for type references), as a type read again from its declaration.
+		/// </summary>
+		internal static bool IsSameType(ISourceTreeResolver resolver, IElement first, IElement second)
 		{
 			if (first == second)
 				return true;
+			int firstRank, secondRank;
+			IElement firstElementType = GetArrayElementType(resolver, first, out firstRank);
+			IElement secondElementType = GetArrayElementType(resolver, second, out secondRank);
+			if (firstElementType != null && secondElementType != null)
+				return firstRank == secondRank && IsSameType(resolver, firstElementType, secondElementType);
 			return first != null && second != null && GetTypeName(first) == GetTypeName(second);
 		}
 		static string GetTypeName(IElement type)

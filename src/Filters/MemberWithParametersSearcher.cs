@@ -28,7 +28,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			if (parameters.Count != targetParameters.Count)
 				return false;
 			for (int i = 0; i < parameters.Count; i++)
-				if (!MemberWithParametersFilter.IsSameType(resolver.ResolveElementType(parameters[i]), resolver.ResolveElementType(targetParameters[i])))
+				if (!MemberWithParametersFilter.IsSameType(resolver, resolver.ResolveElementType(parameters[i]), resolver.ResolveElementType(targetParameters[i])))
 					return false;
 			return true;
 		}

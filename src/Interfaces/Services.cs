@@ -50,6 +50,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		IElement ResolveExpression(IExpression expression);
 		IElement ResolveElementType(IElement element);
 		ITypeElement[] ResolveAllBaseTypes(ITypeElement type);
+		ITypeElement ResolveSystemArray(IElement start);
 		IElementCollection FindMethodDeclarations(IExpression element, bool searchOnlyInCurrentClass);
 	}
 	public interface IResolvingCache

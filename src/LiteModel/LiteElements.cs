@@ -235,6 +235,7 @@ namespace DevExpress.SolriNex.StructuralParser
 
 		public override string FullName { get { return _ArrayElementType.FullName + GetRankSuffix(_Rank); } }
 		public ITypeElement ArrayElementType { get { return _ArrayElementType; } }
+		public int Rank { get { return _Rank; } }
 	}
 
 	public class LiteStructElement : LiteTypeElement

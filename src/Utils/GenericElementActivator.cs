@@ -93,7 +93,8 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// <summary>
 		/// Maps the method's type parameters that the parameter's type names to what the argument's
 		/// type gives them: T the type itself, T[] the element type of an array, G&lt;T&gt; the type
-		/// argument of G that the type, one of its base types or interfaces was made with. A type
+		/// argument of G that the type, one of its base types or interfaces was made with (of a
+		/// generic interface that a one-dimensional array implements, its element type). A type
 		/// parameter keeps its first mapping.
 		/// </summary>
 		static void Infer(ISourceTreeResolver resolver, IMethodElement method, ITypeReferenceExpression parameterType, IElement argumentType, Hashtable map)
@@ -103,6 +104,8 @@ namespace DevExpress.SolriNex.StructuralParser
 			LiteArrayTypeElement array = argumentType as LiteArrayTypeElement;
 			if (parameterType == null || argumentType == null)
 				return;
+			int rank;
+			IElement elementType = MemberWithParametersFilter.GetArrayElementType(resolver, argumentType, out rank);
 			if (parameterType.HasElementType)
 			{
 				if (array != null || (argumentReference != null && argumentReference.HasElementType))
@@ -112,8 +115,10 @@ namespace DevExpress.SolriNex.StructuralParser
 			{
 				for (int i = 0; i < method.TypeParameters.Count; i++)
 					if (parameterType.Source == null && method.TypeParameters[i].Name == parameterType.Name && !map.ContainsKey(parameterType.Name))
-						map[parameterType.Name] = argumentReference ?? new LiteTypeReferenceCopy(argumentType.FullName, null, method);
+						map[parameterType.Name] = argumentReference ?? new LiteTypeReferenceCopy(argumentType, method);
 			}
+			else if (rank == 1 && MemberWithParametersFilter.IsArrayInterface(resolver.ResolveExpression(parameterType)))
+				Infer(resolver, method, parameterType.TypeArguments[0], elementType, map);
 			else if (type != null)
 			{
 				IElement generic = resolver.ResolveExpression(parameterType);
@@ -122,7 +127,7 @@ namespace DevExpress.SolriNex.StructuralParser
 				foreach (ITypeElement candidate in types)
 				{
 					LiteTypeElement activated = candidate as LiteTypeElement;
-					if (activated != null && activated.TypeArguments != null && MemberWithParametersFilter.IsSameType(activated, generic))
+					if (activated != null && activated.TypeArguments != null && MemberWithParametersFilter.IsSameType(resolver, activated, generic))
 						for (int i = 0; i < parameterType.TypeArguments.Count; i++)
 							Infer(resolver, method, parameterType.TypeArguments[i], resolver.ResolveExpression(activated.TypeArguments[i]), map);
 				}
@@ -152,8 +157,13 @@ namespace DevExpress.SolriNex.StructuralParser
 				result.AddSecondaryAncestor(Copy(template.SecondaryAncestors[i], map, result));
 			result.SetChildrenLoader(delegate(LiteElement owner)
 			{
+				// A nested type takes the type arguments too; one of its own type parameters is activated
+				// when named with them, and an enumeration has nothing to activate.
 				foreach (IElement member in template.Members)
-					owner.Children.Add(member is ITypeElement ? member : ActivateMember(member, member.Name, map, owner));
+				{
+					ITypeElement nested = member as ITypeElement;
+					owner.Children.Add(nested == null ? ActivateMember(member, member.Name, map, owner) : nested.IsGeneric || nested is IEnumerationElement ? member : ActivateType(nested, map, null));
+				}
 				// A source delegate has no members: its signature becomes the Invoke method.
 				if (template is IDelegateElement && template.Members.Count == 0)
 					owner.Children.Add(ActivateMember(template, "Invoke", map, owner));
@@ -252,11 +262,13 @@ namespace DevExpress.SolriNex.StructuralParser
 
 	/// <summary>
 	/// A type reference made from another one (by activation, or named by another's full
-	/// signature): its name is looked up from the place of the reference it was made from.
+	/// signature): its name is looked up from the place of the reference it was made from. One
+	/// made from a type (a constructed type too), and any copy of it, resolves to that type.
 	/// </summary>
 	public class LiteTypeReferenceCopy : LiteTypeReferenceExpression, IHasResolvePoint
 	{
 		IElement _ResolvePoint;
+		IElement _Type;
 
 		public LiteTypeReferenceCopy(string name, IExpression source, IElement resolvePoint)
 			: base(name, source)
@@ -269,10 +281,23 @@ namespace DevExpress.SolriNex.StructuralParser
 			SetResolvePoint(resolvePoint);
 		}
 
+		public LiteTypeReferenceCopy(IElement type, IElement resolvePoint)
+			: this(type.FullName, null, resolvePoint)
+		{
+			_Type = type;
+		}
+
 		void SetResolvePoint(IElement resolvePoint)
 		{
 			IHasResolvePoint copy = resolvePoint as IHasResolvePoint;
 			_ResolvePoint = copy == null ? resolvePoint : copy.ResolvePoint;
+			LiteTypeReferenceCopy typeCopy = resolvePoint as LiteTypeReferenceCopy;
+			if (typeCopy != null)
+				_Type = typeCopy._Type;
+		}
+		public override IElement Resolve(ISourceTreeResolver resolver)
+		{
+			return _Type ?? base.Resolve(resolver);
 		}
 
 		public IElement ResolvePoint { get { return _ResolvePoint; } }
@@ -327,7 +352,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			IElement secondType = resolver.ResolveExpression(second);
 			if (firstType == null || secondType == null)
 				return first.FullSignature == second.FullSignature;
-			return MemberWithParametersFilter.IsSameType(firstType, secondType);
+			return MemberWithParametersFilter.IsSameType(resolver, firstType, secondType);
 		}
 	}
 

@@ -170,6 +170,55 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
       Assert.Same(_Circle, _Resolver.ResolveExpression(Call("Last", new ArrayCreateExpression(T("Circle"), null, Int(2)))));
     }
 
+    /// <summary>
+    /// The type's full name, with its type arguments' for a constructed type.
+    /// </summary>
+    internal static string NameOf(ISourceTreeResolver resolver, IElement type)
+    {
+      LiteTypeElement constructed = type as LiteTypeElement;
+      if (constructed == null || constructed.TypeArguments == null)
+        return type == null ? null : type.FullName;
+      return type.FullName + "<" + string.Join(", ", Enumerable.Range(0, constructed.TypeArguments.Count).Select(i => NameOf(resolver, resolver.ResolveExpression(constructed.TypeArguments[i])))) + ">";
+    }
+
+    /// <summary>
+    /// using System; using System.Linq; in Drawing: string Glue(string[] parts); void Body(int[] slots, string[] words, string label).
+    /// </summary>
+    [Fact]
+    public void ArraysAsArguments_MatchArraysOfTheSameElementTypeSystemArrayAndItsCollectionInterfaces()
+    {
+      ((SourceFile)_Run.FirstFile).UsingList.Add("System", "System");
+      ((SourceFile)_Run.FirstFile).UsingList.Add("System.Linq", "System.Linq");
+      Method glue = Add((LanguageElement)_Run.Parent, new Method("Glue", T("string"), new Param("parts", new TypeReferenceExpression(T("string"), TypeReferenceType.Array, 1))));
+      Method body = Add((LanguageElement)_Run.Parent, new Method("Body", T("void"), new Param("slots", new TypeReferenceExpression(T("int"), TypeReferenceType.Array, 1)),
+        new Param("words", new TypeReferenceExpression(T("string"), TypeReferenceType.Array, 1)), new Param("label", T("string"))));
+      MethodCallExpression In(string name, IExpression source, params IExpression[] arguments)
+      {
+        return (MethodCallExpression)body.AddNode(new MethodCallExpression(new MethodReferenceExpression(name, source), arguments));
+      }
+      string TypeOf(IExpression expression) { return NameOf(_Resolver, _Resolver.ResolveExpression(expression)); }
+      ElementReferenceExpression Ref(string name) { return new ElementReferenceExpression(name); }
+
+      MethodCallExpression concat = In("Concat", Ref("String"), Ref("words"));
+      IParameterElement values = (IParameterElement)((IWithParameters)Assert.Single(Methods(concat, true))).Parameters[0];
+      Assert.Equal(ArgumentDirection.ParamArray, values.Direction);
+      Assert.Equal("System.String", TypeOf(concat));
+      MethodCallExpression glued = In("Glue", null, In("Split", Ref("label"), new PrimitiveExpression(',', PrimitiveType.Char)));
+      Assert.Equal(new IElement[] { glue }, Methods(glued, true));
+      Assert.Equal("System.String", TypeOf(glued));
+      MethodCallExpression clear = In("Clear", Ref("Array"), Ref("slots"));
+      Assert.Equal("System.Array", ((IParameterElement)((IWithParameters)Assert.Single(Methods(clear, true))).Parameters[0]).Type.FullSignature);
+      Assert.Equal("System.Void", TypeOf(clear));
+
+      Assert.Equal("System.Int32", TypeOf(In("Sum", Ref("Enumerable"), Ref("slots"))));
+      Assert.Equal("System.Collections.ObjectModel.ReadOnlyCollection`1<System.Int32>", TypeOf(In("AsReadOnly", Ref("Array"), Ref("slots"))));
+      ElementReferenceExpression q = Ref("q"), s = Ref("s");
+      Assert.Equal("System.Collections.Generic.IEnumerable`1<System.Double>", TypeOf(In("Select", Ref("slots"), new LambdaExpression(new BinaryOperatorExpression(q, BinaryOperatorType.Multiply, Double(2.0)), new Param("q", null)))));
+      QueryExpression query = new QueryExpression(new MethodCallExpression(new MethodReferenceExpression("Where", Ref("slots")), new LambdaExpression(new RelationalOperation(s, BinaryOperatorType.GreaterThan, Int(0)), new Param("s", null))));
+      body.AddNode(query);
+      Assert.Equal("System.Collections.Generic.IEnumerable`1<System.Int32>", TypeOf(query));
+    }
+
     [Fact]
     public void Constructors()
     {

@@ -8,7 +8,8 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 	/// <summary>
 	/// namespace Shapes { delegate int Transform(int value); class Vector { operator +, unary - }
 	/// class Circle { public double Radius; } class Host { void Apply(Transform f); void Filter(Func&lt;int, bool&gt; f);
-	/// void Body(int[] numbers, List&lt;int&gt; list, IEnumerable&lt;int&gt; sequence, Circle c, Vector v, int i) { ... } } }
+	/// void Body(int[] numbers, List&lt;int&gt; list, IEnumerable&lt;int&gt; sequence, Circle c, Vector v, int i,
+	/// Dictionary&lt;string, List&lt;int&gt;&gt; groups) { ... } } }
 	/// </summary>
 	public class ExpressionsTests
 	{
@@ -51,8 +52,10 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 			LanguageElement host = shapes.AddNode(new Class("Host"));
 			host.AddNode(new Method("Apply", T("void"), new Param("f", T("Transform"))));
 			host.AddNode(new Method("Filter", T("void"), new Param("f", T("Func", "int", "bool"))));
+			TypeReferenceExpression groups = T("Dictionary", "string");
+			groups.AddTypeArgument(T("List", "int"));
 			_Body = (Method)host.AddNode(new Method("Body", T("void"), new Param("numbers", new TypeReferenceExpression(T("int"), TypeReferenceType.Array, 1)),
-				new Param("list", T("List", "int")), new Param("sequence", T("IEnumerable", "int")), new Param("c", T("Circle")), new Param("v", T("Vector")), new Param("i", T("int"))));
+				new Param("list", T("List", "int")), new Param("sequence", T("IEnumerable", "int")), new Param("c", T("Circle")), new Param("v", T("Vector")), new Param("i", T("int")), new Param("groups", groups)));
 		}
 
 		/// <summary>
@@ -197,6 +200,19 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 			QueryExpression query = new QueryExpression(new MethodCallExpression(new MethodReferenceExpression("Select", Ref("list")), selector));
 			Assert.Equal("System.Double", Resolve(new Variable("d", T("var")) { IsImplicit = true, IterationExpression = query }));
 			Assert.Equal("System.Int32", TypeOf(q));
+		}
+
+		[Fact]
+		public void ConstructedTypes_KeepTheirTypeArgumentsWhenInferredAndInTheirNestedTypes()
+		{
+			Method pick = (Method)((LanguageElement)_Body.Parent).AddNode(new Method("Pick", T("T"), new Param("a", T("T")), new Param("b", T("T"))));
+			pick.AddTypeParameter(new TypeParameter("T"));
+			Assert.Equal("System.Int32", Resolve(new IndexerExpression(new MethodCallExpression(new MethodReferenceExpression("Pick", null), Ref("list"), Ref("list")), Lit(0, PrimitiveType.Integer))));
+			Assert.Equal("System.String", Resolve(new ElementReferenceExpression("Key", new MethodCallExpression(new MethodReferenceExpression("First", Ref("groups"))))));
+			Assert.Equal("System.String", Resolve(new Variable("key", T("var")) { IsImplicit = true, IterationExpression = new ElementReferenceExpression("Keys", Ref("groups")) }));
+			MethodCallExpression firstValue = new MethodCallExpression(new MethodReferenceExpression("First", new ElementReferenceExpression("Values", Ref("groups"))));
+			_Body.AddNode(firstValue);
+			Assert.Equal("System.Collections.Generic.List`1<System.Int32>", CallsTests.NameOf(_Resolver, _Resolver.ResolveExpression(firstValue)));
 		}
 
 		[Fact]

@@ -192,6 +192,9 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 			SourceTreeResolver resolver = new SourceTreeResolver();
 			LanguageElement circle = _Helper.Parent.Parent.AddNode(new Namespace("Shapes")).AddNode(new Class("Circle"));
 			Assert.Equal(new object[] { _Circle, circle }, resolver.FindAllPartialDeclarations(_Circle).ToArray());
+			IElement money = resolver.ResolveType(_Grow, "System.Decimal");
+			resolver.SetActiveProject(_Project);
+			Assert.Equal(new object[] { money }, resolver.FindAllPartialDeclarations(money).ToArray());
 			Assert.Null(resolver.FindRealization(new MethodPrototype("Grow", null)));
 		}
 
