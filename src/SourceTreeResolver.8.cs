@@ -81,11 +81,10 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// </summary>
 		IElement ResolveIterationElementType(IElement iterationType)
 		{
-			if (IsArray(iterationType))
-				return ResolveType(((ITypeReferenceExpression)iterationType).BaseType);
-			LiteArrayTypeElement arrayType = iterationType as LiteArrayTypeElement;
-			if (arrayType != null)
-				return arrayType.ArrayElementType;
+			int rank;
+			IElement elementType = MemberWithParametersFilter.GetArrayElementType(this, iterationType, out rank);
+			if (rank > 0)
+				return elementType;
 			ITypeElement type = iterationType as ITypeElement;
 			if (type == null)
 				return null;

@@ -101,15 +101,14 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			ITypeReferenceExpression argumentReference = argumentType as ITypeReferenceExpression;
 			ITypeElement type = argumentType as ITypeElement;
-			LiteArrayTypeElement array = argumentType as LiteArrayTypeElement;
 			if (parameterType == null || argumentType == null)
 				return;
 			int rank;
 			IElement elementType = MemberWithParametersFilter.GetArrayElementType(resolver, argumentType, out rank);
 			if (parameterType.HasElementType)
 			{
-				if (array != null || (argumentReference != null && argumentReference.HasElementType))
-					Infer(resolver, method, parameterType.BaseType, array != null ? array.ArrayElementType : resolver.ResolveExpression(argumentReference.BaseType), map);
+				if (rank > 0 || (argumentReference != null && argumentReference.HasElementType))
+					Infer(resolver, method, parameterType.BaseType, rank > 0 ? elementType : resolver.ResolveExpression(argumentReference.BaseType), map);
 			}
 			else if (!parameterType.IsGeneric)
 			{
