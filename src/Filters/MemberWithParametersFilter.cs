@@ -83,6 +83,20 @@ namespace DevExpress.SolriNex.StructuralParser
 			{
 				IElement firstType = GetParameterType(first, i, ref firstExpanded);
 				IElement secondType = GetParameterType(second, i, ref secondExpanded);
+				// For a lambda, the delegate that returns a value is better than one returning void,
+				// and of two that return values, the one whose return type converts to the other's.
+				if (_Arguments[i] is IWithParameters && firstType is IDelegateElement && secondType is IDelegateElement)
+				{
+					firstType = GetReturnType((IDelegateElement)firstType);
+					secondType = GetReturnType((IDelegateElement)secondType);
+					if (IsVoid(firstType) != IsVoid(secondType))
+					{
+						if (IsVoid(firstType))
+							return false;
+						better = true;
+						continue;
+					}
+				}
 				if (GetConversion(_Resolver, firstType, secondType, false) == 0)
 					return false;
 				better |= GetConversion(_Resolver, secondType, firstType, false) == 0;
@@ -102,7 +116,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			bool expanded = false;
 			for (int i = 0; i < _Arguments.Count; i++)
 			{
-				int conversion = GetConversion(_Resolver, GetArgumentType(i), GetParameterType(element, i, ref expanded), _ArgumentCanBeUnresolved);
+				int conversion = GetArgumentConversion(i, GetParameterType(element, i, ref expanded));
 				if (conversion == 0)
 					return -1;
 				if (conversion == 2)
@@ -124,6 +138,34 @@ namespace DevExpress.SolriNex.StructuralParser
 				return parameterType;
 			expanded = true;
 			return _Resolver.ResolveExpression(((ITypeReferenceExpression)parameterType).BaseType);
+		}
+
+		/// <summary>
+		/// The argument's conversion to the parameter type (see GetConversion). A lambda or anonymous
+		/// method converts to a delegate type with as many parameters: to one returning void always,
+		/// to one returning a value when its body is an expression whose type converts to it.
+		/// </summary>
+		int GetArgumentConversion(int index, IElement parameterType)
+		{
+			IWithParameters function = _Arguments[index] as IWithParameters;
+			IDelegateElement target = parameterType as IDelegateElement;
+			if (function == null || target == null)
+				return GetConversion(_Resolver, GetArgumentType(index), parameterType, _ArgumentCanBeUnresolved);
+			if (function.Parameters.Count != target.Parameters.Count)
+				return 0;
+			IElement returnType = GetReturnType(target);
+			if (IsVoid(returnType))
+				return 1;
+			IExpression body = ((IElement)function).Children[0] as IExpression;
+			return body == null ? 0 : GetConversion(_Resolver, _Resolver.ResolveExpression(body), returnType, _ArgumentCanBeUnresolved);
+		}
+		IElement GetReturnType(IDelegateElement target)
+		{
+			return _Resolver.ResolveExpression(target.Type);
+		}
+		static bool IsVoid(IElement type)
+		{
+			return type != null && type.FullName == "System.Void";
 		}
 
 		IElement GetArgumentType(int index)
@@ -197,7 +239,8 @@ namespace DevExpress.SolriNex.StructuralParser
 
 		/// <summary>
 		/// The same element, two arrays of one rank whose element types are the same, or types of
-		/// one full name (signature for type references), as a type read again from its declaration.
+		/// one full name (signature for type references), as a type read again from its declaration;
+		/// two constructed types also need the same type arguments, where a type parameter matches any.
 		/// </summary>
 		internal static bool IsSameType(ISourceTreeResolver resolver, IElement first, IElement second)
 		{
@@ -208,7 +251,20 @@ namespace DevExpress.SolriNex.StructuralParser
 			IElement secondElementType = GetArrayElementType(resolver, second, out secondRank);
 			if (firstElementType != null && secondElementType != null)
 				return firstRank == secondRank && IsSameType(resolver, firstElementType, secondElementType);
-			return first != null && second != null && GetTypeName(first) == GetTypeName(second);
+			return first != null && second != null && GetTypeName(first) == GetTypeName(second) && HaveSameTypeArguments(resolver, first as LiteTypeElement, second as LiteTypeElement);
+		}
+		static bool HaveSameTypeArguments(ISourceTreeResolver resolver, LiteTypeElement first, LiteTypeElement second)
+		{
+			if (first == null || second == null || first.TypeArguments == null || second.TypeArguments == null)
+				return true;
+			for (int i = 0; i < first.TypeArguments.Count && i < second.TypeArguments.Count; i++)
+			{
+				ITypeElement firstArgument = resolver.ResolveExpression(first.TypeArguments[i]) as ITypeElement;
+				ITypeElement secondArgument = resolver.ResolveExpression(second.TypeArguments[i]) as ITypeElement;
+				if (firstArgument != null && secondArgument != null && !firstArgument.IsTypeParameter && !secondArgument.IsTypeParameter && !IsSameType(resolver, firstArgument, secondArgument))
+					return false;
+			}
+			return true;
 		}
 		static string GetTypeName(IElement type)
 		{

@@ -128,12 +128,12 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		/// <summary>
 		/// The type or namespace named name among the children of scope, or with searchNested among
-		/// all its descendants.
+		/// all its descendants; a generic type's name has the count of its type parameters (List`1).
 		/// </summary>
 		public static IElement FindTypeOrNamespace(IElement scope, string name, bool searchNested, bool caseSensitive)
 		{
 			foreach (IElement element in searchNested ? scope.AllChildren : scope.Children)
-				if (ElementFilters.IsTypeOrNamespace(element) && NamesMatch(element, name, caseSensitive))
+				if (ElementFilters.IsTypeOrNamespace(element) && NamesMatch(element, name, caseSensitive, true))
 					return element;
 			return null;
 		}

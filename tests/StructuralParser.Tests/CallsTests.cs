@@ -219,6 +219,40 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
       Assert.Equal("System.Collections.Generic.IEnumerable`1<System.Int32>", TypeOf(query));
     }
 
+    /// <summary>
+    /// using System; using System.Linq; using System.Collections.Generic; using System.Threading.Tasks;
+    /// in Drawing: int Total(List&lt;int&gt; xs); double Total(List&lt;double&gt; xs);
+    /// void Sums(List&lt;int&gt; numbers, string label) { var rates = new List&lt;double&gt;(); ... }.
+    /// </summary>
+    [Fact]
+    public void Overloads_AreToldApartByTypeArgumentsAndByWhatALambdaReturns()
+    {
+      foreach (string imported in new[] { "System", "System.Linq", "System.Collections.Generic", "System.Threading.Tasks" })
+        ((SourceFile)_Run.FirstFile).UsingList.Add(imported, imported);
+      TypeReferenceExpression List(string typeArgument) { TypeReferenceExpression list = T("List"); list.AddTypeArgument(T(typeArgument)); return list; }
+      Add((LanguageElement)_Run.Parent, new Method("Total", T("int"), new Param("xs", List("int"))));
+      Add((LanguageElement)_Run.Parent, new Method("Total", T("double"), new Param("xs", List("double"))));
+      Method sums = Add((LanguageElement)_Run.Parent, new Method("Sums", T("void"), new Param("numbers", List("int")), new Param("label", T("string"))));
+      sums.AddNode(new Variable("rates", T("var"), new ObjectCreationExpression(List("double"))) { IsImplicit = true });
+      ElementReferenceExpression Ref(string name) { return new ElementReferenceExpression(name); }
+      string TypeOf(string name, IExpression source, params IExpression[] arguments)
+      {
+        return NameOf(_Resolver, _Resolver.ResolveExpression((IExpression)sums.AddNode(new MethodCallExpression(new MethodReferenceExpression(name, source), arguments))));
+      }
+      LambdaExpression Lambda(LanguageElement body, params Param[] parameters) { return new LambdaExpression(body, parameters); }
+
+      Assert.Equal("System.Double", TypeOf("Sum", Ref("rates")));
+      Assert.Equal("System.Double", TypeOf("Sum", Ref("Enumerable"), Ref("rates")));
+      Assert.Equal("System.Double", TypeOf("Max", Ref("rates")));
+      Assert.Equal("System.Double", TypeOf("Total", null, Ref("rates")));
+      Assert.Equal("System.Int32", TypeOf("Total", null, Ref("numbers")));
+
+      Assert.Equal("System.Double", TypeOf("Sum", Ref("numbers"), Lambda(new BinaryOperatorExpression(Ref("n"), BinaryOperatorType.Multiply, Double(2.0)), new Param("n", null))));
+      Assert.Equal("System.Decimal", TypeOf("Average", Ref("numbers"), Lambda(new BinaryOperatorExpression(Ref("n"), BinaryOperatorType.Multiply, new PrimitiveExpression(1.5m, PrimitiveType.Decimal)), new Param("n", null))));
+      Assert.Equal("System.Threading.Tasks.Task", TypeOf("Run", Ref("Task"), Lambda(new Block())));
+      Assert.Equal("System.Threading.Tasks.Task`1<System.String>", TypeOf("Run", Ref("Task"), Lambda(Ref("label"))));
+    }
+
     [Fact]
     public void Constructors()
     {

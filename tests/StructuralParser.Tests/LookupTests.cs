@@ -133,6 +133,15 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 			Assert.Same(_Helper, resolver.FindFirstDeclaration(Use(Ref("Helper", Ref("Util", new QualifiedAliasExpression("global"))), 12)));
 			Assert.Same(_Circle, resolver.Resolve(_Grow, "Shapes.Circle")[0]);
 			Assert.True(resolver.IsTypeReference(_Helper, Use(Ref("Helper"), 12)));
+			ElementReferenceExpression tasks = Ref("Tasks", Ref("Threading", Ref("System")));
+			Assert.Equal("System.Threading.Tasks.Task", resolver.FindFirstDeclaration(Use(Ref("Task", tasks), 12)).FullName);
+			Assert.Equal("System.Nullable", resolver.FindFirstDeclaration(Use(Ref("Nullable", Ref("System")), 12)).FullName);
+			MethodCallExpression fromResult = (MethodCallExpression)_Grow.AddNode(new MethodCallExpression(new MethodReferenceExpression("FromResult", Ref("Task", tasks)), Ref("step")));
+			Assert.Equal("System.Threading.Tasks.Task`1<System.Double>", CallsTests.NameOf(resolver, resolver.ResolveExpression(fromResult)));
+			Assert.Equal("System.Threading.Tasks.Task", resolver.ResolveExpression(Use(Ref("CompletedTask", Ref("Task", tasks)), 12)).FullName);
+			TypeReferenceExpression list = new TypeReferenceExpression("List", Ref("Generic", Ref("Collections", Ref("System"))));
+			list.AddTypeArgument(new TypeReferenceExpression("int"));
+			Assert.Equal("System.Collections.Generic.List`1<System.Int32>", CallsTests.NameOf(resolver, resolver.ResolveExpression((IExpression)_Grow.AddNode(new ObjectCreationExpression(list)))));
 			resolver.Options.ResolveAliases = true;
 			Assert.IsType<AliasDeclaration>(resolver.FindFirstDeclaration(Use(Ref("H"), 12)));
 		}
