@@ -40,6 +40,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		bool _SkipOverloadResolution;
 		bool _ArgumentCanBeUnresolved;
 		IElement[] _ArgumentTypes;
+		IElement[] _LambdaBodyTypes;
 
 		public MemberWithParametersFilter(ISourceTreeResolver resolver, IExpressionCollection arguments, bool filterByArguments)
 		{
@@ -157,7 +158,16 @@ namespace DevExpress.SolriNex.StructuralParser
 			if (IsVoid(returnType))
 				return 1;
 			IExpression body = ((IElement)function).Children[0] as IExpression;
-			return body == null ? 0 : GetConversion(_Resolver, _Resolver.ResolveExpression(body), returnType, _ArgumentCanBeUnresolved);
+			return body == null ? 0 : GetConversion(_Resolver, GetLambdaBodyType(index, body), returnType, _ArgumentCanBeUnresolved);
+		}
+		/// <summary>
+		/// The type of the lambda's body, resolved once for all the candidates.
+		/// </summary>
+		IElement GetLambdaBodyType(int index, IExpression body)
+		{
+			if (_LambdaBodyTypes == null)
+				_LambdaBodyTypes = new IElement[_Arguments.Count];
+			return _LambdaBodyTypes[index] ?? (_LambdaBodyTypes[index] = _Resolver.ResolveExpression(body));
 		}
 		IElement GetReturnType(IDelegateElement target)
 		{
