@@ -408,6 +408,7 @@ namespace DevExpress.SolriNex.StructuralParser
       finally
       {
         _FileMutex.ReleaseMutex();
+        _FileMutex.Close();
       }
     }
 

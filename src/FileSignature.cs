@@ -50,8 +50,13 @@ namespace DevExpress.SolriNex.StructuralParser {
 			if (!File.Exists(cacheFileName))
 				return null;
 			BinaryReader reader = new BinaryReader(new FileStream(cacheFileName, FileMode.Open));
-			FileSignature result = Read(reader);
-			reader.Close();
+			FileSignature result;
+			try {
+				result = Read(reader);
+			}
+			finally {
+				reader.Close();
+			}
 			return result;
 		}
 		public DateTime LastChange { get { return _LastChange; } }

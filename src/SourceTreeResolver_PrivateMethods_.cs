@@ -765,7 +765,7 @@ namespace DevExpress.SolriNex.StructuralParser
 						}
 
 						// Handle Multiple operator for VB
-						if (reference.IsMulOperator)
+						if (reference != null && reference.IsMulOperator)
 						{
 							string methodName = LiteModelUtils.GetSignaturePart(expression);
 							return FindDeclarations(expression, expression, methodName);

@@ -114,10 +114,10 @@ namespace DevExpress.SolriNex.StructuralParser.CodeAnalysis {
 		bool CanRemoveParensFromUnaryOperator(UnaryOperatorExpression unaryOp) {
 			if(unaryOp == null)
 				return false;
-			// A unary operator whose container sits under a reference expression keeps its parens:
-			// (*p).x and (-a).x group differently from *p.x and -a.x.
+			// A unary operator whose container is the source of a member access, call or indexer
+			// keeps its parens: (*p).x, (-a).x and (*f)(x) group differently from *p.x, -a.x and *f(x).
 			LanguageElement parent = unaryOp.Parent;
-			if(parent.Parent is IReferenceExpression && !parent.IsDetailNode)
+			if(parent.Parent is IWithSource && !parent.IsDetailNode)
 				return false;
 			return true;
 		}

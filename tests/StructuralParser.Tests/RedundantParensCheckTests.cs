@@ -74,6 +74,9 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 				new ElementReferenceExpression("x", unary);
 				Assert.False(check.IsAvailable(unary));
 			}
+			ParenthesizedExpression callTarget = new ParenthesizedExpression(new UnaryOperatorExpression(UnaryOperatorType.PointerDereference, Ref("f")));
+			new MethodCallExpression(callTarget, Ref("x"));
+			Assert.False(check.IsAvailable(callTarget));
 
 			Assert.False(check.IsAvailable(null));
 			Assert.False(check.IsAvailable(Ref("x")));
