@@ -317,7 +317,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			if (typeReferenceExpression == null)
 				return type;
 
-			if (typeReferenceExpression.HasElementType)
+			if (typeReferenceExpression.HasElementType && !typeReferenceExpression.IsNullable)
 			{
 				ITypeReferenceExpression elementType = typeReferenceExpression.GetElementType();
 				return ResolveElementType(elementType);
@@ -618,8 +618,8 @@ namespace DevExpress.SolriNex.StructuralParser
         }
 
         /// <summary>
-        /// Treats any element-typed reference except property and array references as pointer-like,
-        /// so member access goes through the pointed-to type.
+        /// Treats any element-typed reference except property, array and nullable references as
+        /// pointer-like, so member access goes through the pointed-to type.
         /// </summary>
         private bool IsComplexPointer(IElement element)
         {
@@ -627,7 +627,8 @@ namespace DevExpress.SolriNex.StructuralParser
                 return false;
             ITypeReferenceExpression typeReferenceExpression = (ITypeReferenceExpression)element;
             return (typeReferenceExpression.TypeReferenceType != TypeReferenceType.Property &&
-                        typeReferenceExpression.TypeReferenceType != TypeReferenceType.Array);
+                        typeReferenceExpression.TypeReferenceType != TypeReferenceType.Array &&
+                        typeReferenceExpression.TypeReferenceType != TypeReferenceType.Nullable);
         }
 
         private bool IsArray(IElement element)

@@ -89,6 +89,8 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 			IElementCollection found = resolver.FindDeclarationForExpression(Use(Ref("Radius", Ref("c")), 16), out sourceType);
 			Assert.Same(_Radius, found[0]);
 			Assert.Same(_Circle, sourceType);
+			_Grow.AddNode(new Variable("n", new TypeReferenceExpression(new TypeReferenceExpression("int"), TypeReferenceType.Nullable, 0)) { NameRange = new TextRange(15, 10, 15, 11) });
+			Assert.Equal("HasValue", resolver.FindFirstDeclaration(Use(Ref("HasValue", Ref("n")), 16)).Name);
 			Assert.Empty(resolver.FindDeclarationForExpression(Use(Ref("Unknown"), 12)));
 			Assert.Empty(resolver.FindDeclarationForExpression(null));
 			Assert.Null(resolver.FindFirstDeclaration(null));
