@@ -14,9 +14,9 @@ namespace DevExpress.SolriNex.StructuralParser
 	public partial class SourceTreeResolver : ISourceTreeResolver
 	{
 		/// <summary>
-		/// Caches declaration lookups per scope and name. The scope is the start element's
-		/// enclosing type, else its namespace, else a XAML file; elements with none of these are
-		/// never cached.
+		/// Caches declaration lookups per start element and name, since what a name binds to
+		/// depends on where it is looked up. Only elements with a scope (an enclosing type, else a
+		/// namespace, else a XAML file) are cached.
 		/// </summary>
 		class ResolverDeclarationsCache
 		{
@@ -104,7 +104,7 @@ namespace DevExpress.SolriNex.StructuralParser
 					return false;
 				}				
 
-				return GetDeclarations(_Cache, scope, name, ignoreCase, out declarations);
+				return GetDeclarations(_Cache, start, name, ignoreCase, out declarations);
 			}
 
 			public void PutDeclarations(IElement start, string name, IElementCollection declarations)
@@ -115,7 +115,7 @@ namespace DevExpress.SolriNex.StructuralParser
 					return;
 				}
 
-				PutDeclarations(_Cache, scope, name, declarations);
+				PutDeclarations(_Cache, start, name, declarations);
 			}
 
 			/// <summary>

@@ -193,6 +193,10 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 				Assert.Same(_Radius, resolver.FindFirstDeclaration(Use(Ref("Radius"), 12)));
 				Assert.Same(_Helper, resolver.ResolveType(_Grow, "Helper"));
 			}
+			Class inner = (Class)_Circle.AddNode(new Class("Inner"));
+			Class innerShape = (Class)inner.AddNode(new Class("Shape"));
+			Assert.Same(innerShape, resolver.Resolve(inner, "Shape")[0]);
+			Assert.Same(_Shape, resolver.Resolve(_Grow, "Shape")[0]);
 		}
 
 		[Fact]
