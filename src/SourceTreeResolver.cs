@@ -598,9 +598,9 @@ namespace DevExpress.SolriNex.StructuralParser
                     continue;
                 }
                 IElement memberTypeElement = ResolveType(typed.Type);
-                // Members whose type is a delegate are kept without argument checks, since the
-                // call goes through the delegate.
-                if (memberTypeElement is IDelegateElement)
+                // Fields and properties whose type is a delegate are kept without argument checks,
+                // since the call goes through the delegate; a method returning one is still filtered.
+                if (memberTypeElement is IDelegateElement && !(member is IMethodElement))
                 {
                     delegateMethods.Add(member);
                     continue;

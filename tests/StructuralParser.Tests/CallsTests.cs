@@ -99,6 +99,9 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
       Assert.Equal("Invoke", Assert.Single(_Resolver.FindMethodOrDelegateDeclarations(invoke.Source, invoke.Arguments)).Name);
       Assert.Equal("System.Double", _Resolver.ResolveExpression(invoke).FullName);
       Assert.Single(Methods(invoke, true));
+      Add(_Circle, new Method("Make", T("ScaledHandler"), new Param("i", T("int"))));
+      Method makeFromText = Add(_Circle, new Method("Make", T("ScaledHandler"), new Param("s", T("string"))));
+      Assert.Equal(new IElement[] { makeFromText }, _Resolver.FindDeclarationForExpression(Call("Make", new PrimitiveExpression("a", PrimitiveType.String)).Source));
 
       ElementReferenceExpression group = new ElementReferenceExpression("Scale", C());
       _Run.AddNode(group);
