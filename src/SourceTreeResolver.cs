@@ -847,7 +847,10 @@ namespace DevExpress.SolriNex.StructuralParser
         {
             IElementCollection elements = new IElementCollection();
             ITypeElement parentType = GetParentOrCurrentType(element);
-            if (parentType != null)
+            // A source type gives each of its partial declarations, so members of every part are found.
+            if (parentType is LanguageElement)
+                elements.AddRange(FindAllPartialDeclarations(parentType));
+            else if (parentType != null)
                 elements.Add(parentType);
             return elements;
         }

@@ -207,6 +207,9 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 			SourceTreeResolver resolver = new SourceTreeResolver();
 			LanguageElement circle = _Helper.Parent.Parent.AddNode(new Namespace("Shapes")).AddNode(new Class("Circle"));
 			Assert.Equal(new object[] { _Circle, circle }, resolver.FindAllPartialDeclarations(_Circle).ToArray());
+			Variable area = (Variable)circle.AddNode(new Variable("Area", new TypeReferenceExpression("double")));
+			Assert.Same(area, resolver.FindFirstDeclaration((IExpression)circle.AddNode(new Method("Draw", null)).AddNode(Ref("Area"))));
+			Assert.Same(area, resolver.FindFirstDeclaration(Use(Ref("Area"), 12)));
 			IElement money = resolver.ResolveType(_Grow, "System.Decimal");
 			resolver.SetActiveProject(_Project);
 			Assert.Equal(new object[] { money }, resolver.FindAllPartialDeclarations(money).ToArray());
