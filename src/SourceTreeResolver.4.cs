@@ -629,7 +629,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			bool hasNoSource = source == null;
 			if (hasNoSource)
 			{
-				return ResolveFirst(expression, LiteModelUtils.GetSignaturePart(expression));
+				return ResolveElementType(ResolveFirst(expression, LiteModelUtils.GetSignaturePart(expression)));
 			}
 
 			IElement decl = FindFirstDeclaration(expression);

@@ -278,6 +278,7 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
       Assert.Same(doubleType, _Resolver.ResolveExpression(_Run.AddNode(new IndexerExpression(C(), Int(0))) as IExpression));
       Assert.Same(_Circle, _Resolver.ResolveExpression(_Run.AddNode(new ObjectCreationExpression(T("Circle"), Double(2.0))) as IExpression));
       Assert.Equal("System.String", _Resolver.ResolveExpression(Call("Describe").Source).FullName);
+      Assert.Equal("System.Void", _Resolver.ResolveExpression(Call(new MethodReferenceExpression("Run", null)).Source).FullName);
     }
   }
 }
