@@ -56,8 +56,8 @@ namespace DevExpress.SolriNex.StructuralParser
 			}
 
 			/// <summary>
-			/// Creates the per-scope storage on first use; a null name adds nothing, though the
-			/// empty storage stays registered.
+			/// Creates the storage of the start element on first use; a null name adds nothing,
+			/// though the empty storage stays registered.
 			/// </summary>
 			private void PutDeclarations(Hashtable cache, IElement scope, string name, IElementCollection declarations)
 			{
