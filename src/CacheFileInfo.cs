@@ -50,7 +50,7 @@ namespace DevExpress.SolriNex.StructuralParser
       byte[] buffer = new byte[2 * INT_ClusterInfoSize];
       stream.Read(buffer, 0, 2 * INT_ClusterInfoSize);
       _FileSize = BitConverter.ToInt64(buffer, 0);
-      _StartCluster = BitConverter.ToInt64(buffer, 8);
+      _StartCluster = BitConverter.ToInt64(buffer, INT_ClusterInfoSize);
     }
 
     /// <summary>
@@ -59,12 +59,12 @@ namespace DevExpress.SolriNex.StructuralParser
     /// </summary>
     private void WriteDataViaStream(Stream stream)
     {
-      stream.Write(BitConverter.GetBytes(_FileSize), 0, 8);
-      stream.Write(BitConverter.GetBytes(_StartCluster), 0, 8);
+      stream.Write(BitConverter.GetBytes(_FileSize), 0, INT_ClusterInfoSize);
+      stream.Write(BitConverter.GetBytes(_StartCluster), 0, INT_ClusterInfoSize);
       stream.Flush();
     }
 
-    private void WriteDataViaReader(Stream stream)
+    private void WriteDataViaBinaryWriter(Stream stream)
     {
       // Flushed rather than disposed, so the index stream stays open.
       BinaryWriter writer = new BinaryWriter(stream);
@@ -87,7 +87,7 @@ namespace DevExpress.SolriNex.StructuralParser
       if (skipFileName)
         WriteDataViaStream(stream);
       else
-        WriteDataViaReader(stream);
+        WriteDataViaBinaryWriter(stream);
     }
 
     public string FileName

@@ -31,14 +31,13 @@ namespace DevExpress.SolriNex.StructuralParser
       _StorageFileName = storageFileName;
       _IndexFileName = indexFileName;
       // The mutex exists before InitStreams, so the version check is guarded too.
-      _FileMutex = AcquireMutex(indexFileName);
+      _FileMutex = CreateMutex(indexFileName);
       InitStreams();
     }
 
     private FileStream GetIndexStream()
     {
-      FileStream stream = new FileStream(_IndexFileName, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
-      return stream;
+      return new FileStream(_IndexFileName, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
     }
 
     private Stream GetDataStream()
@@ -112,10 +111,9 @@ namespace DevExpress.SolriNex.StructuralParser
       return name;
     }
 
-    private Mutex AcquireMutex(string fileName)
+    private Mutex CreateMutex(string fileName)
     {
-      Mutex mutex = new Mutex(false, GetMutexName(fileName));
-      return mutex;
+      return new Mutex(false, GetMutexName(fileName));
     }
 
     /// <summary>
@@ -139,7 +137,7 @@ namespace DevExpress.SolriNex.StructuralParser
         return dataList;
 
       int clusterCount = GetClusterCount(fileDataLength);
-      for (int clusterI = 0; clusterI < clusterCount - 1; clusterI++)
+      for (int i = 0; i < clusterCount - 1; i++)
       {
         data = new byte[INT_ClusterDataSize];
         fileData.Read(data, 0, INT_ClusterDataSize);
@@ -183,11 +181,9 @@ namespace DevExpress.SolriNex.StructuralParser
 
     private long ReadNextOffset()
     {
-      long nextOffset;
       byte[] buffer = new byte[8];
       _DataStream.Read(buffer, 0, 8);
-      nextOffset = BitConverter.ToInt64(buffer, 0);
-      return nextOffset;
+      return BitConverter.ToInt64(buffer, 0);
     }
 
 
@@ -201,7 +197,7 @@ namespace DevExpress.SolriNex.StructuralParser
       long currentFileDataSize;
       int freeClustersCount = (int)_Files.GetFreeClustersCount();
       int currentClusterCount, newClusterCount;
-      if (currentStartCluster == -1)
+      if (currentStartCluster == INT_EOF)
       {
         currentFileDataSize = -1;
         currentClusterCount = 0;
@@ -219,33 +215,33 @@ namespace DevExpress.SolriNex.StructuralParser
         return ReadFileClusters(currentStartCluster);
       else if (newClusterCount < currentClusterCount)
       {
-        int removeClusters = currentClusterCount - newClusterCount;
+        int clustersToRemove = currentClusterCount - newClusterCount;
         ClusterList currentClusters = ReadFileClusters(currentStartCluster);
         clusters.AddRange(currentClusters.GetRange(0, newClusterCount));
-        AddToFreeClusters(currentClusters.GetRange(newClusterCount, removeClusters));
+        AddToFreeClusters(currentClusters.GetRange(newClusterCount, clustersToRemove));
         return clusters;
       }
       else if (newClusterCount > currentClusterCount)
       {
         clusters.AddRange(ReadFileClusters(currentStartCluster));
-        int allocateClusters2 = newClusterCount - currentClusterCount;
+        int clustersToAllocate = newClusterCount - currentClusterCount;
         ClusterList freeClusters = ReadFileClusters(_Files.GetStartFreeCluster());
         // When exactly as many clusters are needed as are free, the branch below takes the whole
         // free list.
-        if (allocateClusters2 < freeClustersCount)
+        if (clustersToAllocate < freeClustersCount)
         {
-          clusters.AddRange(freeClusters.GetRange(0, allocateClusters2));
-          SetFreeClusters(freeClusters.GetRange(allocateClusters2, freeClustersCount - allocateClusters2));
+          clusters.AddRange(freeClusters.GetRange(0, clustersToAllocate));
+          SetFreeClusters(freeClusters.GetRange(clustersToAllocate, freeClustersCount - clustersToAllocate));
           return clusters;
         }
 
         clusters.AddRange(freeClusters);
-        MarkFreeClustersAsReleased();
-        allocateClusters2 -= (int)freeClustersCount;
+        ClearFreeClusters();
+        clustersToAllocate -= freeClustersCount;
         // Appended clusters are spaced 512 bytes apart from the current end. Example: a length of
         // 1024 yields offsets 1024, 1536, and so on.
         long nextFreeCluster = _DataStream.Length;
-        for (int i = 0; i < allocateClusters2; i++)
+        for (int i = 0; i < clustersToAllocate; i++)
         {
           clusters.Add(nextFreeCluster);
           nextFreeCluster += INT_ClusterDataSize + sizeof(Int64);
@@ -256,11 +252,11 @@ namespace DevExpress.SolriNex.StructuralParser
       return clusters;
     }
 
-    private void MarkFreeClustersAsReleased()
+    private void ClearFreeClusters()
     {
       int freeClustersCount = (int)_Files.GetFreeClustersCount();
       if (freeClustersCount != 0)
-        _Files.UpdateFreeClusterInfo(_IndexStream, 0, -1);
+        _Files.UpdateFreeClusterInfo(_IndexStream, 0, INT_EOF);
     }
 
     /// <summary>
@@ -271,7 +267,7 @@ namespace DevExpress.SolriNex.StructuralParser
     {
       long currentFreeCluster = _Files.GetStartFreeCluster();
       long freeClustersCount = _Files.GetFreeClustersCount();
-      if (currentFreeCluster == -1 || freeClustersCount == 0)
+      if (currentFreeCluster == INT_EOF || freeClustersCount == 0)
       {
         _Files.UpdateFreeClusterInfo(_IndexStream, list.Count, list[0]);
         return;
@@ -298,7 +294,7 @@ namespace DevExpress.SolriNex.StructuralParser
     private ClusterList ReadFileClusters(long startCluster)
     {
       ClusterList clusters = new ClusterList();
-      if (startCluster == -1)
+      if (startCluster == INT_EOF)
         return clusters;
 
       clusters.Add(startCluster);
@@ -334,12 +330,11 @@ namespace DevExpress.SolriNex.StructuralParser
 
         MemoryStream stream = new MemoryStream();
         byte[] buffer = new byte[INT_ClusterDataSize];
-        int offset = 0;
         while (startCluster != INT_EOF)
         {
           SetStreamPosition(startCluster);
-          offset = _DataStream.Read(buffer, 0, INT_ClusterDataSize);
-          stream.Write(buffer, 0, offset);
+          int bytesRead = _DataStream.Read(buffer, 0, INT_ClusterDataSize);
+          stream.Write(buffer, 0, bytesRead);
           // After a full 504-byte read the position is already at the link, so no seek is needed.
           startCluster = ReadNextOffset();
         }
@@ -367,7 +362,7 @@ namespace DevExpress.SolriNex.StructuralParser
       {
         _Files.UpdateTable(_IndexStream, fileName, true);
         ClusterList clusters = AllocateClusters(fileName, fileData);
-        long startCluster = -1;
+        long startCluster = INT_EOF;
         if (clusters.Count > 0)
           startCluster = clusters[0];
 

@@ -23,10 +23,10 @@ namespace DevExpress.SolriNex.StructuralParser
       _FileInfoPositions = new Dictionary<string, int>();
       Read(indexStream);
       // Runs after Read, so an existing free-cluster record is reused rather than added twice.
-      InititalizeFreeClusters(indexStream);
+      InitializeFreeClusters(indexStream);
     }
 
-    private void InititalizeFreeClusters(Stream stream)
+    private void InitializeFreeClusters(Stream stream)
     {
       if (!Contains(STR_FreeClusters))
         Add(stream, STR_FreeClusters, 0, -1);

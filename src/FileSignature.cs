@@ -38,8 +38,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 			result._Path = reader.ReadString();
 			result._Size = reader.ReadInt64();
 			long lTicks = reader.ReadInt64();
-			DateTime lastChange = new DateTime(lTicks);
-			result._LastChange = lastChange;
+			result._LastChange = new DateTime(lTicks);
 			return result;
 		}
 		/// <summary>

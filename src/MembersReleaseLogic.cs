@@ -13,10 +13,10 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// </summary>
 		public static bool ReleaseAllLogic(ICachedMemberType type, IPriority priority, long currentTime)
 		{
-			MembersAccessPriority priority_copy = priority as MembersAccessPriority;
-			if (priority_copy == null)
+			MembersAccessPriority accessPriority = priority as MembersAccessPriority;
+			if (accessPriority == null)
 				return false;
-			return currentTime - priority_copy.LastAccessTime > FrequentAccess;
+			return currentTime - accessPriority.LastAccessTime > FrequentAccess;
 		}
 
 		/// <summary>
@@ -24,18 +24,18 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// </summary>
 		public static bool ReleaseUnusedLogic(ICachedMemberType type, IPriority priority, long currentTime)
 		{
-			MembersAccessPriority priority_copy = priority as MembersAccessPriority;
-			if (priority_copy == null)
+			MembersAccessPriority accessPriority = priority as MembersAccessPriority;
+			if (accessPriority == null)
 				return false;
-			return currentTime - priority_copy.LastAccessTime > AverageAccess;
+			return currentTime - accessPriority.LastAccessTime > AverageAccess;
 		}
 
 		public static bool ReleaseNotOftenUsedLogic(ICachedMemberType type, IPriority priority, long currentTime)
 		{
-			MembersAccessPriority priority_copy = priority as MembersAccessPriority;
-			if (priority_copy == null)
+			MembersAccessPriority accessPriority = priority as MembersAccessPriority;
+			if (accessPriority == null)
 				return false;
-			return currentTime - priority_copy.LastAccessTime > AverageAccess;
+			return currentTime - accessPriority.LastAccessTime > AverageAccess;
 		}
 
 		/// <summary>
@@ -43,10 +43,10 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// </summary>
 		public static bool ReleaseAllExceptMostPopularLogic(ICachedMemberType type, IPriority priority, long currentTime)
 		{
-			MembersAccessPriority priority_copy = priority as MembersAccessPriority;
-			if (priority_copy == null)
+			MembersAccessPriority accessPriority = priority as MembersAccessPriority;
+			if (accessPriority == null)
 				return false;
-			return currentTime - priority_copy.LastAccessTime > FrequentAccess;
+			return currentTime - accessPriority.LastAccessTime > FrequentAccess;
 		}
 	}
 }

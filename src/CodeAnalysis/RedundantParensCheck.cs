@@ -30,9 +30,9 @@ namespace DevExpress.SolriNex.StructuralParser.CodeAnalysis {
 						case BinaryOperatorType.Divide:
 						case BinaryOperatorType.Modulus:
 							return true;
-					};
+					}
 					break;
-			};
+			}
 			return false;
 		}
 		bool CanRemoveParensFromBinaryOperatorInsideCall(BinaryOperatorExpression binaryOp) {
@@ -129,10 +129,7 @@ namespace DevExpress.SolriNex.StructuralParser.CodeAnalysis {
 		public bool IsAvailable(LanguageElement element) {
 			if(element == null)
 				return false;
-			Expression parens = element as Expression;
-			if(parens == null)
-				return false;
-			ParenthesizedExpression parExpression = parens as ParenthesizedExpression;
+			ParenthesizedExpression parExpression = element as ParenthesizedExpression;
 			if(parExpression == null)
 				return false;
 			Expression internalExpr = parExpression.Expression;
