@@ -44,10 +44,7 @@ namespace DevExpress.SolriNex.StructuralParser
             if (start.Files == null || start.Files.Count == 0)
                 return null;
             ISourceFile file = start.Files[0];
-            IElement type = LiteModelUtils.FindTypeOrNamespace(file, name, false, caseSensitive);
-            if (type != null)
-                return type;
-            return null;
+            return LiteModelUtils.FindTypeOrNamespace(file, name, false, caseSensitive);
         }
         #endregion
         #region FindInReferencedNamespaces
@@ -275,8 +272,7 @@ namespace DevExpress.SolriNex.StructuralParser
         }
         private bool IsClassInstanceKeyword(IElement start, string name)
         {
-            string languageID = LanguageService.GetLanguageID(start);
-            return LanguageService.IsClassInstanceKeyword(languageID, name);
+            return LanguageService.IsClassInstanceKeyword(LanguageService.GetLanguageID(start), name);
         }
         private IElement FindThisClass(IElement start, string name)
         {
@@ -296,8 +292,7 @@ namespace DevExpress.SolriNex.StructuralParser
         }
         private bool IsBaseInstanceKeyword(IElement start, string name)
         {
-            string languageID = LanguageService.GetLanguageID(start);
-            return LanguageService.IsBaseInstanceKeyword(languageID, name);
+            return LanguageService.IsBaseInstanceKeyword(LanguageService.GetLanguageID(start), name);
         }
         private IElement FindBaseClass(IElement start, string name)
         {
@@ -305,10 +300,9 @@ namespace DevExpress.SolriNex.StructuralParser
             // name must be the language's base keyword.
             if (start == null || (name != null && !IsBaseInstanceKeyword(start, name)))
                 return null;
-            IElement element = GetParentType(start) as ITypeElement;
-            if (!(element is ITypeElement))
+            ITypeElement typeElement = GetParentType(start);
+            if (typeElement == null)
                 return null;
-            ITypeElement typeElement = (ITypeElement)element;
             return ResolveTypeAncestor(typeElement);
         }
         #endregion
@@ -325,10 +319,9 @@ namespace DevExpress.SolriNex.StructuralParser
         {
             if (element == null)
                 return null;
-            IElement parent = GetParentType(element) as ITypeElement;
-            if (!(parent is ITypeElement))
+            ITypeElement typeElement = GetParentType(element);
+            if (typeElement == null)
                 return null;
-            ITypeElement typeElement = (ITypeElement)parent;
             return ResolveTypeAncestor(typeElement);
         }
         #endregion
@@ -377,10 +370,7 @@ namespace DevExpress.SolriNex.StructuralParser
             IEventElement evt = start.ParentEvent;
             if (evt != null)
                 return evt;
-            ITypeElement type = GetParentType(start);
-            if (type != null)
-                return type;
-            return null;
+            return GetParentType(start);
         }
         /// <summary>
         /// Climbs through enclosing members, then the member owning that parent, until one of them
@@ -390,15 +380,15 @@ namespace DevExpress.SolriNex.StructuralParser
         {
             if (start == null)
                 return null;
-            IElement parent1 = start;
-            IMemberElement memberElement = GetAccessSpecifiedElement(parent1);
+            IElement current = start;
+            IMemberElement memberElement = GetAccessSpecifiedElement(current);
             IGenericElement generic = memberElement as IGenericElement;
             if (generic != null)
                 return generic;
             while (memberElement != null)
             {
-                parent1 = memberElement.Parent;
-                memberElement = GetAccessSpecifiedElement(parent1);
+                current = memberElement.Parent;
+                memberElement = GetAccessSpecifiedElement(current);
                 generic = memberElement as IGenericElement;
                 if (generic != null)
                     return generic;
@@ -478,13 +468,13 @@ namespace DevExpress.SolriNex.StructuralParser
         {
             if (members == null)
                 return null;
-            IElementCollection temp = new IElementCollection();
+            IElementCollection matches = new IElementCollection();
             foreach (IMemberElement item in members)
             {
                 // A direct name match wins for that member; its accessors are then not also added.
                 if (LiteModelUtils.NamesMatch(item, name, caseSensitive, useTypeArguments))
                 {
-                    temp.Add(item);
+                    matches.Add(item);
                     continue;
                 }
                 IPropertyElement property = item as IPropertyElement;
@@ -492,13 +482,13 @@ namespace DevExpress.SolriNex.StructuralParser
                 {
                     IMethodElement methodGetter = property.GetMethod;
                     if (methodGetter != null && LiteModelUtils.NamesMatch(methodGetter, name, caseSensitive, useTypeArguments))
-                        temp.Add(methodGetter);
+                        matches.Add(methodGetter);
                     IMethodElement methodSetter = property.SetMethod;
                     if (methodSetter != null && LiteModelUtils.NamesMatch(methodSetter, name, caseSensitive, useTypeArguments))
-                        temp.Add(methodSetter);
+                        matches.Add(methodSetter);
                 }
             }
-            return temp;
+            return matches;
         }
         private IElementCollection FindMembersOrGetSetMethods(ITypeElement element, string name, bool caseSensitive, bool useTypeArguments)
         {
@@ -528,8 +518,8 @@ namespace DevExpress.SolriNex.StructuralParser
             // Order matters: arity filtering comes before activation so that only types whose type
             // argument count fits are activated, and argument filtering sees the activated
             // signatures.
-            IElementCollection genericActivatedByTypeParams = FilterGenericTypesByTypeParameterCounts(members, expr);
-            IElementCollection itemsFound = GenericElementActivator.ActivateGenericElements(this, genericActivatedByTypeParams, expr);
+            IElementCollection membersWithMatchingArity = FilterGenericTypesByTypeParameterCounts(members, expr);
+            IElementCollection itemsFound = GenericElementActivator.ActivateGenericElements(this, membersWithMatchingArity, expr);
             return FilterMembersByParameters(itemsFound, expr, filterByArguments);
         }
         private IElementCollection FilterGenericTypesByTypeParameterCounts(IElementCollection members, IExpression expr)
@@ -651,9 +641,9 @@ namespace DevExpress.SolriNex.StructuralParser
             IElementCollection result = new IElementCollection();
             if (elements == null)
                 return result;
-            for (int i = elements.Count, j = 0; j < i; j++)
+            for (int i = 0; i < elements.Count; i++)
             {
-                IMemberElement element = elements[j] as IMemberElement;
+                IMemberElement element = elements[i] as IMemberElement;
                 if (element != null)
                 {
                     // Keeps members usable without an instance: static members, const fields and
@@ -668,7 +658,6 @@ namespace DevExpress.SolriNex.StructuralParser
         {
             if (type == null || expr == null || string.IsNullOrEmpty(name))
                 return null;
-            LiteModelUtils.HasGenericNameSeparator(name);
             ConstStaticMembersOrTypesFilter filter = new ConstStaticMembersOrTypesFilter();
             IMemberElementCollection members = LiteModelUtils.FindMembers(this, type, name, filter, false);
             // A first search without the inherited flag; when it finds nothing, a second search
@@ -706,8 +695,7 @@ namespace DevExpress.SolriNex.StructuralParser
                 return false;
             if (active == project)
                 return true;
-            string[] friendAssemblyNames = active.FriendAssemblyNames;
-            return IsFriendProject(friendAssemblyNames, project);
+            return IsFriendProject(active.FriendAssemblyNames, project);
         }
         private static bool InternalsAreVisibleToProject(IElement element, IProjectElement project)
         {
@@ -720,8 +708,7 @@ namespace DevExpress.SolriNex.StructuralParser
             IAssemblyModel assemblyModel = element.AssemblyModel;
             if (assemblyModel == null)
                 return false;
-            string[] friendAssemblyNames = assemblyModel.FriendAssemblyNames;
-            return IsFriendProject(friendAssemblyNames, project);
+            return IsFriendProject(assemblyModel.FriendAssemblyNames, project);
         }
         private IElementFilter GetMemberVisibilityFilter(IElement element, IExpression expr)
         {
@@ -740,8 +727,7 @@ namespace DevExpress.SolriNex.StructuralParser
             ITypeElement typeElement = element as ITypeElement;
             if (typeElement == null)
                 return null;
-            IMemberElementCollection members = typeElement.Members;
-            return ElementCollector.Filter(members, filter);
+            return ElementCollector.Filter(typeElement.Members, filter);
         }
         private Hashtable DumpMembers(IElement element)
         {
@@ -783,8 +769,7 @@ namespace DevExpress.SolriNex.StructuralParser
                     // Constructors are kept only when the genericness of their type matches that
                     // of the reference.
                     itemsWithMatchingName = FilterGenericConstructors(itemsWithMatchingName, expr);
-                    itemsWithMatchingName = FilterMembersByParameters(itemsWithMatchingName, expr, filterByArguments);
-                    return itemsWithMatchingName;
+                    return FilterMembersByParameters(itemsWithMatchingName, expr, filterByArguments);
                 }
                 // When no member name matches, accessors of indexed properties are tried, with
                 // activation but no argument filtering.
@@ -885,8 +870,7 @@ namespace DevExpress.SolriNex.StructuralParser
                     itemsWithMatchingName = LiteModelUtils.FindFields(nestedType, name, caseSensitive, useTypeArgs);
                     if (itemsWithMatchingName != null && itemsWithMatchingName.Count > 0)
                     {
-                        itemsWithMatchingName = GenericElementActivator.ActivateGenericElements(this, itemsWithMatchingName, expr);
-                        return itemsWithMatchingName;
+                        return GenericElementActivator.ActivateGenericElements(this, itemsWithMatchingName, expr);
                     }
                     // Recurses into nameless types nested inside nameless types, depth first,
                     // returning the first match.
@@ -921,11 +905,11 @@ namespace DevExpress.SolriNex.StructuralParser
             IElementCollection elements = GetElementDeclarations(start);
             for (int i = 0; i < elements.Count; i++)
             {
-                IElement child = elements[i];
-                IElementCollection itemsFound = FindMembers(child, expr, name, filterByArguments);
+                IElement declaration = elements[i];
+                IElementCollection itemsFound = FindMembers(declaration, expr, name, filterByArguments);
                 if (itemsFound != null && itemsFound.Count > 0)
                     return itemsFound;
-                IDelegateElement delegateElement = child as IDelegateElement;
+                IDelegateElement delegateElement = declaration as IDelegateElement;
                 if (delegateElement != null)
                 {
                     itemsFound = FindDelegateMembers(delegateElement, expr, name);
@@ -934,11 +918,11 @@ namespace DevExpress.SolriNex.StructuralParser
                 }
                 if (languageService.SupportsRootMembers())
                 {
-                    itemsFound = FindFieldsInNestedTypes(child, expr, name);
+                    itemsFound = FindFieldsInNestedTypes(declaration, expr, name);
                     if (itemsFound != null && itemsFound.Count > 0)
                         return itemsFound;
                 }
-                itemsFound = FindModuleMembers(child, name, IsLanguageCaseSensitive(expr));
+                itemsFound = FindModuleMembers(declaration, name, IsLanguageCaseSensitive(expr));
                 if (itemsFound != null && itemsFound.Count > 0)
                     return itemsFound;
             }
@@ -967,9 +951,9 @@ namespace DevExpress.SolriNex.StructuralParser
             ITextRangeCollection scopeRanges = scope.Ranges;
             if (scopeRanges == null || scopeRanges.Count == 0)
                 return false;
-            for (int i = scopeRanges.Count, j = 0; j < i; j++)
+            for (int i = 0; i < scopeRanges.Count; i++)
             {
-                if (scopeRanges[j].ToSourceRange().Contains(firstNameSourceRange))
+                if (scopeRanges[i].ToSourceRange().Contains(firstNameSourceRange))
                     return true;
             }
             return false;
@@ -990,8 +974,8 @@ namespace DevExpress.SolriNex.StructuralParser
                 return null;
             #endregion
             IElementCollection result;
-            IElement parentOrCurrentType = GetParentOrCurrentType(start);
-            ITypeElement[] baseOrInterfaceList = ResolveBaseTypes(parentOrCurrentType as ITypeElement);
+            ITypeElement parentOrCurrentType = GetParentOrCurrentType(start);
+            ITypeElement[] baseOrInterfaceList = ResolveBaseTypes(parentOrCurrentType);
             for (int i = 0; i < baseOrInterfaceList.Length; i++)
             {
                 ITypeElement type = baseOrInterfaceList[i];
@@ -1046,8 +1030,7 @@ namespace DevExpress.SolriNex.StructuralParser
         {
             if (name == null || name.Length == 0)
                 return null;
-            IElementCollection modules = GetModules(parent);
-            return FindMembersInModules(modules, name, caseSensitive);
+            return FindMembersInModules(GetModules(parent), name, caseSensitive);
         }
         private IElementCollection FindModuleMembers(IElement parent, string name, bool caseSensitive)
         {
