@@ -126,14 +126,14 @@ namespace DevExpress.SolriNex.StructuralParser {
             IElementCollection result = new IElementCollection();
             if (element == null) return result;
 
-            IElement generic = FindThisOrBaseReference(element);
-            if (generic != null) {
-                result.Add(generic);
+            IElement declaration = FindThisOrBaseReference(element);
+            if (declaration != null) {
+                result.Add(declaration);
                 return result;
             }
-            generic = FindAttributeDeclaration(element);
-            if (generic != null) {
-                result.Add(generic);
+            declaration = FindAttributeDeclaration(element);
+            if (declaration != null) {
+                result.Add(declaration);
                 return result;
             }
             result = FindAttributeMemberDeclaration(element);
@@ -282,7 +282,7 @@ namespace DevExpress.SolriNex.StructuralParser {
             // The resolved target is activated against the alias expression when that expression
             // is generic.
             if (result != null)
-                result = (IElement)GenericElementActivator.ActivateGenericElementIfNeeded(result, reference.Expression);
+                result = GenericElementActivator.ActivateGenericElementIfNeeded(result, reference.Expression);
             return result;
         }
         AssemblyReference FindAssemblyByAlias(IExternAlias alias) {
@@ -368,12 +368,7 @@ namespace DevExpress.SolriNex.StructuralParser {
             if (assemblyPath == null || assemblyPath.Length == 0) return null;
             if (fullName == null || fullName.Length == 0) return null;
 
-            AssemblyReference assemblyRef = GetAssembly(assemblyPath);
-            IElement result = assemblyRef.FindElementByFullName(fullName, /* get namespace */ true, project.IsCaseSensitiveLanguage);
-            if (result != null)
-                return result;
-
-            return null;
+            return GetAssembly(assemblyPath).FindElementByFullName(fullName, /* get namespace */ true, project.IsCaseSensitiveLanguage);
         }
 
         IElement FindElementByFullName(IElement start, string fullName) {
@@ -388,11 +383,11 @@ namespace DevExpress.SolriNex.StructuralParser {
         /// Without a project, the lookup goes to the start element's first file if there is one.
         /// Otherwise it goes to its assembly model and then to every known assembly, in that order.
         /// </summary>
-        IElement FindElementByFullName(IElement start, string fullName, bool isCaseSensitive, IProjectElement lProjectElement) {
+        IElement FindElementByFullName(IElement start, string fullName, bool isCaseSensitive, IProjectElement project) {
             if (start == null) return null;
             IElement result = null;
             // short-circuit - no files & assembly available
-            if (lProjectElement == null) {
+            if (project == null) {
                 ISourceFile fileNode = null;
                 if (start.Files != null && start.Files.Count > 0)
                     fileNode = start.Files[0];
@@ -409,7 +404,7 @@ namespace DevExpress.SolriNex.StructuralParser {
                 if (result != null)
                     return result;
             } else {
-                result = FindElementByFullName(lProjectElement, fullName, isCaseSensitive);
+                result = FindElementByFullName(project, fullName, isCaseSensitive);
                 if (result != null)
                     return result;
             }
@@ -432,8 +427,7 @@ namespace DevExpress.SolriNex.StructuralParser {
             IElement param = FindTypeParameter(start, name);
             if (param == null)
                 return null;
-            ITypeParameter tpParam = (ITypeParameter)param;
-            return CreateTypeParameterType(tpParam);
+            return CreateTypeParameterType((ITypeParameter)param);
         }
         /// <summary>
         /// Builds a synthetic lite type that stands in for a type parameter. For "where T : Base,
@@ -486,7 +480,7 @@ namespace DevExpress.SolriNex.StructuralParser {
             return lTypeParameterType;
         }
         IElement FindInUsingDeclaration(IElement start, IExpression expr, string name) {
-            return FindInUsingDeclaration(start, expr, name, /* isNamespace */ false);
+            return FindInUsingDeclaration(start, expr, name, /* resolveUsingNamespace */ false);
         }
         IElement FindInUsingDeclaration(IElement start, IExpression expr, string name, bool resolveUsingNamespace) {
             if (start == null) return null;
@@ -501,7 +495,7 @@ namespace DevExpress.SolriNex.StructuralParser {
             return lResolver.Resolve(start, expr, name);
         }
         IElement FindInParentLevelUsingDeclaration(IElement start, IExpression expr, string name) {
-            return FindInParentLevelUsingDeclaration(start, expr, name, /* isNamespace */ false);
+            return FindInParentLevelUsingDeclaration(start, expr, name, /* resolveUsingNamespace */ false);
         }
         IElement FindInParentLevelUsingDeclaration(IElement start, IExpression expr, string name, bool resolveUsingNamespace) {
             if (start == null) return null;
@@ -522,7 +516,7 @@ namespace DevExpress.SolriNex.StructuralParser {
             return null;
         }
         IElement FindInFileLevelUsingDeclaration(IElement start, IExpression expr, string name) {
-            return FindInFileLevelUsingDeclaration(start, expr, name, /* isNamespace */ false);
+            return FindInFileLevelUsingDeclaration(start, expr, name, /* resolveUsingNamespace */ false);
         }
         IElement FindInFileLevelUsingDeclaration(IElement start, IExpression expr, string name, bool resolveUsingNamespace) {
             if (start == null) return null;
@@ -584,7 +578,7 @@ namespace DevExpress.SolriNex.StructuralParser {
             if (result != null)
                 return result;
 
-            result = FindInParentLevelUsingDeclaration(start, start as IExpression, name, /* isNamespace */ true);
+            result = FindInParentLevelUsingDeclaration(start, start as IExpression, name, /* resolveUsingNamespace */ true);
             if (result != null)
                 return result;
 
@@ -592,7 +586,7 @@ namespace DevExpress.SolriNex.StructuralParser {
             if (result != null)
                 return result;
 
-            result = FindInFileLevelUsingDeclaration(start, start as IExpression, name, /* isNamespace */ true);
+            result = FindInFileLevelUsingDeclaration(start, start as IExpression, name, /* resolveUsingNamespace */ true);
             if (result != null)
                 return result;
 
@@ -649,11 +643,7 @@ namespace DevExpress.SolriNex.StructuralParser {
             // search.
             if (project != null && project.IsBuiltInType(start, name)) {
                 name = project.GetFullTypeName(start, name);
-                result = FindElementByFullName(start, name);
-                if (result != null)
-                    return result;
-                else
-                    return null;
+                return FindElementByFullName(start, name);
             }
             // The enclosing types and namespaces are searched before the aliases, so a type there
             // hides an alias of the same name; an alias hides what the rest of the search finds.
@@ -663,11 +653,7 @@ namespace DevExpress.SolriNex.StructuralParser {
             result = FindTypeOrNamespace(start, name);
             if (result != null)
                 return result;
-            result = FindElementByFullName(start, name);
-            if (result != null)
-                return result;
-
-            return null;
+            return FindElementByFullName(start, name);
         }
 
         IElementCollection FindAllMembersExceptConstructors(IElement start, IExpression expr, string name) {
@@ -685,21 +671,21 @@ namespace DevExpress.SolriNex.StructuralParser {
             ISourceFile file = files[0];
             if (project == null) return null; // for first assembly project
 
-            StringCollection importedFiles = GetFileImportedNamespaces(project, file);
+            StringCollection importedNamespaces = GetFileImportedNamespaces(project, file);
             // Returns null for missing input, files or project, but an empty collection when the
             // imports simply yield nothing.
-            if (importedFiles == null || importedFiles.Count == 0)
+            if (importedNamespaces == null || importedNamespaces.Count == 0)
                 return IElementCollection.Empty;
 
             bool isCaseSensitive = IsLanguageCaseSensitive(start);
-            for (int i = 0, count = importedFiles.Count; i < count; i++) {
-                string namespaceName = importedFiles[i];
-                IElement fileNamespace = FindElementByFullName(project, namespaceName, isCaseSensitive);
+            for (int i = 0, count = importedNamespaces.Count; i < count; i++) {
+                string namespaceName = importedNamespaces[i];
+                IElement importedElement = FindElementByFullName(project, namespaceName, isCaseSensitive);
                 // Only imported names that resolve to a type are searched, and the first type with
                 // any matching member wins.
-                if (fileNamespace is ITypeElement) {
+                if (importedElement is ITypeElement) {
                     // members of the type
-                    IElementCollection result = FindMembers(fileNamespace, expr, name);
+                    IElementCollection result = FindMembers(importedElement, expr, name);
                     if (result != null && result.Count > 0)
                         return result;
                 }
@@ -715,15 +701,15 @@ namespace DevExpress.SolriNex.StructuralParser {
             ISourceFile file = files[0];
             if (project == null) return null; // for first assembly project
 
-            StringCollection importedFiles = GetFileImportedNamespaces(project, file);
-            if (importedFiles == null || importedFiles.Count == 0)
+            StringCollection importedNamespaces = GetFileImportedNamespaces(project, file);
+            if (importedNamespaces == null || importedNamespaces.Count == 0)
                 return IElementCollection.Empty;
 
             bool isCaseSensitive = IsLanguageCaseSensitive(start);
             // Imports are scanned from last to first, so a namespace imported later takes
             // precedence over an earlier one with the same member name.
-            for (int i = importedFiles.Count - 1; i >= 0; i--) {
-                string namespaceName = importedFiles[i];
+            for (int i = importedNamespaces.Count - 1; i >= 0; i--) {
+                string namespaceName = importedNamespaces[i];
                 IElement namespaceElement = FindElementByFullName(project, namespaceName, isCaseSensitive);
                 if (namespaceElement != null) {
                     IElementCollection namespaceElementMembers = null;
@@ -749,9 +735,9 @@ namespace DevExpress.SolriNex.StructuralParser {
             if (parentMember == null) return false;
             IExpression nameQualifier = parentMember.NameQualifier;
             if (nameQualifier == null) return false;
-            // The casts to object make this a reference comparison. It is true when expr is the
-            // member's name qualifier or lies inside it.
-            return ((object)expr) == ((object)nameQualifier) || expr.IsParentedBy(nameQualifier);
+            // A reference comparison: true when expr is the member's name qualifier or lies inside
+            // it.
+            return expr == nameQualifier || expr.IsParentedBy(nameQualifier);
         }
         /// <summary>
         /// Order: the current type, then its base types, then outer types. The first non-empty
@@ -816,8 +802,7 @@ namespace DevExpress.SolriNex.StructuralParser {
             if (member == null) return false;
             string name = member.Name;
             if (name == null || name.Length == 0) return false;
-            string lang_id = LanguageService.GetLanguageID(member);
-            return LanguageService.IsQualifiedName(name, lang_id);
+            return LanguageService.IsQualifiedName(name, LanguageService.GetLanguageID(member));
         }
 
         IElement FindIndexerInCurrentType(ITypeElement type, IExpressionCollection arguments) {
@@ -834,8 +819,7 @@ namespace DevExpress.SolriNex.StructuralParser {
         }
         IElementCollection FilterIndexers(IElementCollection members, IExpressionCollection arguments, bool filterByArguments, bool skipOverloadResolution) {
             // filter by Kind == IndexerProperty
-            IElementCollectionFilter properties = ElementFilters.Property;
-            members = properties.Apply(members);
+            members = ElementFilters.Property.Apply(members);
 
             // filter by arguments
             if (filterByArguments) {
@@ -928,12 +912,7 @@ namespace DevExpress.SolriNex.StructuralParser {
             masterPageFile = project.GetFullPath(masterPageFile);
 
             IElementCollection fileSnapshotList = project.SourceModel.GetFileSnapshotList(masterPageFile);
-            bool isCaseSensitive = IsLanguageCaseSensitive(expr);
-            IElement result = LiteModelUtils.FindElement(fileSnapshotList, name, isCaseSensitive);
-            if (result == null)
-                return null;
-
-            return result;
+            return LiteModelUtils.FindElement(fileSnapshotList, name, IsLanguageCaseSensitive(expr));
         }
         /// <summary>
         /// Returns false only for ASPX tags that are not run at server, or for HTML attributes
@@ -976,7 +955,7 @@ namespace DevExpress.SolriNex.StructuralParser {
         }
         bool IsBaseTypeReference(ITypeReferenceExpression typeRef, IExpression expr) {
             if (typeRef == null) return false;
-            if (((object)expr) == ((object)typeRef) || expr.IsParentedBy(typeRef))
+            if (expr == typeRef || expr.IsParentedBy(typeRef))
                 return true;
             return false;
         }
