@@ -54,7 +54,6 @@ namespace DevExpress.SolriNex.StructuralParser
 				// "this" and "base" resolve to a single element, so the result holds zero or one
 				// item.
 				IElement element = FindThisOrBaseReference(expression);
-				result = new IElementCollection();
 				if (element != null)
 					result.Add(element);
 				return result;
@@ -79,8 +78,8 @@ namespace DevExpress.SolriNex.StructuralParser
 			}
 			else if (expression is IIndexerExpression)
 			{
-				IIndexerExpression index = (IIndexerExpression)expression;
-				IElement indexer = FindIndexerDeclaration(index);
+				IIndexerExpression indexerExpression = (IIndexerExpression)expression;
+				IElement indexer = FindIndexerDeclaration(indexerExpression);
 				if (indexer != null)
 					result.Add(indexer);
 				return result;
@@ -138,10 +137,10 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			// When several overloads or declarations match, the first one is taken and the rest
 			// are ignored.
-			IElementCollection declatations = FindDeclarationForExpression(expression);
-			if (declatations == null || declatations.Count == 0)
+			IElementCollection declarations = FindDeclarationForExpression(expression);
+			if (declarations == null || declarations.Count == 0)
 				return null;
-			return declatations[0];
+			return declarations[0];
 		}
 
 		public IElementCollection FindMethodDeclarations(IMethodReferenceExpression element, IExpressionCollection arguments)
@@ -201,8 +200,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			if (element == null)
 				return null;
-			IElementCollection elements = FindDeclarationForExpression(element);
-			return FindMethodOrDelegateDeclarations(elements, arguments);
+			return FindMethodOrDelegateDeclarations(FindDeclarationForExpression(element), arguments);
 		}
 
 		public IElementCollection FindMethodOrDelegateDeclarations(IElementCollection elements, IExpressionCollection arguments)
@@ -212,21 +210,20 @@ namespace DevExpress.SolriNex.StructuralParser
 			// Replaces non-method declarations whose type is a delegate with that delegate type,
 			// changing the caller's collection in place, before filtering by arguments. This lets
 			// a field or variable of delegate type be matched like a method.
-			IElementCollection declarations = elements;
-			if (declarations == null || declarations.Count == 0)
+			if (elements.Count == 0)
 				return null;
-			for (int i = 0; i < declarations.Count; i++)
+			for (int i = 0; i < elements.Count; i++)
 			{
-				IElement declaration = declarations[i];
+				IElement declaration = elements[i];
 				if (declaration is IMethodElement)
 					continue;
 				IElement type = ResolveElementType(declaration);
 				if (type == null)
 					continue;
 				if (type is IDelegateElement)
-					declarations[i] = type;
+					elements[i] = type;
 			}
-			return FilterMembers(declarations, arguments);
+			return FilterMembers(elements, arguments);
 		}
 
 		public IElementCollection FindConstructors(IObjectCreationExpression element, IExpressionCollection arguments)
@@ -321,9 +318,8 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// </summary>
 		public IMemberElement GetBaseMember(IMemberElement target)
 		{
-			IMemberElement result = target;
 			if (target == null)
-				return result;
+				return null;
 
 			// This check must run before the IsNew test so that a virtual member marked "new"
 			// still counts as its own base.
@@ -338,7 +334,7 @@ namespace DevExpress.SolriNex.StructuralParser
 
 			ITypeElement type = GetParentType(target);
 			if (type == null)
-				return result;
+				return target;
 
 			return GetBaseMember(type, target);
 		}
@@ -432,37 +428,36 @@ namespace DevExpress.SolriNex.StructuralParser
 				return null;
 			if (type is IEnumerationElement)
 				return ResolveType(type, "System.Enum");
-			ITypeElement sourceType = type;
-			IElement primaryTypeAcestor = null;
-			if (sourceType.PrimaryAncestor != null)
-				primaryTypeAcestor = sourceType.PrimaryAncestor.Resolve(this);
+			IElement typeAncestor = null;
+			if (type.PrimaryAncestor != null)
+				typeAncestor = type.PrimaryAncestor.Resolve(this);
 			// If the reference will not resolve in context, it is tried again by its full
 			// signature text.
-			if(primaryTypeAcestor == null && sourceType.PrimaryAncestor != null && sourceType.PrimaryAncestor.Name != null && sourceType.PrimaryAncestor.Name.Length > 0)
-				primaryTypeAcestor = ResolveType(sourceType, sourceType.PrimaryAncestor.FullSignature);
-			if (primaryTypeAcestor != null)
-				return primaryTypeAcestor;
+			if(typeAncestor == null && type.PrimaryAncestor != null && type.PrimaryAncestor.Name != null && type.PrimaryAncestor.Name.Length > 0)
+				typeAncestor = ResolveType(type, type.PrimaryAncestor.FullSignature);
+			if (typeAncestor != null)
+				return typeAncestor;
 
 			// In C#, any type can have Ancestors. In VB ancestors can only exist in classes
 
 			LiteTypeReferenceExpressionCollection ancestors = new LiteTypeReferenceExpressionCollection();
 			if (type.ElementType == LanguageElementType.Class || type.ElementType == LanguageElementType.Struct)
 			{
-				ancestors.AddRange(sourceType.SecondaryAncestors);
-				primaryTypeAcestor = FindAncestorClassOrStruct(sourceType, ancestors);
+				ancestors.AddRange(type.SecondaryAncestors);
+				typeAncestor = FindAncestorClassOrStruct(type, ancestors);
 				// A second try uses the ancestors' full signatures, for names that fail to resolve
 				// through their reference expressions.
-				if (primaryTypeAcestor == null)
-					primaryTypeAcestor = FindAncestorClassOrStruct(sourceType, GetReferenceFullSignatures(sourceType.SecondaryAncestors));
-				if (primaryTypeAcestor != null)
-					return primaryTypeAcestor;
+				if (typeAncestor == null)
+					typeAncestor = FindAncestorClassOrStruct(type, GetReferenceFullSignatures(type.SecondaryAncestors));
+				if (typeAncestor != null)
+					return typeAncestor;
 			}
 			else if (type.ElementType == LanguageElementType.Interface)
 			{
-				ancestors.AddRange(sourceType.SecondaryAncestors);
-				primaryTypeAcestor = FindAncestorInterface(sourceType, ancestors);
-				if (primaryTypeAcestor != null)
-					return primaryTypeAcestor;
+				ancestors.AddRange(type.SecondaryAncestors);
+				typeAncestor = FindAncestorInterface(type, ancestors);
+				if (typeAncestor != null)
+					return typeAncestor;
 			}
 			if (type.ElementType == LanguageElementType.Struct)
 				return ResolveSystemValueType(type);
@@ -486,8 +481,8 @@ namespace DevExpress.SolriNex.StructuralParser
 			ArrayList result = new ArrayList();
 			// Tracks visited types, so cyclic or repeated inheritance does not recurse forever or
 			// add a type twice.
-			Hashtable cache = new Hashtable();
-			ResolveAllBaseTypes(result, cache, type);
+			Hashtable visited = new Hashtable();
+			ResolveAllBaseTypes(result, visited, type);
 			return (ITypeElement[])result.ToArray(typeof(ITypeElement));
 		}
 
@@ -548,8 +543,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			IReferenceExpression source = reference.Source as IReferenceExpression;
 			if (source == null)
 				return false;
-			IElement sourceDeclaration = FindFirstElementDeclaration(source);
-			return ElementFilters.IsTypeOrNamespace(sourceDeclaration);
+			return ElementFilters.IsTypeOrNamespace(FindFirstElementDeclaration(source));
 		}
 
 		/// <summary>
@@ -616,8 +610,7 @@ namespace DevExpress.SolriNex.StructuralParser
 
 		public ITypeElement ResolveCoreType(IElement start, string typeName)
 		{
-			bool caseSensitive = IsLanguageCaseSensitive(start);
-			return FindElementInCoreAssembly(typeName, caseSensitive);
+			return FindElementInCoreAssembly(typeName, IsLanguageCaseSensitive(start));
 		}
 
 		public ITypeElement ResolveSystemObject(IElement start)
@@ -744,12 +737,12 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			if (bases == null)
 				return new ArrayList();
-			ITypeReferenceExpression[] t = new ITypeReferenceExpression[bases.Count];
+			ITypeReferenceExpression[] baseArray = new ITypeReferenceExpression[bases.Count];
 			for (int i = 0; i < bases.Count; i++)
 			{
-				t[i] = bases[i];
+				baseArray[i] = bases[i];
 			}
-			return ResolveBaseTypesList(element, t);
+			return ResolveBaseTypesList(element, baseArray);
 		}
 
 		private IElement TryResolveMethodGroupType(IExpression expression)
@@ -758,8 +751,8 @@ namespace DevExpress.SolriNex.StructuralParser
 				return null;
 			// A reference to a method group resolves to the delegate type expected by its context,
 			// not to a method.
-			IElement elementType = ResolveMethodGroup(expression);
-			if (elementType == null)
+			IElement methodGroup = ResolveMethodGroup(expression);
+			if (methodGroup == null)
 				return null;
 			return MemberWithParametersSearcher.FindDelegateInContext(this, expression);
 		}
@@ -1192,20 +1185,20 @@ namespace DevExpress.SolriNex.StructuralParser
 			// itself.
 			string name = expression.Name;
 
-			IElement exp = null;
+			IElement memberType = null;
 			IMemberInitializerExpression initializer = expression as IMemberInitializerExpression;
 			if (initializer != null)
 			{
 				IExpression value = initializer.Value;
 				if (value != null)
-					exp = ResolveExpression(value);
+					memberType = ResolveExpression(value);
 			}
 			else
-				exp = ResolveExpression(expression);
+				memberType = ResolveExpression(expression);
 
-			LiteTypeReferenceExpression typeRef = LiteModelUtils.CreateTypeReferenceExpression(exp) as LiteTypeReferenceExpression;
+			LiteTypeReferenceExpression typeRef = LiteModelUtils.CreateTypeReferenceExpression(memberType) as LiteTypeReferenceExpression;
 			LiteTypeReferenceExpressionWrapper typeRefWrapper = new LiteTypeReferenceExpressionWrapper(typeRef);
-			typeRefWrapper.ResolvedType = exp;
+			typeRefWrapper.ResolvedType = memberType;
 			return new LitePropertyElement(name, typeRefWrapper);
 		}
 		#endregion
