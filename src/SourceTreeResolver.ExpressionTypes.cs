@@ -6,9 +6,6 @@ using System.IO;
 using System.Text;
 using DevExpress.SolriNex.Common;
 using DevExpress.SolriNex.Diagnostics.General;
-using IBinaryOperatorExpression = DevExpress.SolriNex.StructuralParser.IBinaryOperatorExpression;
-using IOperationExpression = DevExpress.SolriNex.StructuralParser.IOperationExpression;
-using ITypeReferenceExpression = DevExpress.SolriNex.StructuralParser.ITypeReferenceExpression;
 namespace DevExpress.SolriNex.StructuralParser
 {
 	public partial class SourceTreeResolver : ISourceTreeResolver
@@ -31,11 +28,11 @@ namespace DevExpress.SolriNex.StructuralParser
 			/// Returns true only on a hit. A hit may still yield a null collection if null was
 			/// stored, so callers must check the out value as well as the result.
 			/// </summary>
-			private bool GetDeclarations(Hashtable cache, IElement scope, string name, bool ignoreCase,  out IElementCollection declarations)
+			private bool GetDeclarations(Hashtable cache, IElement start, string name, bool ignoreCase,  out IElementCollection declarations)
 			{
 				declarations = null;
 
-				object objStorage = cache[scope];
+				object objStorage = cache[start];
 				HybridObjectStorage storage = null;
 				if (objStorage != null)
 				{
@@ -59,9 +56,9 @@ namespace DevExpress.SolriNex.StructuralParser
 			/// Creates the storage of the start element on first use; a null name adds nothing,
 			/// though the empty storage stays registered.
 			/// </summary>
-			private void PutDeclarations(Hashtable cache, IElement scope, string name, IElementCollection declarations)
+			private void PutDeclarations(Hashtable cache, IElement start, string name, IElementCollection declarations)
 			{
-				object objStorage = cache[scope];
+				object objStorage = cache[start];
 				HybridObjectStorage storage = null;
 				if (objStorage != null)
 				{
@@ -71,7 +68,7 @@ namespace DevExpress.SolriNex.StructuralParser
 				if (storage == null)
 				{
 					storage = new HybridObjectStorage();
-					cache.Add(scope, storage);
+					cache.Add(start, storage);
 				}
 
 				string key = name;
@@ -142,9 +139,9 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			private Hashtable _Locals;
 
-			public LocalDeclarationCache(IElementCollection locals, bool isCaseSensetive)
+			public LocalDeclarationCache(IElementCollection locals, bool isCaseSensitive)
 			{
-				_Locals = HashtableUtils.CreateHashtable(isCaseSensetive);
+				_Locals = HashtableUtils.CreateHashtable(isCaseSensitive);
 
 				if (locals == null || locals.Count == 0)
 				{
@@ -198,8 +195,8 @@ namespace DevExpress.SolriNex.StructuralParser
 				TextRange declarationRange = declaration.NameRanges[0];
 				TextRange elementRange = element.NameRanges[0];
 
-				SourcePoint declarationPoint = (SourcePoint)declarationRange.Start;
-				SourcePoint elementPoint = (SourcePoint)elementRange.Start;
+				SourcePoint declarationPoint = declarationRange.Start;
+				SourcePoint elementPoint = elementRange.Start;
 
 				return declarationPoint > elementPoint;
 			}
@@ -367,11 +364,11 @@ namespace DevExpress.SolriNex.StructuralParser
 			if (expression == null)
 				return null;
 
-			IExpression right = expression.TypeReference;
-			if (right == null)
+			IExpression typeReference = expression.TypeReference;
+			if (typeReference == null)
 				return null;
 
-			return ResolveExpression(right);
+			return ResolveExpression(typeReference);
 		}
 
 		public IElement Resolve(IConditionalTypeCast expression)
@@ -625,15 +622,12 @@ namespace DevExpress.SolriNex.StructuralParser
 			if (expression == null)
 				return null;
 
-			IExpression source = expression.Source;
-			bool hasNoSource = source == null;
-			if (hasNoSource)
+			if (expression.Source == null)
 			{
 				return ResolveElementType(ResolveFirst(expression, LiteModelUtils.GetSignaturePart(expression)));
 			}
 
-			IElement decl = FindFirstDeclaration(expression);
-			return ResolveElementType(decl);
+			return ResolveElementType(FindFirstDeclaration(expression));
 		}
 			
 		public IElement Resolve(IMethodCallExpression expression)
@@ -657,12 +651,12 @@ namespace DevExpress.SolriNex.StructuralParser
                 overloads = FindDeclarationForExpression(source, out extensionObjectDeclaration);
 				if (overloads != null && overloads.Count > 0)
 				{
-					IElement type = overloads[0];
-					if (type != null && !(type is IMethodElement) && !IsImplicitVariable(type))
+					IElement firstDeclaration = overloads[0];
+					if (firstDeclaration != null && !(firstDeclaration is IMethodElement) && !IsImplicitVariable(firstDeclaration))
 					{
 						IElement indexer = null;
 
-						IPropertyElement prop = type as IPropertyElement;
+						IPropertyElement prop = firstDeclaration as IPropertyElement;
 						if (prop != null)
 						{
 							// An indexed property's call already is the indexing, so its own
@@ -685,7 +679,7 @@ namespace DevExpress.SolriNex.StructuralParser
 							}
 						}
 
-						IElement resolvedType = ResolveElementType(type);
+						IElement resolvedType = ResolveElementType(firstDeclaration);
 
 						if (resolvedType is ITypeElement)
 						{
@@ -731,8 +725,7 @@ namespace DevExpress.SolriNex.StructuralParser
 					// the element type and stops here.
 					if (sourceTypeRef.HasElementType && sourceTypeRef.BaseType != null)
 					{
-						ITypeReferenceExpression baseTypeRef = sourceTypeRef.BaseType;
-						return ResolveExpression(baseTypeRef);
+						return ResolveExpression(sourceTypeRef.BaseType);
 					}
 
 					sourceType = ResolveExpression(sourceTypeRef);
@@ -748,9 +741,9 @@ namespace DevExpress.SolriNex.StructuralParser
 					}
 				}
 
-				IElement indexer1 = FindIndexer(sourceType as ITypeElement, args);
-				if(indexer1 != null)
-					return ResolveElementType(indexer1);
+				IElement indexer = FindIndexer(sourceType as ITypeElement, args);
+				if(indexer != null)
+					return ResolveElementType(indexer);
 			}
 
 			IElement declaration = null;
@@ -873,8 +866,7 @@ namespace DevExpress.SolriNex.StructuralParser
 				IObjectCreationExpression parent = parentObjInit.Parent as IObjectCreationExpression;
 				if (parent != null && parent.ObjectType != null)
 				{
-					ITypeReferenceExpression reference = parent.ObjectType;
-					return ResolveExpression(reference);
+					return ResolveExpression(parent.ObjectType);
 				}
 			}
 
@@ -893,7 +885,7 @@ namespace DevExpress.SolriNex.StructuralParser
 				// next outer With, not the one being evaluated.
 				if (expression.IsParentedBy(source))
 				{
-					with = ((IElement)with).GetParent(LanguageElementType.With) as IWithStatement;
+					with = with.GetParent(LanguageElementType.With) as IWithStatement;
 				}
 
 				if (with == null)
@@ -936,14 +928,13 @@ namespace DevExpress.SolriNex.StructuralParser
                 return null;
             }
 
-            IElementCollection declarations = FindDeclarationForExpression((IExpression)expression);
+            IElementCollection declarations = FindDeclarationForExpression(expression);
             if (declarations == null || declarations.Count == 0)
             {
                 return null;
             }
             
-            IElement declaration = declarations[0];
-            return ResolveElementType(declaration);
+            return ResolveElementType(declarations[0]);
         }
 
         #endregion
@@ -1280,7 +1271,7 @@ namespace DevExpress.SolriNex.StructuralParser
 				return null;
 
 			// Starts with "@" => This is invalid attribute, so don't modify name!
-			if(name.StartsWith('@'.ToString()))
+			if(name.StartsWith("@"))
 			{
 				name = SourceModelUtils.CleanUpName(name);
 			}
@@ -1401,9 +1392,9 @@ namespace DevExpress.SolriNex.StructuralParser
 			if (files == null)
 				return null;
 
-			for (int i = files.Count, i0 = 0; i0 < i; i0++)
+			for (int i = 0; i < files.Count; i++)
 			{
-				ISourceFile file = files[i0];
+				ISourceFile file = files[i];
 				string baseName = Path.GetFileNameWithoutExtension(file.Name);
 				// Matches the file name without extension, ignoring case; the first matching file
 				// wins.
@@ -1423,9 +1414,9 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			if (attr == null || attr.Arguments == null || String.IsNullOrEmpty(value))
 				return false;
-			for (int i = attr.Arguments.Count, j = 0; j < i; j++)
+			for (int i = 0; i < attr.Arguments.Count; i++)
 			{
-				IPrimitiveExpression expr = attr.Arguments[j] as IPrimitiveExpression;
+				IPrimitiveExpression expr = attr.Arguments[i] as IPrimitiveExpression;
 				if (expr != null && expr.Value != null && expr.PrimitiveType == PrimitiveType.String)
 				{
 					string arg = (string)expr.Value;
@@ -1443,7 +1434,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		public void SetActiveProject(IProjectElement project)
 		{
 			// Held weakly, so the resolver does not keep the project alive.
-			_ActiveProject = new System.WeakReference(project);
+			_ActiveProject = new WeakReference(project);
 		}
 
 		public static bool IsVisibleFromImports(IProjectElement project, IElement element)

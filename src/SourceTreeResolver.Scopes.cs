@@ -7,7 +7,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	public partial class SourceTreeResolver
 	{
 		Hashtable _ImplicitElements;
-		System.WeakReference _ActiveProject;
+		WeakReference _ActiveProject;
 		IResolvingCache _ResolvingCache;
 		ResolverDeclarationsCache _DeclarationsCache;
 		ISourceModelService _SourceModelService;
