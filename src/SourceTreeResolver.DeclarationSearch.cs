@@ -23,7 +23,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// shadowed. Returns null for a null start or a null or empty name, and otherwise a
 		/// collection that may be empty or null.
 		/// </summary>
-		private IElementCollection SearchForDeclarations(IElement start, IExpression expr, string name, bool isNamespace, bool filterByParameters)
+		private IElementCollection SearchForDeclarations(IElement start, IExpression expr, string name, bool isNamespace, bool filterByArguments)
 		{
             // Guard first, so every later step can assume a start element and a non-empty name.
             if (start == null || name == null || name == string.Empty)
@@ -107,12 +107,12 @@ namespace DevExpress.SolriNex.StructuralParser
 			}
 
 			// 7. Find members
-			IElementCollection members_result = null;
+			IElementCollection members = null;
 			// Member lookup runs only when the expression allows it; when it does not, steps 7.1
 			// are skipped and the namespace steps still run.
-			bool search_members = CanSearchMembers(expr);
+			bool searchMembers = CanSearchMembers(expr);
 
-			if (search_members)
+			if (searchMembers)
 			{
 				// 7.1 Find in the current class
 				ITypeElement type = expr as ITypeElement;
@@ -121,20 +121,20 @@ namespace DevExpress.SolriNex.StructuralParser
 				if (type == null)
 					type = GetParentType(start);
 
-                members_result = FindAllMembers(type, expr, name, isNamespace, filterByParameters);
-                if (members_result != null && members_result.Count != 0)
+                members = FindAllMembers(type, expr, name, isNamespace, filterByArguments);
+                if (members != null && members.Count != 0)
                 {
-                    IElement elem = members_result[0];
+                    IElement elem = members[0];
                     // A type reference can only bind to a type or namespace, so a member hit whose
                     // first element is anything else is ignored and the search continues; so is a
                     // constructor, whose name is its class's and which no name binds to.
                     if (expr as ITypeReferenceExpression != null)
                     {
 						if (ElementFilters.IsTypeOrNamespace(elem))
-							return members_result;
+							return members;
 					}
                     else if (!ElementFilters.IsConstructor(elem))
-						return members_result;
+						return members;
 				}
 
 			}
@@ -143,15 +143,15 @@ namespace DevExpress.SolriNex.StructuralParser
 			if (!isNamespace)
 			{
 				// 7.2 Find in the current namespace
-				members_result = FindMembersInTheCurrentNamespace(start, name);
-				if (members_result != null && members_result.Count != 0)
+				members = FindMembersInTheCurrentNamespace(start, name);
+				if (members != null && members.Count != 0)
 				{
-                    return ActivateAndFilterByArguments(members_result, expr, filterByParameters);
+                    return ActivateAndFilterByArguments(members, expr, filterByArguments);
 				}
-				members_result = FindMembersInParentNamespaces(start, name);
-				if (members_result != null && members_result.Count != 0)
+				members = FindMembersInParentNamespaces(start, name);
+				if (members != null && members.Count != 0)
 				{
-					return ActivateAndFilterByArguments(members_result, expr, filterByParameters);
+					return ActivateAndFilterByArguments(members, expr, filterByArguments);
 				}
 				// 7.3 Find in the namespaces used in the current file
 				resultElement = FindInParentLevelUsingDeclaration(start, start as IExpression, name);
@@ -162,10 +162,10 @@ namespace DevExpress.SolriNex.StructuralParser
 					return result;
 				}
 				// 7.4 Find in the default namespace
-				members_result = FindMembersInTheDefaultNamespace(start, name);
-				if (members_result != null && members_result.Count != 0)
+				members = FindMembersInTheDefaultNamespace(start, name);
+				if (members != null && members.Count != 0)
 				{
-					return ActivateAndFilterByArguments(members_result, expr, filterByParameters);
+					return ActivateAndFilterByArguments(members, expr, filterByArguments);
 				}
 			}
 			// 8. Try to find namespace or type
@@ -232,7 +232,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			{
 				if(expr == null)
 					return result;
-				IQueryExpression parentQuery = ((IElement)expr).GetParent(LanguageElementType.QueryExpression) as IQueryExpression;
+				IQueryExpression parentQuery = expr.GetParent(LanguageElementType.QueryExpression) as IQueryExpression;
 				if(parentQuery == null)
 					return result;
 				IExpression translation = parentQuery.Translation;
@@ -272,7 +272,7 @@ namespace DevExpress.SolriNex.StructuralParser
         /// are cached per start element and name, with case sensitivity taken from the project. The
         /// cache stores null and empty results too, so a miss is remembered.
         /// </summary>
-        private IElementCollection FindDeclarations(IElement start, IExpression expr, string name, bool isNamespace, bool filterByArgumens)
+        private IElementCollection FindDeclarations(IElement start, IExpression expr, string name, bool isNamespace, bool filterByArguments)
         {
             // Locks on this, the same monitor used by qualified-expression resolution and the
             // implicit element cache, so cache reads and writes stay serialized.
@@ -280,8 +280,7 @@ namespace DevExpress.SolriNex.StructuralParser
             {
 				if (expr != null)
 				{
-					IElementCollection result = SearchForDeclarations(start, expr, name, isNamespace, filterByArgumens);
-					return result;
+					return SearchForDeclarations(start, expr, name, isNamespace, filterByArguments);
 				}
 				if (_DeclarationsCache != null)
 				{
@@ -292,14 +291,13 @@ namespace DevExpress.SolriNex.StructuralParser
 					if (_DeclarationsCache.GetDeclarations(start, name, ignoreCase, out result))
 						return result;
 
-					result = SearchForDeclarations(start, expr, name, isNamespace, filterByArgumens);
+					result = SearchForDeclarations(start, expr, name, isNamespace, filterByArguments);
 					_DeclarationsCache.PutDeclarations(start, name, result);
 					return result;
 				}
 				else
 				{
-					IElementCollection result = SearchForDeclarations(start, expr, name, isNamespace, filterByArgumens);
-					return result;
+					return SearchForDeclarations(start, expr, name, isNamespace, filterByArguments);
 				}
 			}
         }
@@ -340,8 +338,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			if(name == null || name.Length == 0)
 				return false;
 
-            ILanguageService languageService = ParserServices.LanguageService;
-            if (!languageService.IsBasic)
+            if (!ParserServices.LanguageService.IsBasic)
                 return false;
 
 
@@ -378,8 +375,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			ITypeElement typeElement = GetElementType(type);
             if (typeElement == null)
                 return null;
-            Hashtable checkedTypes = new Hashtable();
-            return GetBaseDefaultConstructor(checkedTypes, typeElement);
+            return GetBaseDefaultConstructor(new Hashtable(), typeElement);
 
 		}
 
@@ -464,8 +460,8 @@ namespace DevExpress.SolriNex.StructuralParser
 			if(context is INamespaceElement)
 			{
 				INamespaceElement currentNamespace = (INamespaceElement)context;
-                bool ignoreCase = IsLanguageCaseSensitive(expr);
-                IElement member = LiteModelUtils.FindTypeOrNamespace(currentNamespace, name, false, ignoreCase);
+                bool caseSensitive = IsLanguageCaseSensitive(expr);
+                IElement member = LiteModelUtils.FindTypeOrNamespace(currentNamespace, name, false, caseSensitive);
                 if (member != null)
                 {
                     CompleteElementIfNeeded(member);
@@ -485,7 +481,7 @@ namespace DevExpress.SolriNex.StructuralParser
 					return result;
 				}
 				// Find module member
-				IElementCollection modules = FindModuleMembers(context, name, ignoreCase);
+				IElementCollection modules = FindModuleMembers(context, name, caseSensitive);
 				// Any non-null module result is returned, even an empty one, so namespace globals
 				// are not searched in that case.
 				if(modules != null)
@@ -688,9 +684,9 @@ namespace DevExpress.SolriNex.StructuralParser
 			if (reference == null)
 				return null;
 
-			bool ignoreCase = IsLanguageCaseSensitive(expression);
+			bool caseSensitive = IsLanguageCaseSensitive(expression);
 
-			element = reference.FindElementByFullName(signature, true, ignoreCase);
+			element = reference.FindElementByFullName(signature, true, caseSensitive);
 
 			if(element != null)
 			{
@@ -707,9 +703,8 @@ namespace DevExpress.SolriNex.StructuralParser
         /// <summary>
         /// Resolves a qualified expression by resolving its source (the qualifier) to a type and
         /// then looking the simple name up in it. While this runs, _ActiveProject is swapped to the
-        /// expression's project and restored in the finally block, even on early returns. That
-        /// restore is why the swap must stay inside the try region. sourceType receives the
-        /// resolved qualifier, or null when resolution stops before that point.
+        /// expression's project and restored in the finally block, even on early returns. sourceType
+        /// receives the resolved qualifier, or null when resolution stops before that point.
         /// </summary>
         private IElementCollection FindQualifiedExpressionDeclaration(IExpression expression, out IElement sourceType, bool filterByArguments)
 		{
@@ -889,9 +884,9 @@ namespace DevExpress.SolriNex.StructuralParser
 			}
 			if (result.Count == 0 && LanguageService.IsBasicEventExpression(expression))
 			{
-				IElementCollection eventMember = FindDeclarations(expression, expression, LanguageService.GetBasicEventName(expression));
-				if (eventMember != null && eventMember.Count == 1 && eventMember[0] is IEventElement)
-					result.AddRange(eventMember);
+				IElementCollection eventMembers = FindDeclarations(expression, expression, LanguageService.GetBasicEventName(expression));
+				if (eventMembers != null && eventMembers.Count == 1 && eventMembers[0] is IEventElement)
+					result.AddRange(eventMembers);
 			}
 			return result;
 		}
@@ -921,11 +916,11 @@ namespace DevExpress.SolriNex.StructuralParser
 			if(type == null)
 				return null;
 
-			for (int i = members.Count, j = 0; j < i; j++)
+			for (int i = 0; i < members.Count; i++)
 			{
-				IElement memberType = ResolveElementTypeInternal(members[j]);
+				IElement memberType = ResolveElementTypeInternal(members[i]);
 				if (memberType == type)
-					return members[j];
+					return members[i];
 			}
 			return null;
 		}
@@ -989,9 +984,9 @@ namespace DevExpress.SolriNex.StructuralParser
 			IElementCollection externEntries = externs.Apply(children);
 			if (externEntries == null)
 				return;
-			for (int i = externEntries.Count, j = 0; j < i; j++)
+			for (int i = 0; i < externEntries.Count; i++)
 			{
-				IElement externEntry = externEntries[j];
+				IElement externEntry = externEntries[i];
 				IElementCollection externMembers = LiteModelUtils.FindElements(externEntry.Children, signature);
 				if (externMembers != null && externMembers.Count > 0)
 					members.AddRange(externMembers);
@@ -1141,8 +1136,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			{
 				// Try to resolve using source model
 				resolved = ResolveExpression(typeReference);
-				resolved = AddFlagsIfNeeded(resolved, element);
-				return resolved;
+				return AddFlagsIfNeeded(resolved, element);
 			}
 			IElement resolvePoint = element;
 			if (typeReference != null)
@@ -1151,29 +1145,25 @@ namespace DevExpress.SolriNex.StructuralParser
 				resolved = ResolveExpression(typeReference);
 			if (resolved != null)
 			{
-				resolved = AddFlagsIfNeeded(resolved, element);
-				return resolved;
+				return AddFlagsIfNeeded(resolved, element);
 			}
 			// A Basic property without a type reference defaults to System.Object.
-			if (typeReference == null && element is IPropertyElement && ParserServices.LanguageService.GetLanguageID(element) == "Basic")
+			if (typeReference == null && element is IPropertyElement && ParserServices.LanguageService.GetLanguageID(element) == DevExpress.SolriNex.Core.LanguageService.Basic)
 				return ResolveCoreType(element, "System.Object");
 
 			string typeName = LiteModelUtils.GetSimpleElementTypeName(element);
 			resolved = ResolveType(resolvePoint, typeName);
 			if (resolved != null)
 			{
-				resolved = AddFlagsIfNeeded(resolved, element);
-				return resolved;
+				return AddFlagsIfNeeded(resolved, element);
 			}
 			resolved = ResolveImplicitElementType(element);
 			if (resolved != null)
 			{
-				resolved = AddFlagsIfNeeded(resolved, element);
-				return resolved;
+				return AddFlagsIfNeeded(resolved, element);
 			}
 			resolved = ResolveTypeDefType(typeReference);
-			resolved = AddFlagsIfNeeded(resolved, element);
-			return resolved;
+			return AddFlagsIfNeeded(resolved, element);
 		}
 
 		/// <summary>
