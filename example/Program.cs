@@ -64,8 +64,8 @@ static class Program
 		grow.AddNode(sum);
 
 		SourceTreeResolver resolver = new SourceTreeResolver();
-		IElement source;
-		Console.WriteLine("Name binds to:            " + Describe(resolver.FindDeclarationForExpression(name, true, out source)[0]));
+		IElement sourceType;
+		Console.WriteLine("Name binds to:            " + Describe(resolver.FindDeclarationForExpression(name, true, out sourceType)[0]));
 		Console.WriteLine("Scale(2) calls:           " + DescribeCall(resolver, scaleByInt));
 		Console.WriteLine("Scale(step) calls:        " + DescribeCall(resolver, scaleByStep));
 		foreach (ITypeElement baseType in resolver.ResolveBaseTypes(circle))

@@ -92,11 +92,11 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		IElement FindAncestorClassOrStruct(ITypeElement type, LiteTypeReferenceExpressionCollection ancestors)
 		{
-			return FindAncestor(type, ancestors, result => result.ElementType == LanguageElementType.Class || result.ElementType == LanguageElementType.Struct);
+			return FindAncestor(type, ancestors, element => element.ElementType == LanguageElementType.Class || element.ElementType == LanguageElementType.Struct);
 		}
 		IElement FindAncestorInterface(ITypeElement type, LiteTypeReferenceExpressionCollection ancestors)
 		{
-			return FindAncestor(type, ancestors, result => result is IInterfaceElement);
+			return FindAncestor(type, ancestors, element => element is IInterfaceElement);
 		}
 		/// <summary>
 		/// The first of the ancestors that resolves to a type other than type itself and of the kind

@@ -64,7 +64,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			bool useTypeArguments = HasGenericNameSeparator(name);
 			IElementCollection members = FindMembers(type, name, caseSensitive, useTypeArguments);
 			if (inherited)
-				foreach (ITypeElement baseType in ((SourceTreeResolver)resolver).ResolveAllBaseTypes(type))
+				foreach (ITypeElement baseType in resolver.ResolveAllBaseTypes(type))
 					members.AddRange(FindMembers(baseType, name, caseSensitive, useTypeArguments));
 			return ElementCollector.Filter(members, filter);
 		}
@@ -216,7 +216,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// </summary>
 		public static bool IsCaseSensitive(IElement element)
 		{
-			return ParserServices.LanguageService.GetLanguageID(element) != "Basic";
+			return ParserServices.LanguageService.GetLanguageID(element) != DevExpress.SolriNex.Core.LanguageService.Basic;
 		}
 		/// <summary>
 		/// A reference naming the type (FullSignature is the type's FullName) that resolves to the

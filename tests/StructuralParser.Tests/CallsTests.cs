@@ -140,7 +140,7 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
       {
         LanguageElement bank = new ProjectElement("Bank", "/tmp") { Language = LanguageService.Basic }.AddFile(new SourceFile("Bank.vb")).AddNode(new Namespace("Bank"));
         Class account = Add(bank, new Class("Account"));
-        Method owner = Add(account, new Method("New", null, new Param("owner", T("String"))) { IsConstructor = true });
+        Method ownerConstructor = Add(account, new Method("New", null, new Param("owner", T("String"))) { IsConstructor = true });
         Add(account, new Method("New", null) { IsConstructor = true });
         Class savings = Add(bank, new Class("SavingsAccount"));
         savings.PrimaryAncestor = T("Account");
@@ -154,7 +154,7 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
         }
         PrimitiveExpression branch = new PrimitiveExpression("branch", PrimitiveType.String);
         Assert.Empty(New(new ThisReferenceExpression { Name = "Me" }, branch));
-        Assert.Equal(new IElement[] { owner }, New(new BaseReferenceExpression { Name = "MyBase" }, branch));
+        Assert.Equal(new IElement[] { ownerConstructor }, New(new BaseReferenceExpression { Name = "MyBase" }, branch));
       }
       finally
       {
@@ -192,8 +192,8 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
     {
       ((SourceFile)_Run.FirstFile).UsingList.Add("System", "System");
       ((SourceFile)_Run.FirstFile).UsingList.Add("System.Linq", "System.Linq");
-      Method glue = Add((LanguageElement)_Run.Parent, new Method("Glue", T("string"), new Param("parts", new TypeReferenceExpression(T("string"), TypeReferenceType.Array, 1))));
-      Method body = Add((LanguageElement)_Run.Parent, new Method("Body", T("void"), new Param("slots", new TypeReferenceExpression(T("int"), TypeReferenceType.Array, 1)),
+      Method glue = Add(_Run.Parent, new Method("Glue", T("string"), new Param("parts", new TypeReferenceExpression(T("string"), TypeReferenceType.Array, 1))));
+      Method body = Add(_Run.Parent, new Method("Body", T("void"), new Param("slots", new TypeReferenceExpression(T("int"), TypeReferenceType.Array, 1)),
         new Param("words", new TypeReferenceExpression(T("string"), TypeReferenceType.Array, 1)), new Param("label", T("string"))));
       MethodCallExpression In(string name, IExpression source, params IExpression[] arguments)
       {
@@ -233,9 +233,9 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
       foreach (string imported in new[] { "System", "System.Linq", "System.Collections.Generic", "System.Threading.Tasks" })
         ((SourceFile)_Run.FirstFile).UsingList.Add(imported, imported);
       TypeReferenceExpression List(string typeArgument) { TypeReferenceExpression list = T("List"); list.AddTypeArgument(T(typeArgument)); return list; }
-      Add((LanguageElement)_Run.Parent, new Method("Total", T("int"), new Param("xs", List("int"))));
-      Add((LanguageElement)_Run.Parent, new Method("Total", T("double"), new Param("xs", List("double"))));
-      Method sums = Add((LanguageElement)_Run.Parent, new Method("Sums", T("void"), new Param("numbers", List("int")), new Param("label", T("string"))));
+      Add(_Run.Parent, new Method("Total", T("int"), new Param("xs", List("int"))));
+      Add(_Run.Parent, new Method("Total", T("double"), new Param("xs", List("double"))));
+      Method sums = Add(_Run.Parent, new Method("Sums", T("void"), new Param("numbers", List("int")), new Param("label", T("string"))));
       sums.AddNode(new Variable("rates", T("var"), new ObjectCreationExpression(List("double"))) { IsImplicit = true });
       ElementReferenceExpression Ref(string name) { return new ElementReferenceExpression(name); }
       string TypeOf(string name, IExpression source, params IExpression[] arguments)

@@ -137,14 +137,14 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 			Assert.Equal(new[] { "X", "Radius" }, members.Select(member => member.Name));
 			Assert.Equal("System.Double", _Resolver.ResolveElementType(members[1]).FullName);
 
-			ElementReferenceExpression memo = new ElementReferenceExpression("Radius", new MemberAccessExpression());
-			MemberInitializerExpression radius = new MemberInitializerExpression("Radius", memo);
+			ElementReferenceExpression inInitializer = new ElementReferenceExpression("Radius", new MemberAccessExpression());
+			MemberInitializerExpression radius = new MemberInitializerExpression("Radius", inInitializer);
 			ObjectCreationExpression circle = new ObjectCreationExpression(T("Circle"));
 			circle.ObjectInitializer = new ObjectInitializerExpression(radius);
 			Assert.Equal("Shapes.Circle", Resolve(circle));
 			Assert.Equal("System.Double", TypeOf(radius));
-			Assert.Equal("System.Double", TypeOf(memo));
-			Assert.Equal("Shapes.Circle", TypeOf(memo.Source));
+			Assert.Equal("System.Double", TypeOf(inInitializer));
+			Assert.Equal("Shapes.Circle", TypeOf(inInitializer.Source));
 
 			ElementReferenceExpression inWith = new ElementReferenceExpression("Radius", new MemberAccessExpression());
 			_Body.AddNode(new With(Ref("c"))).AddNode(inWith);
@@ -205,7 +205,7 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 		[Fact]
 		public void ConstructedTypes_KeepTheirTypeArgumentsWhenInferredAndInTheirNestedTypes()
 		{
-			Method pick = (Method)((LanguageElement)_Body.Parent).AddNode(new Method("Pick", T("T"), new Param("a", T("T")), new Param("b", T("T"))));
+			Method pick = (Method)_Body.Parent.AddNode(new Method("Pick", T("T"), new Param("a", T("T")), new Param("b", T("T"))));
 			pick.AddTypeParameter(new TypeParameter("T"));
 			Assert.Equal("System.Int32", Resolve(new IndexerExpression(new MethodCallExpression(new MethodReferenceExpression("Pick", null), Ref("list"), Ref("list")), Lit(0, PrimitiveType.Integer))));
 			Assert.Equal("System.String", Resolve(new ElementReferenceExpression("Key", new MethodCallExpression(new MethodReferenceExpression("First", Ref("groups"))))));

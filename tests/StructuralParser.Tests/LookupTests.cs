@@ -1,3 +1,4 @@
+using DevExpress.SolriNex.Core;
 using Xunit;
 
 namespace DevExpress.SolriNex.StructuralParser.Tests
@@ -220,7 +221,7 @@ namespace DevExpress.SolriNex.StructuralParser.Tests
 		public void Basic_IgnoresCase()
 		{
 			Assert.Empty(new SourceTreeResolver().FindDeclarationForExpression(Use(Ref("RADIUS"), 12)));
-			_Project.Language = "Basic";
+			_Project.Language = LanguageService.Basic;
 			SourceFile vb = _Project.AddFile(new SourceFile("Circle.vb"));
 			Class circle = (Class)vb.AddNode(new Class("Circle2"));
 			Variable radius = (Variable)circle.AddNode(new Variable("Radius", new TypeReferenceExpression("Double")));
